@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class IronObstacle : Obstacle 
+{
+	protected override void Awake()
+	{
+		_type = ObstacleType.Iron;
+		
+		base.Awake();
+	}
+}

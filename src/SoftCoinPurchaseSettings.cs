@@ -1,0 +1,18 @@
+using System.Xml;
+
+public class SoftCoinPurchaseSettings : CoinPurchaseSettings
+{
+    public SoftCoinPurchaseSettings(XmlNode xmlNode) : base(xmlNode) {}
+
+    /// <summary>
+    /// Linear search by id; the first match wins and null means not found. A null array throws.
+    /// </summary>
+    static public SoftCoinPurchaseSettings GetCoinSettings(SoftCoinPurchaseSettings[] settings, string key)
+    {
+        foreach (var setting in settings)
+        {
+            if (setting.id == key) return setting;
+        }
+        return null;
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
+
+public class TutorialLevelData
+{
+    bool _init;
+    string _rawData;
+    LevelShapeData _shape;
+    List<LevelStarData> _levelStars;
+
+    /// <summary>
+    /// Both properties parse the raw XML on first access.
+    /// </summary>
+    public LevelShapeData shape { get { if (!_init) CreateData(); return _shape; } }
+    public List<LevelStarData> levelStars { get { if (!_init) CreateData(); return _levelStars; } }
+
+    public TutorialLevelData(string rawData)
+    {
+        _rawData = rawData;
+    }
+
+    public void CreateData()
+    {
+        // Set first, so null raw data or a failed parse is never retried.
+        _init = true;
+        if (_rawData == null) return;
+
+        var xmlDoc = new XmlDocument();
+        xmlDoc.LoadXml("<root>" + _rawData + "</root>");
+
+        var shapeElem = xmlDoc.GetElementsByTagName("shape");
+        if (shapeElem != null)
+        {
+            _shape = new LevelShapeData(shapeElem);
+        }
+
+        var colorElem = xmlDoc.GetElementsByTagName("str");
+        if (colorElem != null)
+        {
+            _levelStars = new List<LevelStarData>(colorElem.Count);
+            foreach (XmlNode n in colorElem)
+            {
+                // Each str element becomes one entry, built from its child nodes.
+                _levelStars.Add(new LevelStarData(n.ChildNodes));
+            }
+        }
+    }
+}
