@@ -18,8 +18,8 @@ public class AppUpdatePopupContent : PopupContent {
         // The popup can only be dismissed through the buttons here; for a major update no cancel
         // button is enabled.
         popup.closeButtonVisible = false;
-        // Only the Master mode gets its own art; every other level mode shows the ninja sprite.
-        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Master ? spriteMaster : spriteNinja;
+        // Only the Ninja mode gets the master art; every other level mode shows the ninja sprite.
+        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Ninja ? spriteMaster : spriteNinja;
 
         if(isMajorUpdate){
 			 //Update Panel

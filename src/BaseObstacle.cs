@@ -6,7 +6,6 @@ using Holoville.HOTween;
 using Holoville.HOTween.Core;
 
 using iSlash;
-using iSlash.Collections.Generic;
 
 /// <summary>
 /// An obstacle piece that moves along a path or rotates freely, backs off from collectables, and
@@ -361,7 +360,7 @@ public class BaseObstacle : MoveableObject
 								Direction oDir = directionOnPath;
 								// The piece first tries to retreat by reversing along the path for
 								// up to three full-delta steps.
-								directionOnPath = directionOnPath == Direction.Forward ? Direction.Reverse : Direction.Forward;
+								directionOnPath = directionOnPath == Direction.Normal ? Direction.Reverse : Direction.Normal;
 
 								for(int l = 0; l < 3; l++)
 								{
@@ -518,8 +517,8 @@ public class BaseObstacle : MoveableObject
 			rigidbody.AddForce(partForce, ForceMode.Impulse);
 			rigidbody.AddTorque(partTorque, ForceMode.Impulse);
 
-			Remover remover = bodyPart.AddComponent<Remover>();
-			remover.model = _shape.shape;
+			ShapeRemover remover = _shape.shape.AddComponent<ShapeRemover>();
+			remover.gameObjectWillDestroy = bodyPart;
 		}
 	}
 	

@@ -240,7 +240,7 @@ public class BonusController : MonoBehaviour {
 			// Stars with a destroyed core can't be targeted. Bomb, Bamboo and Ice are dropped
 			// below when no star is eligible for them.
 			foreach(Star s in stars) {
-				if(s.coreStatus != StarCoreStatus.Normal) {
+				if(s.coreStatus != StarStatus.Normal) {
 					// core is destroyed
 					continue;
 				}

@@ -2,14 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Holoville.HOTween;
 
-[System.Serializable]
-public class BoosterButtonSprite {
-	public BoosterType boosterType = BoosterType.DoublePoint;
-	
-	public Sprite activeSprite;
-	public Sprite passiveSprite;
-}
-
 public class BoosterButton : GameBoardButton {
 	
 	public Transform icon;

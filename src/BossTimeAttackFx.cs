@@ -9,7 +9,7 @@ public class BossTimeAttackFx : MonoBehaviour
 {
     #region Linked Objects
     [Header("Linked Objects")]
-    public InnerRingAnimation[] rings;
+    public RingAnimation[] rings;
     public SpriteRenderer bg;
     #endregion
 
@@ -34,7 +34,7 @@ public class BossTimeAttackFx : MonoBehaviour
         isPlaying = true;
         gameObject.SetActive(true);
 
-        foreach (InnerRingAnimation ring in rings)
+        foreach (RingAnimation ring in rings)
         {
             ring.Play();
         }
@@ -58,9 +58,9 @@ public class BossTimeAttackFx : MonoBehaviour
         if (!isPlaying) return;
         isPlaying = false;
 
-        foreach (InnerRingAnimation ring in rings)
+        foreach (RingAnimation ring in rings)
         {
-            ring.Stop(false);
+            ring.Stop();
         }
 
         bgColor.a = 0f;
@@ -84,9 +84,9 @@ public class BossTimeAttackFx : MonoBehaviour
         if (!isPlaying) return;
         isPlaying = false;
 
-        foreach (InnerRingAnimation ring in rings)
+        foreach (RingAnimation ring in rings)
         {
-            ring.Stop(true);
+            ring.Disable();
         }
 
         Holoville.HOTween.HOTween.Kill(bg);

@@ -437,9 +437,9 @@ public class BoundaryShape : DynamicShape
 		if (history != null)
 		{
 			history.AddBoundaryShapeHistory(shapePoints1, _meshCreator.GetSnapShot());
-			// The removed shape is recorded with null points. The history pairs each boundary
-			// outline with the cut line that produced it.
-			history.AddRemovedShapeHistory(null, point1, point2, firstShapeRemaining, firstShapeIsToTheRightOfCut);
+			// The history pairs each boundary outline with the removed piece and the cut line that
+			// produced it.
+			history.AddRemovedShapeHistory(shapePoints2, point1, point2, firstShapeRemaining, firstShapeIsToTheRightOfCut);
 		}
 
 		return removedShape;
@@ -475,7 +475,7 @@ public class BoundaryShape : DynamicShape
 					if (decorativeIron)
 					{
 						decorativeIron.transform.Translate(removedShapeOffset);
-						decorativeIron.AddComponent<Remover>();
+						decorativeIron.AddComponent<ShapeRemover>();
 						decorativeIron.AddComponent<BoxCollider>();
 						Rigidbody ironBody = decorativeIron.AddComponent<Rigidbody>();
 						ironBody.AddForce(baseForce * Random.Range(1f, 1.25f), ForceMode.Impulse);

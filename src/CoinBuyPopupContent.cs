@@ -55,8 +55,8 @@ public class CoinBuyPopupContent : PopupContent
         infoPopup = PopupManager.CreateItemBuyInfoPopup();
         var content = (ItemBuyInfoPopupContent)infoPopup.content;
         content.AddItem(coinPopupTitle, purchasedCoinSprite, new IconBadgeSettings(
-                                                                (succesfully ? IconBadgeType.Check : IconBadgeType.Cross),
-                                                                value: 1
+                                                                (succesfully ? IconBadgeType.Ok : IconBadgeType.Failed),
+                                                                number: 1
                                                             ), succesfully);
 
         if (succesfully)

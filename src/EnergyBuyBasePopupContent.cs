@@ -501,7 +501,7 @@ public class EnergyBuyBasePopupContent : PopupContent
         {
             // Updates hidden popups only when updateInBackground is set; otherwise the update
             // waits for OnEnterScreen.
-            if (_status == PopupContentStatus.NotInitialized || _status == PopupContentStatus.Visible || updateInBackground)
+            if (_status == PopupContentStatus.WillEnterScreen || _status == PopupContentStatus.Visible || updateInBackground)
                 UpdateAll();
             else
                 willContentUpdateAfterEnterScreen = true;

@@ -136,7 +136,7 @@ public class EnergyBuyBigPopupContent : EnergyBuyBasePopupContent {
 					OnEnergySlotPurhcaseError();
 				}
 				
-				return requested ? PurchaseStatus.Success : PurchaseStatus.Error;
+				return requested ? PurchaseStatus.WaitingForServer : PurchaseStatus.Error;
 			}
 
 			// Nothing is requested here; the caller decides whether to open the coin shop.
@@ -178,7 +178,7 @@ public class EnergyBuyBigPopupContent : EnergyBuyBasePopupContent {
         {
             string energySlotText = string.Format(LocalizationManager.GetTermTranslation("ENERGY/PLUS_X_ENERGY_SLOT", false, 0), energySlotPurchaseAmount);
             IconBadgeSettings badgeSettings = new IconBadgeSettings(IconBadgeType.Number, energySlotPurchaseAmount);
-            ((ItemBuyInfoPopupContent)coinBuyInfoPopup.content).AddItem(energySlotText, slotIconSprite, badgeSettings);
+            ((ItemBuyInfoPopupContent)coinBuyInfoPopup.content).AddItem(energySlotText, slotIconSprite, badgeSettings, true);
 
             coinBuyInfoPopup.SetNextPopup(popup);
             coinBuyPopup.ItemPurchaseSuccessfuly();
@@ -189,7 +189,7 @@ public class EnergyBuyBigPopupContent : EnergyBuyBasePopupContent {
 
 		// The analytics currency follows the cost type, although PurchaseEnergySlot only sends
 		// hard coin requests.
-		var currencyType = energySlotCost.coinType == CoinType.Hard ? AnalyticsManager.ResourceCurrency.HardMoney : AnalyticsManager.ResourceCurrency.SoftMoney;
+		var currencyType = energySlotCost.coinType == CoinType.Hard ? AnalyticsManager.ResourceCurrency.HardCoin : AnalyticsManager.ResourceCurrency.SoftCoin;
 		AnalyticsManager.LoseResource(currencyType, energySlotCost.cost, AnalyticsManager.ResourceItemType.Energy, "Slot");
 	}
 
@@ -473,7 +473,7 @@ public class EnergyBuyBigPopupContent : EnergyBuyBasePopupContent {
 		if (item.settings.key == InGameItemKeys.GetExtraEnergySlotKey()) {
 			// Slot count changes refresh the popup only when it is showing or background updates
 			// are on; otherwise the update waits until it enters the screen.
-			if (_status == PopupContentStatus.Waiting || _status == PopupContentStatus.Visible || updateInBackground) {
+			if (_status == PopupContentStatus.WillEnterScreen || _status == PopupContentStatus.Visible || updateInBackground) {
 				UpdateAll();
 			} else {
 				willContentUpdateAfterEnterScreen = true;

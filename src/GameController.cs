@@ -432,11 +432,11 @@ public class GameController : MonoBehaviour
 		
 		float barRightX = 0.0f;
 		
-		targetSlashCount = _levelMode == LevelMode.Normal ? settings.targetSlash : settings.targetSlashInNinjaMode;
+		targetSlashCount = _levelMode == LevelMode.Casual ? settings.targetSlash : settings.targetSlashInNinjaMode;
 		
 		_gameMode = settings.gameMode;
 		
-		if(_gameMode == GameMode.Bamboo)
+		if(_gameMode == GameMode.Standard)
 		{
 			bambooBar = ((GameObject)Instantiate(bambooBarPrefab)).GetComponent<BambooBar>();
 			
@@ -754,7 +754,7 @@ public class GameController : MonoBehaviour
 		int extraBambooCount = 0;
 		int extraSlashCount = 0;
 		
-		if(gameMode == GameMode.Bamboo)
+		if(gameMode == GameMode.Standard)
 		{
 			extraBambooCount = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(BoosterType.ExtraBamboo)).count;
 		}
@@ -1760,7 +1760,7 @@ public class GameController : MonoBehaviour
 		}
 		else
 		{
-			direction = (Random.Range(0, 2) == 1 ? Direction.Left : Direction.Right);
+			direction = (Random.Range(0, 2) == 1 ? Direction.Reverse : Direction.Normal);
 			dieOutDelay = 3;
 		}
 		
@@ -1999,7 +1999,7 @@ public class GameController : MonoBehaviour
 				float areaDiff = tmpArea - _boundaryShape.currentArea;
 				float slicePercentage = areaDiff / _boundaryShape.originalArea;
 				
-				if(_gameMode == GameMode.Bamboo)
+				if(_gameMode == GameMode.Standard)
 				{
 					bambooBar.SetPercentage(shapePercent, slicePower);
 				}
@@ -2530,7 +2530,7 @@ public class GameController : MonoBehaviour
 		
 		// Reaching the target wins even on the last slash. The out-of-slashes popup is only
 		// checked when the level is not won.
-		if((_gameMode == GameMode.Bamboo && shapePercent <= targetPercent) ||
+		if((_gameMode == GameMode.Standard && shapePercent <= targetPercent) ||
 			(_gameMode == GameMode.Boss && boss.hitPoint <= 0f))
 		{
 			// Show Level Complete Anim
@@ -3169,14 +3169,14 @@ public class GameController : MonoBehaviour
 	
 	private void PlayGameMusic()
 	{
-		_musicManager.Play(_levelData.settings.gameMode == GameMode.Bamboo ? "Gameplay" : "Gameplay Boss");
+		_musicManager.Play(_levelData.settings.gameMode == GameMode.Standard ? "Gameplay" : "Gameplay Boss");
 	}
 	
 	private Vector3 GetSlashCounterCenter()
 	{
 		Vector3 offset = Vector3.zero;
 		
-		if(gameMode == GameMode.Bamboo)
+		if(gameMode == GameMode.Standard)
 		{
 			// Only the second y offset takes effect.
 			offset.y = 0.026f;

@@ -114,7 +114,7 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
 			// show warning
 			ShowErrorPopup();
 			
-			LogEvent("PurchaseNotReadyError");
+			LogEvent("PurchaseNotReadyError", null);
 			
 			hardCoinToPurchase = null;
 		}

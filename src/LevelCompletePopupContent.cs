@@ -131,7 +131,7 @@ public class LevelCompletePopupContent : PopupContent
 		// Lays out the label and icon as "0" before the count-up starts.
 		SetReward(0);
 
-		string masterSpriteName = levelMode == LevelMode.Master ? "Master Success " + totalStar : "Ninja Success " + totalStar;
+		string masterSpriteName = levelMode == LevelMode.Ninja ? "Master Success " + totalStar : "Ninja Success " + totalStar;
 		masterSpriteRenderer.sprite = assetManager.GetSprite(masterSpriteName);
 
         // The progress is saved here, before any animation, so closing the popup early still keeps

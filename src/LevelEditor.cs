@@ -39,7 +39,7 @@ public class LevelEditor : MonoBehaviour {
 				// edges are magenta with fire mode and red without.
 				lastIndex = (i+1) % pointsCount;
 				
-				if (shapePoints[i].type == LevelShapeType.Normal) {
+				if (shapePoints[i].type == ShapePointType.Normal) {
 					Gizmos.color = Color.green;
 				}
 				else {

@@ -90,7 +90,7 @@ public class LevelStartPopupContent : PopupContent {
 		
 		List<LevelStartReqItem> reqItems = new List<LevelStartReqItem>();
 		
-		if (levelSettings.gameMode == GameMode.Normal) {
+		if (levelSettings.gameMode == GameMode.Standard) {
 			
 			// targetPercent is the share left when the goal is met. For example, 0.3 shows "70%"
 			// after truncation to int.
@@ -100,7 +100,7 @@ public class LevelStartPopupContent : PopupContent {
 		}
 		
 		// Ninja mode has its own slash limit. 0 means no limit, so no slash goal is shown.
-		int targetSlash = dataManager.currentLevelMode == LevelMode.Normal ? levelSettings.targetSlash : levelSettings.targetSlashInNinjaMode;
+		int targetSlash = dataManager.currentLevelMode == LevelMode.Casual ? levelSettings.targetSlash : levelSettings.targetSlashInNinjaMode;
 		if (targetSlash > 0) {
 			// The rich-text size tag adds a narrow space before the number.
 			LevelStartReqItem item = AddRequirementItem(reqSpriteBlade, "<size=-1.5> </size>" + targetSlash);
@@ -178,7 +178,7 @@ public class LevelStartPopupContent : PopupContent {
             // boss levels, so both are skipped in those cases.
             if (type == BoosterType.ExtraSlash)
             {
-                int targetSlash = dataManager.currentLevelMode == LevelMode.Normal ? levelSettings.targetSlash : levelSettings.targetSlashInNinjaMode;
+                int targetSlash = dataManager.currentLevelMode == LevelMode.Casual ? levelSettings.targetSlash : levelSettings.targetSlashInNinjaMode;
                 if (targetSlash == 0)
                 {
                     continue;
@@ -292,7 +292,7 @@ public class LevelStartPopupContent : PopupContent {
             // special cost is in soft coins.
             if (useSpecialOfferForPreBoosters && item.settings.specialCost.coinType == CoinType.Soft)
             {
-                btn.UseSoftCoin();
+                btn.UseSoftCoin(true);
             }
             btn.count = item.count;
         

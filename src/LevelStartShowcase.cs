@@ -14,7 +14,7 @@ public class LevelStartShowcase : MonoBehaviour {
 	public GameObject shadow;
 	
 	public void Init(LevelData levelData, AssetManager assetManager) {
-		if (levelData.settings.gameMode == GameMode.Normal) {
+		if (levelData.settings.gameMode == GameMode.Standard) {
 			avatar.gameObject.SetActive(false);
 			
 			shape.gameObject.SetActive(true);

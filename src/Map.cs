@@ -1054,7 +1054,7 @@ public class Map : MonoBehaviour {
         int level = dataManager.currentLevel;
         // Unlocks the current point in place only when it is still inactive and no other roadblock
         // still gates it.
-        if (!points[level - 1].isActive && !IsLevelBlocked(level)) {
+        if (points[level - 1].isDisabled && !IsLevelBlocked(level)) {
             // Starting the animation under a popup would be hidden, so it waits for
             // OnPopupLayerInvisible.
             if (isPopupLayerVisible) {
@@ -1094,7 +1094,7 @@ public class Map : MonoBehaviour {
         if (willShowNewLevelUnlockAnim) {
             // Will cancel new level animation if needed variables updated 
             // i.e. coming from another scene
-            if (points[dataManager.currentLevel - 1].isActive || IsLevelBlocked(dataManager.currentLevel)) {
+            if (!points[dataManager.currentLevel - 1].isDisabled || IsLevelBlocked(dataManager.currentLevel)) {
                 willShowNewLevelUnlockAnim = false;
             }
         }

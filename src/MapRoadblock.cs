@@ -139,12 +139,12 @@ public class MapRoadblock : Button
         }
     }
 
-	private void OnRendererBecameVisible()
+	private void OnBecameVisible()
 	{
 		map.OnRoadblockVisible(this);
 	}
 
-	private void OnRendererBecameInvisible()
+	private void OnBecameInvisible()
     {
         map.OnRoadblockInvisible(this);
     }

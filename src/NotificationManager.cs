@@ -260,7 +260,7 @@ public class NotificationManager
 
 	private static string RoadblockUnlockedText(LevelMode levelMode)
 	{
-		string term = (levelMode == LevelMode.NORMAL) ?
+		string term = (levelMode == LevelMode.Casual) ?
 		"NOTIFICATION/ROADBLOCK_UNLOCKED" : "NOTIFICATION/NINJA_ROADBLOCK_UNLOCKED";
 
 		return LocalizationManager.GetTermTranslation(term);

@@ -128,7 +128,7 @@ public class ObjectOnShape : MonoBehaviour
 
         // The shadow is only built on high quality with a sprite; GetShapeOnZ moves the piece by
         // shadowDistanceFromStar only when a shadow exists.
-        if (QualityManager.qualitySettings.gameQuality == GameQuality.High && shadowSprite != null) 
+        if (QualityManager.qualitySettings.gameQuality == QualityManager.QualityLevel.High && shadowSprite != null) 
 		{
 			shadow = new GameObject("Shadow");
 			shadow.layer = gameObject.layer;

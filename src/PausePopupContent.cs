@@ -1,6 +1,5 @@
 using UnityEngine;
 using iSlash;
-using iSlash.Enums;
 using I2.Loc;
 
 /// <summary>

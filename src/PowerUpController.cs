@@ -208,7 +208,7 @@ public class PowerUpController : MonoBehaviour {
             for (int i=0; i<stCount; i++) {
                 st = stars [i];
                 if (st.changableToBamboo 
-				    && st.coreStatus == CoreStatus.None
+				    && st.coreStatus == StarStatus.Normal
                     && st.type != StarType.Bamboo) {
                     changableToBambooStars.Add (st);
                 }
@@ -237,7 +237,7 @@ public class PowerUpController : MonoBehaviour {
             Star st = null;
             for (int i=0; i<stCount; i++) {
                 st = stars [i];
-				if (st.freezable && st.coreStatus == CoreStatus.None) {
+				if (st.freezable && st.coreStatus == StarStatus.Normal) {
                     changableToBambooStars.Add (st);
                 }
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using iSlash;
-using iSlash.Enums;
 
 /// <summary>
 /// Booster slot button whose icon and count badge follow the booster type set on it.
@@ -40,7 +39,7 @@ public class PreBoosterButton : Button {
 
 			icon.sprite = BoosterSpriteItem.GetSprite(sprites, type);
 			// Booster icons are drawn at half scale; the Nothing sprite uses a larger scale.
-			if (type != BoosterType.Nothing) {
+			if (type != BoosterType.None) {
 				icon.transform.localScale = new Vector3(0.5f, 0.5f, 1);
 			} else {
 				icon.transform.localScale = new Vector3(1.11f, 1.11f, 1);
@@ -49,7 +48,7 @@ public class PreBoosterButton : Button {
 		}
 
 		// Outside the type check so the badge hides for Nothing even when the type did not change.
-		if (type == BoosterType.Nothing) {
+		if (type == BoosterType.None) {
 			badge.Hide();
 		}
 	}

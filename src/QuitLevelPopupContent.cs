@@ -22,8 +22,8 @@ public class QuitLevelPopupContent : PopupContent {
 		AssetManager assetManager = gameController.assetManager;
 		titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE");
 		descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT");
-		// The artwork depends on whether the current level mode is Master.
-		master.sprite =  (dataManager.currentLevelMode == LevelMode.Master) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit");
+		// The artwork depends on whether the current level mode is Ninja.
+		master.sprite =  (dataManager.currentLevelMode == LevelMode.Ninja) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit");
 		buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP");
 		buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/PLAY_ON");
 		popup.SetTitleText(LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE"));

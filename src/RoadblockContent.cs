@@ -403,7 +403,7 @@ public class RoadblockContent : PopupContent
         ClearPurchaseStatus();
 
         LogEvent("PurchaseComplete");
-        AnalyticsManager.ResourceCurrency currency = itemCost.coinType == CoinType.Hard ? AnalyticsManager.ResourceCurrency.Hard : AnalyticsManager.ResourceCurrency.Soft;
+        AnalyticsManager.ResourceCurrency currency = itemCost.coinType == CoinType.Hard ? AnalyticsManager.ResourceCurrency.HardCoin : AnalyticsManager.ResourceCurrency.SoftCoin;
         AnalyticsManager.LoseResource(currency, itemCost.cost, AnalyticsManager.ResourceItemType.RoadblockUnlock, roadblockId);
     }
 

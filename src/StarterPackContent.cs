@@ -242,7 +242,7 @@ public class StarterPackContent : PopupContent
 	private void PurchaseCompleted(bool succesfully) {
 		Popup newPopup = PopupManager.CreateItemBuyInfoPopup();
 		ItemBuyInfoPopupContent resultContent = (ItemBuyInfoPopupContent)newPopup.content;
-		resultContent.AddItem("Stater Pack", spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Not), succesfully);
+		resultContent.AddItem("Stater Pack", spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed), succesfully);
 		if (!succesfully) {
 			newPopup.SetNextPopup(popup);
 		}

@@ -30,9 +30,9 @@ public class TutorialLevelData
         xmlDoc.LoadXml("<root>" + _rawData + "</root>");
 
         var shapeElem = xmlDoc.GetElementsByTagName("shape");
-        if (shapeElem != null)
+        if (shapeElem.Count > 0)
         {
-            _shape = new LevelShapeData(shapeElem);
+            _shape = new LevelShapeData(shapeElem[0].ChildNodes);
         }
 
         var colorElem = xmlDoc.GetElementsByTagName("str");

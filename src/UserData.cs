@@ -13,6 +13,8 @@ public class UserData {
 
 	public static string guestPlayerName = "guest";
 	public static string preBossterPrefix = "Pre_";
+	// The number of level modes; per-mode arrays are indexed by (int)LevelMode.
+	const int levelModeCount = (int)LevelMode.Ninja + 1;
 
 	DataManager dataManager;
 	MainTimer mainTimer;
@@ -43,10 +45,10 @@ public class UserData {
 	int _bonusTouchTutorialRestartCount;
 	long _starterPackStartTime;
 	bool _starterPackPurchased;
-	int[] _lastFinishedLevel = new int[(int)LevelMode.Length];
-	bool[] _isCurrenLevelJustUnlocked = new bool[(int)LevelMode.Length];
+	int[] _lastFinishedLevel = new int[levelModeCount];
+	bool[] _isCurrenLevelJustUnlocked = new bool[levelModeCount];
 
-	List<LevelProgressData>[] _levelsProgress = new List<LevelProgressData>[(int)LevelMode.Length];
+	List<LevelProgressData>[] _levelsProgress = new List<LevelProgressData>[levelModeCount];
 	int _starterPackCurrentOfferId = -1;
 	int _starterPackPurchasedOfferId = -1;
 	int _levelRewardPopupHelperButtonShowCount;
@@ -55,8 +57,8 @@ public class UserData {
 	List<BoosterType> _unlockedPreBoosters;
 	List<BonusType> _unlockedBonuses;
 	List<TutorialType> _completedTutorials;
-	List<string>[] _unlockedRoadblocks = new List<string>[(int)LevelMode.Length];
-	Dictionary<string, List<string>>[] _roadblockFriendPasses = new Dictionary<string,List<string>>[(int)LevelMode.Length];
+	List<string>[] _unlockedRoadblocks = new List<string>[levelModeCount];
+	Dictionary<string, List<string>>[] _roadblockFriendPasses = new Dictionary<string,List<string>>[levelModeCount];
 	List<string> _collectedRewards;
 	List<DLPurchase> _purchases;
 	Dictionary<string, string> _segments;
@@ -90,8 +92,8 @@ public class UserData {
 	XmlNode segmentsNode;
 	XmlNode analyticsNode;
 
-	int[] _levelNumberForFailCountBeforeFinishLevel = new int[(int)LevelMode.Length];
-	int[] _failCountBeforeFinishLevel = new int[(int)LevelMode.Length];
+	int[] _levelNumberForFailCountBeforeFinishLevel = new int[levelModeCount];
+	int[] _failCountBeforeFinishLevel = new int[levelModeCount];
 
 	public List<InGameItemTimer> coreTimers = new List<InGameItemTimer>();
 
@@ -182,7 +184,7 @@ public class UserData {
 			XmlNode unlockedNode = xmlDoc.CreateNode(XmlNodeType.Element, "Unlocked", string.Empty);
 			roadblocksNode.AppendChild(unlockedNode);
 
-			unlockedRoadblockNode = new XmlNode[(int)LevelMode.Length];
+			unlockedRoadblockNode = new XmlNode[levelModeCount];
 			unlockedRoadblockNode[(int)LevelMode.Casual] = xmlDoc.CreateNode(XmlNodeType.Element, "Casual", string.Empty);
 			unlockedNode.AppendChild(unlockedRoadblockNode[(int)LevelMode.Casual]);
 			unlockedRoadblockNode[(int)LevelMode.Ninja] = xmlDoc.CreateNode(XmlNodeType.Element, "Ninja", string.Empty);
@@ -195,7 +197,7 @@ public class UserData {
 			XmlNode friendPassNode = xmlDoc.CreateNode(XmlNodeType.Element, "FriendPass", string.Empty);
 			roadblocksNode.AppendChild(friendPassNode);
 
-			roadblockFriendPassNode = new XmlNode[(int)LevelMode.Length];
+			roadblockFriendPassNode = new XmlNode[levelModeCount];
 			roadblockFriendPassNode[(int)LevelMode.Casual] = xmlDoc.CreateNode(XmlNodeType.Element, "Casual", string.Empty);
 			friendPassNode.AppendChild(roadblockFriendPassNode[(int)LevelMode.Casual]);
 			roadblockFriendPassNode[(int)LevelMode.Ninja] = xmlDoc.CreateNode(XmlNodeType.Element, "Ninja", string.Empty);
@@ -211,7 +213,7 @@ public class UserData {
 			XmlNode levelsProgressNodes = xmlDoc.CreateNode(XmlNodeType.Element, "LevelsProgress", string.Empty);
 			rootNode.AppendChild(levelsProgressNodes);
 
-			levelsProgressNode = new XmlNode[(int)LevelMode.Length];
+			levelsProgressNode = new XmlNode[levelModeCount];
 			levelsProgressNode[(int)LevelMode.Casual] = xmlDoc.CreateNode(XmlNodeType.Element, "Casual", string.Empty);
 			levelsProgressNodes.AppendChild(levelsProgressNode[(int)LevelMode.Casual]);
 			levelsProgressNode[(int)LevelMode.Ninja] = xmlDoc.CreateNode(XmlNodeType.Element, "Ninja", string.Empty);
@@ -277,11 +279,11 @@ public class UserData {
 		// Save and a single UserDataChanged event at the end.
 		bool hasChanged = false;
 
-		bool[] doesHaveNewLevelDatas = new bool[(int)LevelMode.Length];
+		bool[] doesHaveNewLevelDatas = new bool[levelModeCount];
 		// A null highest completed level counts as 0, so it never beats local progress. The
 		// initializer lists Casual first and Ninja second, so it depends on that order in
 		// LevelMode.
-		int[] hightestCompletedLevels = new int[(int)LevelMode.Length] {serverData.hclCasual != null ? (int)(serverData.hclCasual) : 0, serverData.hclNinja != null ? (int)(serverData.hclNinja) : 0};
+		int[] hightestCompletedLevels = new int[levelModeCount] {serverData.hclCasual != null ? (int)(serverData.hclCasual) : 0, serverData.hclNinja != null ? (int)(serverData.hclNinja) : 0};
 
 		// Player
 		if (!string.IsNullOrEmpty(serverData.playerId))
@@ -1122,7 +1124,7 @@ public class UserData {
 			else if (nodeName == "LastFinishedLevels")
 			{
 				// The array length comes from the file, so a stored value with fewer entries than
-				// LevelMode.Length gives a shorter array.
+				// levelModeCount gives a shorter array.
 				_lastFinishedLevel = Utils.ConvertToIntArray(childItem.InnerText);
 			}
 			else if (nodeName == "IsCurrentLevelJustUnlocked")
@@ -1544,8 +1546,8 @@ public class UserData {
 	{
 		// New arrays replace the ones built for a fresh profile. A mode missing from the file
 		// keeps a null node there.
-		unlockedRoadblockNode = new XmlNode[(int)LevelMode.Length];
-		roadblockFriendPassNode = new XmlNode[(int)LevelMode.Length];
+		unlockedRoadblockNode = new XmlNode[levelModeCount];
+		roadblockFriendPassNode = new XmlNode[levelModeCount];
 
 		foreach (XmlNode childItem in node.ChildNodes)
 		{
@@ -1874,7 +1876,7 @@ public class UserData {
 	#region USER SETTINGS - LEVEL PROGRESS
 	private void SetLevelsProgress(XmlNode node)
 	{		
-		levelsProgressNode = new XmlNode[(int)LevelMode.Length];
+		levelsProgressNode = new XmlNode[levelModeCount];
 
 		foreach (XmlNode childItem1 in node.ChildNodes)
 		{

@@ -1,0 +1,62 @@
+using Ixtefen;
+
+/// <summary>
+/// Ends when the item's next refill period is over (fill start time plus the time cost). When time
+/// is up the listeners refill the item; while the item is still below its maximum the timer then
+/// arms itself for the next period instead of ending.
+/// </summary>
+public class InGameItemTimer : Timer
+{
+	private InGameItem _item;
+
+	public InGameItemTimer(string name, InGameItem item) : base(name)
+	{
+		_item = item;
+	}
+
+	public InGameItem item
+	{
+		get { return _item; }
+	}
+
+	/// <summary>
+	/// An end time given by SetEndTime is kept; otherwise it is taken from the item.
+	/// </summary>
+	public override void StartTimer()
+	{
+		if (_endTime <= 0)
+			_endTime = GetNextFillTime();
+
+		base.StartTimer();
+	}
+
+	/// <summary>
+	/// A stopped timer forgets its end time, so the next start reads the item again.
+	/// </summary>
+	public override void StopTimer()
+	{
+		base.StopTimer();
+		_endTime = 0;
+	}
+
+	protected override void TimeIsUp(long now)
+	{
+		base.TimeIsUp(now);
+
+		InGameItemSettings settings = _item.settings;
+		if (_isRunning && settings.timeCost.autoFillEnabled && _item.count < settings.maxAmount)
+		{
+			_endTime = GetNextFillTime();
+			_isTimeUp = false;
+		}
+	}
+
+	/// <summary>
+	/// An item without a fill start time starts its period now.
+	/// </summary>
+	private long GetNextFillTime()
+	{
+		long startTime = _item.fillStartTime > 0 ? _item.fillStartTime : Utils.GetGMTInSeconds();
+		return startTime + _item.settings.timeCost.amount;
+	}
+}

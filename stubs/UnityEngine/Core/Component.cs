@@ -1,0 +1,116 @@
+// Stands in for UnityEngine.Component, Behaviour and MonoBehaviour: the link to the GameObject,
+// the GetComponent and SendMessage families, enabled raising OnEnable/OnDisable, coroutines
+// (StartCoroutine/StopCoroutine) and Invoke/InvokeRepeating/CancelInvoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject go;
+
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return (object)go == null ? null : go.transform; } }
+		public override string name { get { return (object)go == null ? base.name : go.name; } set { if ((object)go != null) go.name = value; else base.name = value; } }
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public bool CompareTag(string tag) { return go.tag == tag; }
+
+		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public Component GetComponent(string type) { return go.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+		public void GetComponents<T>(List<T> results) { go.GetComponents(results); }
+		public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
+		public Component GetComponentInChildren(Type t, bool includeInactive) { return go.GetComponentInChildren(t, includeInactive); }
+		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type t) { return go.GetComponentsInChildren(t); }
+		public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return go.GetComponentsInChildren(t, includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
+		public Component GetComponentInParent(Type t) { return go.GetComponentInParent(t); }
+		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+		public Component[] GetComponentsInParent(Type t) { return go.GetComponentsInParent(t); }
+		public Component[] GetComponentsInParent(Type t, bool includeInactive) { return go.GetComponentsInParent(t, includeInactive); }
+		public T[] GetComponentsInParent<T>() { return go.GetComponentsInParent<T>(); }
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return go.GetComponentsInParent<T>(includeInactive); }
+
+		public void SendMessage(string methodName) { go.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
+		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
+		public void BroadcastMessage(string methodName, object parameter) { go.BroadcastMessage(methodName, parameter); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { go.BroadcastMessage(methodName, parameter, options); }
+		public void SendMessageUpwards(string methodName) { go.SendMessageUpwards(methodName); }
+		public void SendMessageUpwards(string methodName, object value) { go.SendMessageUpwards(methodName, value); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { go.SendMessageUpwards(methodName, options); }
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { go.SendMessageUpwards(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool enabledField = true;
+		internal bool isOn;   // OnEnable sent and OnDisable not yet
+
+		public bool enabled
+		{
+			get { return enabledField; }
+			set {
+				if (enabledField == value) return;
+				enabledField = value;
+				if (this is MonoBehaviour && go != null && !go.isAsset && !destroyed) Engine.RefreshOne((MonoBehaviour)this);
+			}
+		}
+		public bool isActiveAndEnabled { get { return enabledField && go != null && go.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken, started;
+
+		public static void print(object message) { Debug.Log(message); }
+
+		// ---- coroutines ----
+		public Coroutine StartCoroutine(IEnumerator routine) { return StartNamed(routine, null); }
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			MethodInfo m = Engine.FindMethod(GetType(), methodName, value != null);
+			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			object r;
+			try { r = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+			return StartNamed(r as IEnumerator, methodName);
+		}
+		Coroutine StartNamed(IEnumerator routine, string methodName)
+		{
+			if (routine == null) return null;
+			if (go == null || destroyed || !go.activeInHierarchy) {
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Coroutines.Start(this, routine, methodName);
+		}
+		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.routine == routine); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(this, c => c == routine); }
+		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.method == methodName); }
+		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+
+		// ---- invokes (scaled time) ----
+		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate });
+		}
+		public void CancelInvoke() { Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
+		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
+		public bool IsInvoking() { return Engine.invokes.Exists(i => ReferenceEquals(i.owner, this)); }
+		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
+	}
+}

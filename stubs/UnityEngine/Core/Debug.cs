@@ -1,0 +1,37 @@
+// Stands in for UnityEngine.Debug (log lines printed to the console through the host's log
+// output; DrawLine/DrawRay draw nothing) and Gizmos (draws nothing).
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild { get; set; }
+
+		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
+		public static void Log(object message) { Application.Log(Text(message), null, LogType.Log); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Application.Log(Text(message), null, LogType.Warning); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Application.Log(Text(message), null, LogType.Error); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception) { Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception); }
+		public static void LogException(Exception exception, Object context) { LogException(exception); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+	}
+
+	public static class Gizmos
+	{
+		public static Color color { get; set; }
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+	}
+}
