@@ -34,12 +34,10 @@ public class AppUpdatePopupContent : PopupContent {
 			cancelButton.text = LocalizationManager.GetTermTranslation("UPDATE_APP/LATER");
 			cancelButton.gameObject.SetActive(true);
         
-			// Reads localPosition but writes position, so the new x of -1.18 only matches when the
-			// parent sits at the world origin.
 			Vector3 newPos = updateButton.gameObject.transform.localPosition;
 			newPos.x = -1.18f;
 			
-			updateButton.gameObject.transform.position = newPos;
+			updateButton.gameObject.transform.localPosition = newPos;
 		}
 
 		//Update Button

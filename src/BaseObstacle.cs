@@ -647,7 +647,7 @@ public class BaseObstacle : MoveableObject
 	/// </summary>
 	public void StopBlink(float time = 0.5f)
 	{
-		HOTween.To(this, 0.5f, new TweenParms().IntId(Config.tweenIdGame).Prop("glow", 0f).OnComplete(OnBlinkDidFinish));
+		HOTween.To(this, time, new TweenParms().IntId(Config.tweenIdGame).Prop("glow", 0f).OnComplete(OnBlinkDidFinish));
 	}
 	
 	/// <summary>

@@ -106,12 +106,12 @@ public class BoosterController : MonoBehaviour {
 
 	public bool ShieldBoosterButtonPressed()
 	{	
-		return powerUpController.AddShieldPowerUp();
+		return powerUpController.AddShieldPowerUp(false);
 	}
 
 	public bool BombBoosterButtonPressed()
 	{
-		bool result = powerUpController.UseBombPowerUp();
+		bool result = powerUpController.UseBombPowerUp(false);
 
 		if (result)
 		{

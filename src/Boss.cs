@@ -160,7 +160,7 @@ public class Boss : MonoBehaviour
 
     protected void SetHitPoint(float hitPoint)
     {
-        hitPoint = Mathf.Clamp(hitPoint, 0f, 100f);
+        hitPoint = Mathf.Clamp(hitPoint, 0f, _totalHitPoint);
         if (hitPoint == _hitPoint)
             return;
 

@@ -104,6 +104,7 @@ public class BossIron : Boss
             return false;
 
         var ironEdge = gameController.AddIronEdge(index);
+        isEdgesDirty = true;
         ironEdge.ShowWithElectricityAnim();
         actionCount++;
         return true;

@@ -309,7 +309,7 @@ public class BossSmoke : Boss
         // tutorial
         if (!isTutorialModeEnabled)
         {
-            AchievementManager.DragonBreathUsed();
+            AchievementManager.DragonBreathUsed(false);
         }
     }
 

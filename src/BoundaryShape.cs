@@ -167,6 +167,7 @@ public class BoundaryShape : DynamicShape
 			// areaPercentage divides zero by zero.
 			_originalArea = _currentArea = Math.ShapeArea(points);
 			_distanceFromCamera = Mathf.Abs(GameController.cameraPerspective.transform.position.z - frontZ);
+			_frontZ = frontZ;
 		}
 	}
 
@@ -858,10 +859,10 @@ public class BoundaryShape : DynamicShape
 		RemoveAllDecoratives();
 		RemoveAllDecals();
 
-		UpdateCollider();
 		// _shapePoints gets its own copy, so later cuts cannot alter originalShapePoints.
 		_shapePoints = (ShapePoint[])originalShapePoints.Clone();
 		CreateShape(originalShapePoints);
+		UpdateCollider();
 		
 		SetDecoratives();
 		SetDecals();

@@ -21,7 +21,7 @@ public class EnergyBuyPopupContent : EnergyBuyBasePopupContent
 
     public void Init(string aRefererInfo, bool useSpecialOffer = false)
     {
-        Init(LocalizationManager.GetTermTranslation("ENERGY/TITLE", false, 0), useSpecialOffer, true, aRefererInfo);
+        Init(LocalizationManager.GetTermTranslation("ENERGY/TITLE", false, 0), useSpecialOffer, false, aRefererInfo);
     }
 
     public void InitOutOfEnergy(string aRefererInfo)

@@ -171,10 +171,10 @@ public class FriendListContent : PopupContent
 	public void OnFriendListItemStatusChanged(FriendListContentItem item)
 	{
 		// Whether everything was selected is read before the count changes, so the Select button
-		// label is only refreshed when leaving the all-selected state.
+		// label is refreshed when leaving or entering the all-selected state.
 		bool allItemSelected = (friendCount > 0 && selectedFriendCount == friendItems.Length);
 		selectedFriendCount += item.isChecked ? 1 : -1;
-		if (allItemSelected)
+		if (allItemSelected || selectedFriendCount == friendItems.Length)
 		{
 			UpdateButtons();
 		}

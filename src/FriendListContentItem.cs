@@ -25,7 +25,7 @@ public class FriendListContentItem : ScrollerItem
 		set { checkbox.isChecked = value; }
 	}
 	
-	private bool _isActive;
+	private bool _isActive = true;
 	
 	public bool isActive
 	{

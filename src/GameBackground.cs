@@ -108,6 +108,9 @@ public class GameBackground : MonoBehaviour {
 	}
 	
 	void OnEnable() {
+		EventManager.OnFadeToBlack += FadeToBlack;
+		EventManager.OnFadeToWhite += FadeToWhite;
+		EventManager.OnGameReset += Reset;
 	}
 	
 	void OnDisable() {
@@ -119,5 +122,8 @@ public class GameBackground : MonoBehaviour {
 	}
 	
 	void UnregisterEvents() {
+		EventManager.OnFadeToBlack -= FadeToBlack;
+		EventManager.OnFadeToWhite -= FadeToWhite;
+		EventManager.OnGameReset -= Reset;
 	}
 }

@@ -1918,7 +1918,7 @@ public class GameController : MonoBehaviour
 
 			// The entry point only moves forward when this segment hits no iron edge. A blocked
 			// segment therefore never becomes the start of the next cut.
-			if(!CheckIronEdgesCollide(shapeTouchPosition, lastShapeTouchPosition))
+			if(!CheckIronEdgesCollide(lastShapeTouchPosition, shapeTouchPosition))
 			{
 				// The last crossing becomes the entry point for the next segment.
 				lastIntersection = intersections[intersectionsCount - 1];

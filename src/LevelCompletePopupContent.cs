@@ -493,7 +493,7 @@ public class LevelCompletePopupContent : PopupContent
 		if (isStarAnimPlaying)
 		{
 			// star anim
-			for (int i = 0; i < stars.Length; i++)
+			for (int i = 0; i < totalStar; i++)
 			{
 				Transform t = stars[i].transform;
 				Transform bgT = starBgs[i].transform;
@@ -501,7 +501,7 @@ public class LevelCompletePopupContent : PopupContent
 				HOTween.Kill(t);
 				HOTween.Kill(r);
 
-				// This activates all star objects, not only the earned ones.
+				// Only the earned stars are shown.
 				t.parent = bgT;
 				t.localPosition = Vector3.zero;
 				t.localScale = Vector3.one;

@@ -208,7 +208,8 @@ public class LevelStartPopupContent : PopupContent {
                     {
                         AddPreBoosterButton(type);
                         
-                        if (preBoosterButtons.Count == boostersLeftToBeDisplayed)
+                        // The Shield button is already in the list.
+                        if (preBoosterButtons.Count - 1 == boostersLeftToBeDisplayed)
                         {
                             break;
                         }

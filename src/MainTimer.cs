@@ -162,6 +162,7 @@ public class MainTimer : MonoBehaviour
 				else
 				{
 					Remove(timer);
+					i--;
 				}
 			}
 			

@@ -375,7 +375,7 @@ public class Map : MonoBehaviour {
                     // drops to 0.01 or below.
                     if (newScrollPos > scrollMax || newScrollPos < scrollMin) {
                         scrollPos = newScrollPos > scrollMax ? scrollMax : scrollMin;
-                        scrollSpeed = Mathf.Min(scrollOffScreenMaxSpeed, scrollSpeed);
+                        scrollSpeed = Mathf.Clamp(scrollSpeed, -scrollOffScreenMaxSpeed, scrollOffScreenMaxSpeed);
                         isEnterOffsetZone = true;
                         // No need to continue
                     } else {
@@ -854,10 +854,9 @@ public class Map : MonoBehaviour {
 
     private void AddDeltaPos(float pos) {
         dragDeltaPos[dragDeltaPosIndex] = pos;
-        // The write index wraps when it reaches dragDeltaPosCount - 1, so with a count of 5 only
-        // slots 0 to 3 are written after a clear; slot 4 stays 0 and is skipped by the average,
-        // which ignores zero entries.
-        if (++dragDeltaPosIndex == (dragDeltaPosCount - 1)) {
+        // The write index wraps at dragDeltaPosCount, so the last dragDeltaPosCount samples are
+        // kept.
+        if (++dragDeltaPosIndex == dragDeltaPosCount) {
             dragDeltaPosIndex = 0;
         }
     }

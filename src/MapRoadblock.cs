@@ -130,8 +130,10 @@ public class MapRoadblock : Button
 
 		// Reads _status, which is why UpdateRoadblock runs UpdateStatus first.
 		if (_status == MapRoadblockStatus.Unlocked) {
-			for (int i = avatarIndex; i < count; ++i)
+			for (int i = avatarIndex; i < count; ++i) {
+				avatars [i].gameObject.SetActive(true);
 				avatars [i].Init (okAvatarSprite);
+			}
 		}
         else {
             for (int i = avatarIndex; i < count; ++i)

@@ -29,6 +29,7 @@ public class MenuController : MonoBehaviour {
 	public void ShowMainMenu() {
 		mapScreen.SetActive(false);
 		mainMenu.SetActive(true);
+		AchievementManager.GameInittedToHomeScreen();
 	}
 
 	private void ShowMap(int levelToShow, bool openPopup, bool fromMainMenu) {

@@ -26,7 +26,7 @@ public class MessagesContentItem : ScrollerItem {
 
 	ISMessages.Message _message = null;
 	MessagesContent _messagesContent = null;
-	bool _isActive = false;
+	bool _isActive = true;
 	MessageItemStatus _status = MessageItemStatus.None;
 	Coroutine _checkStatusCoroutine = null;
 

@@ -202,8 +202,7 @@ public class RoadblockContent : PopupContent
             }
             else
             {
-                // Both branches enable the button, so the offString is never shown from here.
-                SetFriendButtonEnabled(true, LocalizationManager.GetTermTranslation("GENERAL/NA"));
+                SetFriendButtonEnabled(false, LocalizationManager.GetTermTranslation("GENERAL/NA"));
             }
 
             buttonPurchase.text = LocalizationManager.GetTermTranslation("BUTTON/UNLOCK");

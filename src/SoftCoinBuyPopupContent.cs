@@ -73,14 +73,14 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent {
 		// softCoinSettings ids.
 		willPurchaseSoftCoinSettings = SoftCoinPurchaseSettings.GetCoinSettings(dataManager.softCoinSettings, button.buttonName);
 		
+		// Logged before PurchaseItem, whose synchronous error path clears
+		// willPurchaseSoftCoinSettings.
+		LogEvent("Select", willPurchaseSoftCoinSettings.id);
+		
 		PurchaseStatus purchaseStatus = PurchaseItem();
 		if (purchaseStatus == PurchaseStatus.NotEnoughCoin) {
 			PurchaseViaCoinPopup();
 		} 
-		
-		// Logged after PurchaseItem, whose synchronous error path clears
-		// willPurchaseSoftCoinSettings; this line then reads a null reference.
-		LogEvent("Select", willPurchaseSoftCoinSettings.id);
 	}
 	#endregion
 	

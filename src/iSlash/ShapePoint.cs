@@ -29,7 +29,8 @@ namespace iSlash
 		
 		public static ShapePoint Rotate(ShapePoint point, float angle)
 		{
-			// Rotates clockwise by angle degrees, so rotating (1,0) by 90 gives about (0,-1).
+			// Rotates counter-clockwise by angle degrees (as Quaternion.Euler(0, 0, angle)), so rotating
+			// (1,0) by 90 gives about (0,1).
 			float radius = -angle * Mathf.Deg2Rad;
 			float cos = Mathf.Cos(radius);
 			float sin = Mathf.Sin(radius);

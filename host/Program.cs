@@ -1,0 +1,100 @@
+// The start: plays the engine's part. It makes the game data (the editor step), builds the first
+// scene, loads the main menu and runs frames, then reads typed commands, one a line:
+//   frames N | tap NAME | swipe X1 Y1 X2 Y2 | back | pause | resume | print | quit
+using System;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
+		Directory.CreateDirectory(Application.persistentDataPath);
+		GameDataBuilder.Build();
+		Scenes.RegisterAll();
+		Scenes.First();
+		SceneManager.LoadMainMenu();
+		EngineHost.Run(60);
+		Console.WriteLine("> ready (frames N, tap NAME, swipe X1 Y1 X2 Y2, back, pause, resume, print, quit)");
+
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#")) continue;
+			string arg = line.Trim().Substring(w[0].Length).Trim();
+			switch (w[0]) {
+			case "frames": EngineHost.Run(int.Parse(arg)); break;
+			case "tap": Tap(arg); break;
+			case "swipe": Swipe(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4]))); break;
+			case "back": EngineHost.SetKey(KeyCode.Escape, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Escape, false); EngineHost.Step(); break;
+			case "pause": EngineHost.SendApplicationPause(true); break;
+			case "resume": EngineHost.SendApplicationPause(false); break;
+			case "print": Print(); break;
+			case "quit": EngineHost.SendApplicationQuit(); return 0;
+			default: Console.WriteLine("> unknown command: " + w[0]); break;
+			}
+			Console.WriteLine("> ok " + line.Trim());
+		}
+		EngineHost.SendApplicationQuit();
+		return 0;
+	}
+
+	/// <summary>Touches the screen where the live object of that name shows, through the camera that sees it.</summary>
+	public static bool Tap(string name)
+	{
+		GameObject g = EngineHost.AllObjects().LastOrDefault(o => o.name == name && o.activeInHierarchy);
+		Vector2 p;
+		if (g == null || !ScreenPoint(g, out p)) { Console.WriteLine("> no live object on screen named " + name); return false; }
+		GameObject top = EasyTouch.Pick(p);
+		if (top != g) Console.WriteLine("> " + name + " at " + p + " is under " + (top != null ? top.name : "nothing"));
+		EngineHost.Touch(0, p, TouchPhase.Began);
+		EngineHost.Step();
+		EngineHost.Touch(0, p, TouchPhase.Ended);
+		EngineHost.Step();
+		return true;
+	}
+
+	public static bool ScreenPoint(GameObject g, out Vector2 p)
+	{
+		Vector3 world = g.transform.position;
+		var c = g.GetComponent<Collider>();
+		var c2 = g.GetComponent<Collider2D>();
+		if (c != null) world = c.bounds.center; else if (c2 != null) world = c2.bounds.center;
+		Camera cam = Camera.allCameras.OrderByDescending(x => x.depth).FirstOrDefault(x => (x.cullingMask & (1 << g.layer)) != 0);
+		p = Vector2.zero;
+		if (cam == null) return false;
+		p = cam.WorldToScreenPoint(world);
+		return true;
+	}
+
+	/// <summary>A finger down at a, moved to b over ten frames, lifted.</summary>
+	public static void Swipe(Vector2 a, Vector2 b)
+	{
+		const int steps = 10;
+		EngineHost.Touch(0, a, TouchPhase.Began);
+		EngineHost.Step();
+		for (int i = 1; i <= steps; i++) {
+			EngineHost.Touch(0, Vector2.Lerp(a, b, i / (float)steps), TouchPhase.Moved);
+			EngineHost.Step();
+		}
+		EngineHost.Touch(0, b, TouchPhase.Ended);
+		EngineHost.Step();
+	}
+
+	/// <summary>The live objects by hierarchy, with their texts; inactive ones are left out.</summary>
+	public static void Print()
+	{
+		foreach (GameObject g in EngineHost.Roots()) Print(g.transform, 0);
+	}
+
+	static void Print(Transform t, int depth)
+	{
+		if (!t.gameObject.activeSelf) return;
+		var text = t.GetComponent<TextMeshPro>();
+		Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && text.text != "" ? "  \"" + text.text + "\"" : ""));
+		foreach (Transform c in t) Print(c, depth + 1);
+	}
+}

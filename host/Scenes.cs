@@ -1,0 +1,301 @@
+// The scenes the game loads by name, built as their scene files would hold them: the game's own
+// controllers on root objects, and blank placeholders (Wire) for the inspector references the code
+// cannot run without. The program and the tests use the same set-ups.
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+public static class Scenes
+{
+	public const float OrthoSize = 5.12f;
+
+	// Prefab fields typed GameObject: the component the code takes from their instances.
+	static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type> {
+		{ "MainController.waitIndicatorPrefab", typeof(WaitIndicator) },
+		{ "PopupController.leaderboardPopupPrefab", typeof(LeaderboardPopup) },
+		{ "Map.piecePrefab", typeof(MapPiece) },
+		{ "Map.playerAvatarPrefab", typeof(MapPlayerAvatar) },
+		{ "TutorialMapNinjaMode.handPrefab", typeof(TutorialHand) },
+		{ "TutorialMapNinjaMode.maskPrefab", typeof(TutorialMask) },
+		{ "TutorialManager.handPrefab", typeof(TutorialHand) },
+		{ "TutorialManager.maskPrefab", typeof(TutorialMask) },
+		{ "GameController.bambooBarPrefab", typeof(BambooBar) },
+		{ "GameController.bambooSlashCounterPrefab", typeof(SlashCounter) },
+		{ "GameController.bossBarPrefab", typeof(SliceBar) },
+		{ "GameController.bossSlashCounterPrefab", typeof(SlashCounter) },
+		{ "GameBoard.confirmPopupPrefab", typeof(BoosterConfirmPopup) },
+		{ "EnergyButton.energyBarPrefab", typeof(BuildCircleMesh) },
+		{ "PowerUpController.timerPrefab", typeof(PowerUpHudTimer) },
+		{ "PowerUpController.counterPrefab", typeof(PowerUpHudCounter) },
+		{ "PowerUpController.powerupShowPrefab", typeof(PowerUpShowController) },
+		{ "LevelStartPopupContent.reqItemPrefab", typeof(LevelStartReqItem) },
+		{ "LevelStartPopupContent.reqTextPrefab", typeof(TextMeshPro) },
+		{ "LevelStartPopupContent.boosterBtnPrefab", typeof(PreBoosterButton) },
+	};
+
+	// Lists and arrays the code indexes: how many entries the scene holds.
+	static readonly Dictionary<string, int> sizes = new Dictionary<string, int> {
+		{ "GameBoard.boosterButtons", 5 },
+		{ "LevelStartPopupContent.stars", 3 },
+		{ "LevelStartPopupContent.starContainers", 3 },
+	};
+
+	// Buttons whose name their field does not tell.
+	static readonly Dictionary<string, string> buttonNames = new Dictionary<string, string> {
+		{ "MapMenu.btnInvite", "AppInvite" },
+	};
+
+	// The popups PopupManager builds by name, with their content class; the content's buttons
+	// carry the names its On_ButtonUp switches on.
+	static readonly (string name, Type content, string[] buttons)[] popups = {
+		("Hard Coin Buy", typeof(HardCoinBuyPopupContent), new string[0]),
+		("Soft Coin Buy", typeof(SoftCoinBuyPopupContent), new string[0]),
+		("Booster Buy", typeof(BoosterBuyPopupContent), new[] { "Purchase" }),
+		("Booster Unlock", typeof(BoosterUnlockPopupContent), new[] { "Collect" }),
+		("Energy Buy", typeof(EnergyBuyPopupContent), new[] { "EnergyPurchase", "Cancel", "Continue" }),
+		("Energy Buy Big", typeof(EnergyBuyBigPopupContent), new[] { "EnergyPurchase", "RequestEnergy", "SlotPurchase", "Watch" }),
+		("Extra Slash Buy", typeof(ExtraSlashBuyContent), new[] { "Purchase", "Skip" }),
+		("Item Buy Info", typeof(ItemBuyInfoPopupContent), new[] { "Continue" }),
+		("Level Start", typeof(LevelStartPopupContent), new[] { "Play" }),
+		("Level Boss", typeof(BossBoosterPopupContent), new string[0]),
+		("Boss Booster Helper", typeof(BossBoosterHelperPopupContent), new[] { "Cancel" }),
+		("Pause", typeof(PausePopupContent), new[] { "Restart", "Resume", "End Game", "Sound", "Music" }),
+		("Quit Level", typeof(QuitLevelPopupContent), new[] { "Ok", "Cancel" }),
+		("Level Complete", typeof(LevelCompletePopupContent), new[] { "Restart", "Next" }),
+		("Save Me", typeof(SaveMeContent), new[] { "Purchase", "Skip" }),
+		("Level Mode Req", typeof(LevelModeReqContent), new[] { "Ok" }),
+		("Level Mode Unlocked", typeof(LevelModeUnlockedContent), new[] { "Ok" }),
+		("Error", typeof(ErrorPopupContent), new string[0]),
+		("Messages", typeof(MessagesContent), new[] { "AcceptAll" }),
+		("Friend List", typeof(FriendListContent), new[] { "Send", "SelectAll", "SelectNone" }),
+		("Roadblock", typeof(RoadblockContent), new[] { "Unlock", "Purchase", "AskFriends" }),
+		("Starter Pack", typeof(StarterPackContent), new[] { "Purchase" }),
+		("Settings", typeof(SettingsPopupContent), new[] { "Sound", "Music", "Language", "Quality", "Facebook", "Achievements", "FAQ", "About" }),
+		("App Update", typeof(AppUpdatePopupContent), new[] { "Update", "Cancel" }),
+		("Facebook Connect", typeof(FacebookConnectContent), new[] { "Facebook" }),
+		("Text Info", typeof(TextInfoPopupContent), new string[0]),
+		("User Data Save Failed", typeof(UserDataSaveFailedPopupContent), new string[0]),
+		("Level Reward", typeof(LevelRewardContent), new[] { "Collect" }),
+		("About", typeof(AboutContent), new string[0]),
+	};
+
+	public static void RegisterAll()
+	{
+		foreach (var p in prefabs) Wire.prefabs[p.Key] = p.Value;
+		foreach (var p in sizes) Wire.sizes[p.Key] = p.Value;
+		foreach (var p in buttonNames) Wire.buttonNames[p.Key] = p.Value;
+		EngineHost.RegisterScene("Loader", Loader);
+		EngineHost.RegisterScene("Menu", Menu);
+		EngineHost.RegisterScene("Game", Game);
+	}
+
+	/// <summary>The first scene: MainTimer, DownloadManager, then MainController (MainTimer wakes first).</summary>
+	public static void First()
+	{
+		Wire.shared.Clear();
+		Wire.On(Wire.Make<MainTimer>("MainTimer").gameObject);
+		Wire.On(Wire.Make<DownloadManager>("DownloadManager").gameObject);
+		Wire.On(Wire.Make<MainController>("MainController").gameObject);
+	}
+
+	static void Loader()
+	{
+		Wire.shared.Clear();
+		GameObject cam = MainCamera();
+		Wire.On(cam);
+		Wire.On(Wire.Make<LoaderAnimation>("Loader Animation").gameObject);
+		Wire.On(Wire.Make<global::Loader>("Loader").gameObject);
+	}
+
+	static void Menu()
+	{
+		Wire.shared.Clear();
+		Wire.On(MainCamera());
+		Sound<SoundManager>();
+		Wire.On(Wire.Make<MusicManager>("Music Manager", null, typeof(AudioSource)).gameObject);
+		Wire.On(Assets().gameObject);
+		Wire.On(Popups().gameObject);
+
+		MenuController menu = Wire.Bare<MenuController>("Menu");
+		GameObject mapScreen = Wire.Obj("Map Screen", menu.transform);
+		Dashboard dashboard = Wire.Bare<Dashboard>("Dashboard", mapScreen.transform);
+		dashboard.transform.localPosition = new Vector3(0f, OrthoSize - 0.5f, -1f);
+		Map map = Wire.Bare<Map>("Map", mapScreen.transform);
+		MapMenu mapMenu = Wire.Bare<MapMenu>("Map Menu", mapScreen.transform);
+		Wire.shared.AddRange(new Component[] { menu, dashboard, map, mapMenu });
+		GameObject mainMenu = Wire.Obj("Main Menu", menu.transform);
+		Wire.AddButton("Play", mainMenu.transform, menu.gameObject, typeof(StandardButton));
+		menu.mainMenu = mainMenu; menu.mapScreen = mapScreen; menu.mapMenu = mapMenu;
+		Wire.FillAll(dashboard.gameObject, 0);
+		FillMap(map);
+		Wire.FillAll(mapMenu.gameObject, 0);
+		Wire.On(menu.gameObject);
+	}
+
+	static void FillMap(Map map)
+	{
+		Wire.FillAll(map.gameObject, 0);
+		// The map scrolls and scales its main container, which holds the others.
+		foreach (Transform t in new[] { map.pieceContainer, map.pointContainer, map.roadblockContainer, map.friendsContainer }) t.parent = map.mainContainer;
+		int levels = iSlash.Config.totalLevel;
+		map.mapPieceItems = new List<MapPieceItem>();
+		for (int i = 0; i < Mathf.CeilToInt(levels / 10f) + 1; i++)
+			map.mapPieceItems.Add(new MapPieceItem { prefab = Wire.Prefab("Piece Art " + (i + 1)), spriteNames = "piece_" + (i + 1) });
+		// Points climb the map ten to a piece, zigzagging; roadblocks sit below their first level.
+		map.points = new List<MapPoint>();
+		for (int i = 0; i < levels; i++) {
+			MapPoint p = Wire.Make<MapPoint>("Level " + (i + 1), map.pointContainer, typeof(SpriteRenderer), typeof(BoxCollider2D));
+			Wire.Set(p, "_level", i + 1);
+			p.transform.localPosition = new Vector3((i % 4 - 1.5f) * 1.2f, 1.5f + i * 1.024f, 0f);
+			map.points.Add(p);
+		}
+		map.roadblocks = new List<MapRoadblock>();
+		foreach (var r in Roadblock.unlockLevels) {
+			MapRoadblock rb = Wire.Make<MapRoadblock>("Roadblock " + r.Key, map.roadblockContainer, typeof(SpriteRenderer), typeof(BoxCollider2D));
+			rb.roadblockId = r.Key;
+			rb.map = map;
+			rb.transform.localPosition = new Vector3(0f, 1f + r.Value * 1.024f, 0f);
+			map.roadblocks.Add(rb);
+		}
+	}
+
+	static void Game()
+	{
+		Wire.shared.Clear();
+		GameObject cam = MainCamera();
+		cam.AddComponent<CameraFade>();
+		Wire.On(cam);
+		// The shape and its effects are 3D, seen by a perspective camera.
+		GameObject persp = Wire.Obj("Perspective Camera", null, typeof(Camera));
+		persp.tag = "PerspectiveCamera";
+		Camera pc = persp.GetComponent<Camera>();
+		pc.orthographic = false;
+		pc.fieldOfView = 60f;
+		pc.cullingMask = LayerMask.GetMask(iSlash.Config.layerName3D, iSlash.Config.layerName3DFront);
+		persp.transform.position = new Vector3(0f, 0f, -10f);
+		Wire.On(persp);
+		cam.GetComponent<Camera>().cullingMask = ~pc.cullingMask;
+
+		Sound<GameSoundManager>();
+		Wire.On(Wire.Make<MusicManager>("Music Manager", null, typeof(AudioSource)).gameObject);
+		Wire.On(Assets().gameObject);
+		Wire.On(Popups().gameObject);
+
+		var controllers = new Component[] {
+			Wire.Bare<SlashLineController>("Slash Line Controller"), Wire.Bare<Combo>("Combo"),
+			Wire.Bare<PowerUpController>("PowerUp Controller"), Wire.Bare<TutorialManager>("Tutorial Manager"),
+			Wire.Bare<BoosterController>("Booster Controller"), Wire.Bare<GameBoard>("Game Board"),
+			Wire.Bare<BonusController>("Bonus Controller"), Wire.Bare<GameController>("Game Controller"),
+		};
+		Wire.shared.AddRange(controllers);
+		foreach (Component c in controllers) Wire.FillAll(c.gameObject, 0);
+		foreach (Component c in controllers) Wire.On(c.gameObject);
+	}
+
+	static GameObject MainCamera()
+	{
+		GameObject g = Wire.Obj("Main Camera", null, typeof(Camera));
+		g.tag = "MainCamera";
+		Camera c = g.GetComponent<Camera>();
+		c.orthographic = true;
+		c.orthographicSize = OrthoSize;
+		g.transform.position = new Vector3(0f, 0f, -10f);
+		return g;
+	}
+
+	static void Sound<T>() where T : SoundManager
+	{
+		Wire.On(Wire.Make<T>("Sound Manager", null, typeof(AudioSource)).gameObject);
+	}
+
+	/// <summary>The scene's AssetManager: a prefab for every name and type the code asks it for.</summary>
+	static AssetManager Assets()
+	{
+		AssetManager am = Wire.Make<AssetManager>("Asset Manager");
+		Wire.shared.Add(am);
+		var objects = new List<AssetManager.GameObjectAsset>();
+		foreach (var a in new (string, Type)[] {
+			("Map Point Unlock", null), ("Map Point Current", null), ("Map End Cloud", null),
+			("Tutorial Ninja Mode", typeof(TutorialMapNinjaMode)), ("Collected Energy Use", typeof(CollectedEnergyUse)),
+			("Iron Edge", typeof(IronEdge)), ("Obstacle Select Point", typeof(ObstacleSelectPoint)),
+			("Level Complete Anim", typeof(LevelCompleteAnimation)), ("Dragon Breath Wind", typeof(DragonBreathWind)),
+			("Thunderbolt Anim", null), ("Obstacle Smoke", null), ("Obstalce Electricity", null),
+			("Shape Regeneration Fx", null), ("Iron Hit Anim", null), ("Star Hit Anim", null), ("Level Refresh Anim", null),
+			("Bamboo Bonus Anim", null), ("Shield Use Animation", null), ("Ice Block", null), ("Doom Star Explosion", null),
+			("Clouds", typeof(Clouds)), ("Star Explosion", null),
+		})
+			objects.Add(new AssetManager.GameObjectAsset { name = a.Item1, obj = a.Item2 == null ? Wire.Prefab(a.Item1) : Wire.Prefab(a.Item1, a.Item2) });
+		Wire.Set(am, "gameObjects", objects);
+		var stars = new List<AssetManager.StarAsset>();
+		foreach (StarType t in Enum.GetValues(typeof(StarType)))
+			if (t != StarType.None) stars.Add(new AssetManager.StarAsset { type = t, obj = Wire.Prefab(t + " Star", t == StarType.Bamboo ? typeof(BambooStar) : typeof(Star)) });
+		Wire.Set(am, "stars", stars);
+		Wire.Set(am, "obstacles", new List<AssetManager.ObstacleAsset> {
+			new AssetManager.ObstacleAsset { type = ObstacleType.Iron, obj = Wire.Prefab("Iron Obstacle", typeof(IronObstacle)) },
+			new AssetManager.ObstacleAsset { type = ObstacleType.FlatIron, obj = Wire.Prefab("FlatIron Obstacle", typeof(FlatIronObstacle)) },
+			new AssetManager.ObstacleAsset { type = ObstacleType.Wood, obj = Wire.Prefab("Wood Obstacle", typeof(Obstacle)) },
+		});
+		var bonuses = new List<AssetManager.BonusAsset>();
+		foreach (BonusType t in Enum.GetValues(typeof(BonusType)))
+			if (t != BonusType.None) bonuses.Add(new AssetManager.BonusAsset { type = t, obj = Wire.Prefab(t + " Bonus", typeof(Bonus)) });
+		Wire.Set(am, "bonuses", bonuses);
+		// Materials: the fixed names the code asks for, and the shape materials the level data names.
+		var names = new HashSet<string> { "Shape Path Cap", "Shape Path", "Shape Decal", "SpriteDefault", "SpriteStencil" };
+		foreach (StandardButton.ButtonType t in Enum.GetValues(typeof(StandardButton.ButtonType))) { names.Add("ButtonFont" + t); names.Add("ButtonFont" + t + "Stencil"); }
+		foreach (LevelData level in DataManager.Instance.levels) {
+			ShapeSettingsData shape = level.shape.settings;
+			foreach (string n in new[] { shape.materialName, shape.insideMaterialName, shape.menuMaterialName })
+				if (!string.IsNullOrEmpty(n)) { names.Add(n); names.Add(n + "-Low"); }
+		}
+		var materials = new List<AssetManager.MaterialAsset>();
+		foreach (string n in names) materials.Add(new AssetManager.MaterialAsset { name = n, obj = new Material(Shader.Find("Sprites/Default")) { name = n } });
+		Wire.Set(am, "materials", materials);
+		Wire.Set(am, "textures", new List<AssetManager.Texture2DAsset> { new AssetManager.Texture2DAsset { name = "Shape Path Cap", obj = new Texture2D(4, 4) { name = "Shape Path Cap" } } });
+		Wire.Set(am, "bosses", new List<AssetManager.BossAsset> {
+			new AssetManager.BossAsset { type = BossType.Smoke, obj = Wire.Prefab("Smoke Boss", typeof(BossSmoke)) },
+			new AssetManager.BossAsset { type = BossType.Time, obj = Wire.Prefab("Time Boss", typeof(BossTime)) },
+			new AssetManager.BossAsset { type = BossType.Iron, obj = Wire.Prefab("Iron Boss", typeof(BossIron)) },
+		});
+		return am;
+	}
+
+	/// <summary>The scene's PopupController with a prefab for every popup name.</summary>
+	static PopupController Popups()
+	{
+		PopupController pc = Wire.Make<PopupController>("Popups");
+		Wire.shared.Add(pc);
+		pc.popupPrefabs = new List<GameObject>();
+		foreach (var p in popups) pc.popupPrefabs.Add(PopupPrefab(p.name, p.content, p.buttons));
+		return pc;
+	}
+
+	static GameObject PopupPrefab(string name, Type contentType, string[] buttons)
+	{
+		return EngineHost.Asset(() => {
+			GameObject content = Wire.Prefab(name + " Content", contentType);
+			foreach (string b in buttons)
+				if (Array.Find(content.GetComponentsInChildren<Button>(true), x => x.buttonName == b) == null)
+					Wire.AddButton(b, content.transform, content, ButtonType(contentType)).transform.localPosition = Wire.NextSlot();
+			GameObject g = Wire.Obj(name, null, typeof(Popup));
+			Popup popup = g.GetComponent<Popup>();
+			popup.contentPrefab = content;
+			Wire.Fill(popup, 0);
+			// The window's parts move with its container.
+			foreach (Component part in new Component[] { popup.buttonClose, popup.title, popup.contentContainer.transform, popup.popupBg })
+				part.transform.parent = popup.popupContainer;
+			g.SetActive(true);
+			return g;
+		});
+	}
+
+	/// <summary>The Button class the content's On_ButtonUp takes.</summary>
+	static Type ButtonType(Type content)
+	{
+		for (Type t = content; t != null; t = t.BaseType) {
+			var m = t.GetMethod("On_ButtonUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+			if (m != null && m.GetParameters().Length == 1) return m.GetParameters()[0].ParameterType;
+		}
+		return typeof(Button);
+	}
+}
