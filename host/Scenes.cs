@@ -11,27 +11,32 @@ public static class Scenes
 	public const float OrthoSize = 5.12f;
 
 	// Prefab fields typed GameObject: the component the code takes from their instances.
-	static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type> {
-		{ "MainController.waitIndicatorPrefab", typeof(WaitIndicator) },
-		{ "PopupController.leaderboardPopupPrefab", typeof(LeaderboardPopup) },
-		{ "Map.piecePrefab", typeof(MapPiece) },
-		{ "Map.playerAvatarPrefab", typeof(MapPlayerAvatar) },
-		{ "TutorialMapNinjaMode.handPrefab", typeof(TutorialHand) },
-		{ "TutorialMapNinjaMode.maskPrefab", typeof(TutorialMask) },
-		{ "TutorialManager.handPrefab", typeof(TutorialHand) },
-		{ "TutorialManager.maskPrefab", typeof(TutorialMask) },
-		{ "GameController.bambooBarPrefab", typeof(BambooBar) },
-		{ "GameController.bambooSlashCounterPrefab", typeof(SlashCounter) },
-		{ "GameController.bossBarPrefab", typeof(SliceBar) },
-		{ "GameController.bossSlashCounterPrefab", typeof(SlashCounter) },
-		{ "GameBoard.confirmPopupPrefab", typeof(BoosterConfirmPopup) },
-		{ "EnergyButton.energyBarPrefab", typeof(BuildCircleMesh) },
-		{ "PowerUpController.timerPrefab", typeof(PowerUpHudTimer) },
-		{ "PowerUpController.counterPrefab", typeof(PowerUpHudCounter) },
-		{ "PowerUpController.powerupShowPrefab", typeof(PowerUpShowController) },
-		{ "LevelStartPopupContent.reqItemPrefab", typeof(LevelStartReqItem) },
-		{ "LevelStartPopupContent.reqTextPrefab", typeof(TextMeshPro) },
-		{ "LevelStartPopupContent.boosterBtnPrefab", typeof(PreBoosterButton) },
+	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]> {
+		{ "MainController.waitIndicatorPrefab", new[] { typeof(WaitIndicator) } },
+		{ "PopupController.leaderboardPopupPrefab", new[] { typeof(LeaderboardPopup) } },
+		{ "Map.piecePrefab", new[] { typeof(MapPiece) } },
+		{ "Map.playerAvatarPrefab", new[] { typeof(MapPlayerAvatar) } },
+		{ "TutorialMapNinjaMode.handPrefab", new[] { typeof(TutorialHand), typeof(Animator) } },
+		{ "TutorialMapNinjaMode.maskPrefab", new[] { typeof(TutorialMask) } },
+		{ "TutorialManager.handPrefab", new[] { typeof(TutorialHand), typeof(Animator) } },
+		{ "TutorialManager.maskPrefab", new[] { typeof(TutorialMask) } },
+		{ "GameController.bambooBarPrefab", new[] { typeof(BambooBar) } },
+		{ "GameController.bambooSlashCounterPrefab", new[] { typeof(SlashCounter) } },
+		{ "GameController.bossBarPrefab", new[] { typeof(SliceBar) } },
+		{ "GameController.bossSlashCounterPrefab", new[] { typeof(SlashCounter) } },
+		{ "GameBoard.confirmPopupPrefab", new[] { typeof(BoosterConfirmPopup) } },
+		{ "EnergyButton.energyBarPrefab", new[] { typeof(BuildCircleMesh) } },
+		{ "PowerUpController.timerPrefab", new[] { typeof(PowerUpHudTimer) } },
+		{ "PowerUpController.counterPrefab", new[] { typeof(PowerUpHudCounter) } },
+		{ "PowerUpController.powerupShowPrefab", new[] { typeof(PowerUpShowController) } },
+		{ "LevelStartPopupContent.reqItemPrefab", new[] { typeof(LevelStartReqItem) } },
+		{ "LevelStartPopupContent.reqTextPrefab", new[] { typeof(TextMeshPro) } },
+		{ "LevelStartPopupContent.boosterBtnPrefab", new[] { typeof(PreBoosterButton) } },
+	};
+
+	// Lists of items keyed by an enum: the component of their prefabs.
+	static readonly Dictionary<string, Type> keyed = new Dictionary<string, Type> {
+		{ "PowerUpShowController.prefabs", typeof(PowerUpShowAnimation) },
 	};
 
 	// Lists and arrays the code indexes: how many entries the scene holds.
@@ -39,6 +44,10 @@ public static class Scenes
 		{ "GameBoard.boosterButtons", 5 },
 		{ "LevelStartPopupContent.stars", 3 },
 		{ "LevelStartPopupContent.starContainers", 3 },
+		{ "LevelCompletePopupContent.stars", 3 },
+		{ "LevelCompletePopupContent.starBgs", 3 },
+		{ "LevelCompletePopupContent.starParticles", 3 },
+		{ "LevelCompletePopupContent.soundStars", 3 },
 	};
 
 	// Buttons whose name their field does not tell.
@@ -84,6 +93,7 @@ public static class Scenes
 	{
 		foreach (var p in prefabs) Wire.prefabs[p.Key] = p.Value;
 		foreach (var p in sizes) Wire.sizes[p.Key] = p.Value;
+		foreach (var p in keyed) Wire.keyed[p.Key] = p.Value;
 		foreach (var p in buttonNames) Wire.buttonNames[p.Key] = p.Value;
 		EngineHost.RegisterScene("Loader", Loader);
 		EngineHost.RegisterScene("Menu", Menu);
@@ -182,11 +192,12 @@ public static class Scenes
 		Wire.On(Assets().gameObject);
 		Wire.On(Popups().gameObject);
 
+		// GameController wakes first: the others take its level stats in their Awake.
 		var controllers = new Component[] {
-			Wire.Bare<SlashLineController>("Slash Line Controller"), Wire.Bare<Combo>("Combo"),
+			Wire.Bare<GameController>("Game Controller"), Wire.Bare<SlashLineController>("Slash Line Controller"), Wire.Bare<Combo>("Combo"),
 			Wire.Bare<PowerUpController>("PowerUp Controller"), Wire.Bare<TutorialManager>("Tutorial Manager"),
 			Wire.Bare<BoosterController>("Booster Controller"), Wire.Bare<GameBoard>("Game Board"),
-			Wire.Bare<BonusController>("Bonus Controller"), Wire.Bare<GameController>("Game Controller"),
+			Wire.Bare<BonusController>("Bonus Controller"),
 		};
 		Wire.shared.AddRange(controllers);
 		foreach (Component c in controllers) Wire.FillAll(c.gameObject, 0);

@@ -21,11 +21,15 @@ public static class Wire
 	/// <summary>Button names where the field name does not say it: "Type.field" → name.</summary>
 	public static readonly Dictionary<string, string> buttonNames = new Dictionary<string, string>();
 
-	/// <summary>Prefab fields typed GameObject: "Type.field" → the component their instances hold.</summary>
-	public static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type>();
+	/// <summary>Prefab fields typed GameObject: "Type.field" → the components their instances hold.</summary>
+	public static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
 
 	/// <summary>Lists and arrays the code indexes: "Type.field" → how many entries.</summary>
 	public static readonly Dictionary<string, int> sizes = new Dictionary<string, int>();
+
+	/// <summary>Lists of items keyed by an enum ("Type.field" → the component of their prefabs): one
+	/// item for each value of the key, its GameObject fields prefabs holding that component.</summary>
+	public static readonly Dictionary<string, Type> keyed = new Dictionary<string, Type>();
 
 	static int slot;
 	/// <summary>A place of its own for the next button, so buttons shown together don't cover each other, a little in front of what the code lays out.</summary>
@@ -129,7 +133,7 @@ public static class Wire
 		if (g.GetComponent<TextMeshPro>() != null) { if (g.GetComponent<Renderer>() == null) g.AddComponent<MeshRenderer>(); }
 		else if (g.GetComponent<Renderer>() == null) g.AddComponent<SpriteRenderer>();
 		var sr = g.GetComponent<SpriteRenderer>();
-		if (sr != null && sr.sprite == null) sr.sprite = new Sprite();
+		if (sr != null && sr.sprite == null) sr.sprite = BlankSprite("");
 		if (g.GetComponent<Button>() != null && g.GetComponent<Collider2D>() == null && g.GetComponent<Collider>() == null) g.AddComponent<BoxCollider2D>();
 	}
 
@@ -153,12 +157,17 @@ public static class Wire
 				if (!Serialized(f)) continue;
 				object v = f.GetValue(c);
 				Type ft = f.FieldType;
-				if (ft.IsArray && v != null && owner != null) {
+				if (ft.IsArray && v != null && ((Array)v).Length > 0 && owner != null) {
 					var a = (Array)v;
 					for (int i = 0; i < a.Length; i++)
 						// Unity keeps an array's entries; the scene had them set.
 						if (a.GetValue(i) == null || (a.GetValue(i) is Object && !(Object)a.GetValue(i)))
 							a.SetValue(Placeholder(owner, ft.GetElementType(), f.Name + i, depth), i);
+					continue;
+				}
+				Type kc;
+				if (owner != null && (v == null || v is IList && ((IList)v).Count == 0) && ft.IsGenericType && Lookup(keyed, owner.GetType(), f.Name, out kc)) {
+					f.SetValue(c, Keyed(ft, kc));
 					continue;
 				}
 				int n;
@@ -176,6 +185,22 @@ public static class Wire
 				f.SetValue(c, Default(owner, f, ft, depth));
 			}
 		}
+	}
+
+	static IList Keyed(Type listType, Type component)
+	{
+		var list = (IList)Activator.CreateInstance(listType);
+		Type it = listType.GetGenericArguments()[0];
+		FieldInfo key = Array.Find(it.GetFields(), x => x.FieldType.IsEnum);
+		foreach (object k in Enum.GetValues(key.FieldType)) {
+			object item = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(it);   // as the serializer makes it
+			key.SetValue(item, k);
+			foreach (FieldInfo x in it.GetFields())
+				if (x.FieldType == typeof(GameObject)) x.SetValue(item, Prefab(k + " " + x.Name, component));
+			Fill(item, MaxDepth);
+			list.Add(item);
+		}
+		return list;
 	}
 
 	static object Default(Component owner, FieldInfo f, Type ft, int depth)
@@ -201,8 +226,8 @@ public static class Wire
 			bool asset = field.EndsWith("Prefab");
 			string name = field;
 			Type[] comps = component && ft != typeof(Transform) ? new[] { ft } : new Type[0];
-			Type pt;
-			if (ft == typeof(GameObject) && Lookup(prefabs, owner.GetType(), field, out pt)) comps = new[] { pt };
+			Type[] pt;
+			if (ft == typeof(GameObject) && Lookup(prefabs, owner.GetType(), field, out pt)) comps = pt;
 			if (typeof(Button).IsAssignableFrom(ft)) name = ButtonName(owner.GetType(), field);
 			Func<GameObject> build = () => {
 				GameObject g = Obj(name, asset ? null : owner.transform, comps);
@@ -217,12 +242,21 @@ public static class Wire
 			if (ft == typeof(GameObject)) return made;
 			return ft == typeof(Transform) ? (object)made.transform : made.GetComponent(ft);
 		}
+		if (ft == typeof(Sprite)) return BlankSprite(field);
 		if (typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) {
 			var o = (Object)Activator.CreateInstance(ft);
 			o.name = field;
 			return o;
 		}
 		return null;
+	}
+
+	/// <summary>A blank 100 x 100 pixel sprite on a blank texture (one unit at 100 pixels a unit).</summary>
+	public static Sprite BlankSprite(string name)
+	{
+		Sprite s = Sprite.Create(new Texture2D(100, 100) { name = name }, new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
+		s.name = name;
+		return s;
 	}
 
 	static bool Lookup<V>(Dictionary<string, V> table, Type owner, string field, out V value)
