@@ -26,17 +26,23 @@ public static class Scenes
 		{ "GameController.bossSlashCounterPrefab", new[] { typeof(SlashCounter) } },
 		{ "GameBoard.confirmPopupPrefab", new[] { typeof(BoosterConfirmPopup) } },
 		{ "EnergyButton.energyBarPrefab", new[] { typeof(BuildCircleMesh) } },
-		{ "PowerUpController.timerPrefab", new[] { typeof(PowerUpHudTimer) } },
-		{ "PowerUpController.counterPrefab", new[] { typeof(PowerUpHudCounter) } },
+		{ "PowerUpController.timerPrefab", new[] { typeof(PowerUpHudTimer), typeof(Animator) } },
+		{ "PowerUpController.counterPrefab", new[] { typeof(PowerUpHudCounter), typeof(Animator) } },
 		{ "PowerUpController.powerupShowPrefab", new[] { typeof(PowerUpShowController) } },
 		{ "LevelStartPopupContent.reqItemPrefab", new[] { typeof(LevelStartReqItem) } },
 		{ "LevelStartPopupContent.reqTextPrefab", new[] { typeof(TextMeshPro) } },
 		{ "LevelStartPopupContent.boosterBtnPrefab", new[] { typeof(PreBoosterButton) } },
+		{ "CoinBuyPopupContent.listItemPrefab", new[] { typeof(CoinBuyPopupItem) } },
+		{ "TargetPercentShowcase.targetBar", new[] { typeof(MeshFilter), typeof(MeshRenderer) } },
+		{ "TargetPercentShowcase.glowBar", new[] { typeof(MeshFilter), typeof(MeshRenderer) } },
+		{ "BossSmoke.attackPrefab", new[] { typeof(BossSmokeAttack), typeof(ParticleSystem), typeof(ParticleDestroyer) } },
+		{ "BossSmokeAttack.smokePrefab", new[] { typeof(BossSmokeBomb), typeof(ParticleSystem), typeof(ParticleDestroyer), typeof(GameSoundPlayer) } },
 	};
 
 	// Lists of items keyed by an enum: the component of their prefabs.
 	static readonly Dictionary<string, Type> keyed = new Dictionary<string, Type> {
 		{ "PowerUpShowController.prefabs", typeof(PowerUpShowAnimation) },
+		{ "BoosterButton.sprites", typeof(SpriteRenderer) },
 	};
 
 	// Lists and arrays the code indexes: how many entries the scene holds.
@@ -48,11 +54,20 @@ public static class Scenes
 		{ "LevelCompletePopupContent.starBgs", 3 },
 		{ "LevelCompletePopupContent.starParticles", 3 },
 		{ "LevelCompletePopupContent.soundStars", 3 },
+		{ "BossAnimator.hits", 4 }, { "BossAnimator.heads", 4 }, { "BossAnimator.eyesClosed", 4 },
+		{ "BossAnimator.eyesLeft", 4 }, { "BossAnimator.eyesRight", 4 }, { "BossAnimator.attacks", 4 },
 	};
 
 	// Buttons whose name their field does not tell.
 	static readonly Dictionary<string, string> buttonNames = new Dictionary<string, string> {
 		{ "MapMenu.btnInvite", "AppInvite" },
+		// The boss booster buttons carry their index in bossBoosters.
+		{ "BossBoosterPopupContent.boosterButton1", "BoosterPurchase0" },
+		{ "BossBoosterPopupContent.boosterButton2", "BoosterPurchase1" },
+		{ "BossBoosterPopupContent.boosterButton3", "BoosterPurchase2" },
+		{ "BossBoosterHelperPopupContent.buttonBooster_1", "BoosterPurchase1" },
+		{ "BossBoosterHelperPopupContent.buttonBooster_2", "BoosterPurchase2" },
+		{ "SettingsPopupContent.buttonLangugage", "Language" },
 	};
 
 	// The popups PopupManager builds by name, with their content class; the content's buttons
@@ -100,13 +115,12 @@ public static class Scenes
 		EngineHost.RegisterScene("Game", Game);
 	}
 
-	/// <summary>The first scene: MainTimer, DownloadManager, then MainController (MainTimer wakes first).</summary>
+	/// <summary>The first scene: MainTimer, DownloadManager, then MainController on the one object that
+	/// MainController keeps across scene loads (MainTimer wakes first).</summary>
 	public static void First()
 	{
 		Wire.shared.Clear();
-		Wire.On(Wire.Make<MainTimer>("MainTimer").gameObject);
-		Wire.On(Wire.Make<DownloadManager>("DownloadManager").gameObject);
-		Wire.On(Wire.Make<MainController>("MainController").gameObject);
+		Wire.On(Wire.Make<MainTimer>("MainController", null, typeof(DownloadManager), typeof(MainController)).gameObject);
 	}
 
 	static void Loader()
@@ -123,7 +137,7 @@ public static class Scenes
 		Wire.shared.Clear();
 		Wire.On(MainCamera());
 		Sound<SoundManager>();
-		Wire.On(Wire.Make<MusicManager>("Music Manager", null, typeof(AudioSource)).gameObject);
+		Wire.On(Music());
 		Wire.On(Assets().gameObject);
 		Wire.On(Popups().gameObject);
 
@@ -140,6 +154,12 @@ public static class Scenes
 		Wire.FillAll(dashboard.gameObject, 0);
 		FillMap(map);
 		Wire.FillAll(mapMenu.gameObject, 0);
+		// The mode and starter pack buttons report to the map menu under the names it switches on.
+		Wire.Tap(mapMenu.btnNinjaMode.button, "NinjaMode", mapMenu.gameObject);
+		Wire.Tap(mapMenu.btnCasualMode.button, "CasualMode", mapMenu.gameObject);
+		Wire.Tap(mapMenu.btnStarterPack.button, "StarterPack", mapMenu.gameObject);
+		mapMenu.btnNinjaMode.transform.parent = mapMenu.btnCasualMode.transform.parent = mapMenu.modeButtonsContainer;
+		mapMenu.transform.localPosition = new Vector3(0f, 0f, -1f);   // the menu's buttons sit in front of the map
 		Wire.On(menu.gameObject);
 	}
 
@@ -165,6 +185,9 @@ public static class Scenes
 			MapRoadblock rb = Wire.Make<MapRoadblock>("Roadblock " + r.Key, map.roadblockContainer, typeof(SpriteRenderer), typeof(BoxCollider2D));
 			rb.roadblockId = r.Key;
 			rb.map = map;
+			rb.useBroadcast = rb.useSpecificalMethod = true;   // a tap reaches Map.OnRoadblockButtonUp
+			rb.receiverGameObject = map.gameObject;
+			rb.upMethodName = "OnRoadblockButtonUp";
 			rb.transform.localPosition = new Vector3(0f, 1f + r.Value * 1.024f, 0f);
 			map.roadblocks.Add(rb);
 		}
@@ -188,7 +211,7 @@ public static class Scenes
 		cam.GetComponent<Camera>().cullingMask = ~pc.cullingMask;
 
 		Sound<GameSoundManager>();
-		Wire.On(Wire.Make<MusicManager>("Music Manager", null, typeof(AudioSource)).gameObject);
+		Wire.On(Music());
 		Wire.On(Assets().gameObject);
 		Wire.On(Popups().gameObject);
 
@@ -201,6 +224,7 @@ public static class Scenes
 		};
 		Wire.shared.AddRange(controllers);
 		foreach (Component c in controllers) Wire.FillAll(c.gameObject, 0);
+		((GameBoard)controllers[6]).energyButton.gameObject.AddComponent<Animator>();   // it plays its win and lose animations
 		foreach (Component c in controllers) Wire.On(c.gameObject);
 	}
 
@@ -213,6 +237,15 @@ public static class Scenes
 		c.orthographicSize = OrthoSize;
 		g.transform.position = new Vector3(0f, 0f, -10f);
 		return g;
+	}
+
+	/// <summary>The persistent music source with the tracks the code plays by name; they loop.</summary>
+	static GameObject Music()
+	{
+		MusicManager m = Wire.Make<MusicManager>("Music Manager", null, typeof(AudioSource));
+		m.GetComponent<AudioSource>().loop = true;
+		m.musics = Array.ConvertAll(new[] { "Gameplay", "Gameplay Boss", "Level Complete" }, n => new MusicManager.MusicItem { name = n, sound = new AudioClip { name = n } });
+		return m.gameObject;
 	}
 
 	static void Sound<T>() where T : SoundManager
@@ -229,27 +262,51 @@ public static class Scenes
 		foreach (var a in new (string, Type)[] {
 			("Map Point Unlock", null), ("Map Point Current", null), ("Map End Cloud", null),
 			("Tutorial Ninja Mode", typeof(TutorialMapNinjaMode)), ("Collected Energy Use", typeof(CollectedEnergyUse)),
-			("Iron Edge", typeof(IronEdge)), ("Obstacle Select Point", typeof(ObstacleSelectPoint)),
+			("Obstacle Select Point", typeof(ObstacleSelectPoint)),
 			("Level Complete Anim", typeof(LevelCompleteAnimation)), ("Dragon Breath Wind", typeof(DragonBreathWind)),
-			("Thunderbolt Anim", null), ("Obstacle Smoke", null), ("Obstalce Electricity", null),
-			("Shape Regeneration Fx", null), ("Iron Hit Anim", null), ("Star Hit Anim", null), ("Level Refresh Anim", null),
+			("Thunderbolt Anim", null),
+			("Iron Hit Anim", null), ("Star Hit Anim", null), ("Level Refresh Anim", null),
 			("Bamboo Bonus Anim", null), ("Shield Use Animation", null), ("Ice Block", null), ("Doom Star Explosion", null),
-			("Clouds", typeof(Clouds)), ("Star Explosion", null),
+			("Star Explosion", null),
 		})
 			objects.Add(new AssetManager.GameObjectAsset { name = a.Item1, obj = a.Item2 == null ? Wire.Prefab(a.Item1) : Wire.Prefab(a.Item1, a.Item2) });
+		// Prefabs with more than one component, or a particle child (the regeneration fx).
+		objects.Add(new AssetManager.GameObjectAsset { name = "Iron Edge", obj = Wire.Prefab("Iron Edge", typeof(IronEdge), typeof(ObstacleShape)) });
+		objects.Add(new AssetManager.GameObjectAsset { name = "Obstacle Smoke", obj = Wire.Prefab("Obstacle Smoke", typeof(ObstacleSmoke), typeof(ParticleSystem)) });
+		objects.Add(new AssetManager.GameObjectAsset { name = "Obstalce Electricity", obj = DestroyerOff(Wire.Prefab("Obstalce Electricity", typeof(ObstacleElectricity), typeof(ParticleSystem), typeof(ParticleDestroyer))) });
+		GameObject regFx = Wire.Prefab("Shape Regeneration Fx", typeof(ShapeRegeneraionFx), typeof(ParticleSystem));
+		EngineHost.Asset(() => Wire.Obj("Particles", regFx.transform, typeof(ParticleSystem)));
+		objects.Add(new AssetManager.GameObjectAsset { name = "Shape Regeneration Fx", obj = regFx });
+		GameObject clouds = Wire.Prefab("Clouds", typeof(Clouds));   // a group of three clouds
+		for (int i = 0; i < 3; i++)
+			EngineHost.Asset(() => {
+				GameObject cloud = Wire.Obj("Cloud " + i, clouds.transform, typeof(Cloud), typeof(SpriteRenderer));
+				cloud.GetComponent<SpriteRenderer>().sprite = Wire.BlankSprite("Cloud");
+				Wire.FillAll(cloud, 1);
+				return cloud;
+			});
+		objects.Add(new AssetManager.GameObjectAsset { name = "Clouds", obj = clouds });
 		Wire.Set(am, "gameObjects", objects);
 		var stars = new List<AssetManager.StarAsset>();
 		foreach (StarType t in Enum.GetValues(typeof(StarType)))
-			if (t != StarType.None) stars.Add(new AssetManager.StarAsset { type = t, obj = Wire.Prefab(t + " Star", t == StarType.Bamboo ? typeof(BambooStar) : typeof(Star)) });
+			if (t != StarType.None) {
+				GameObject star = Wire.Prefab(t + " Star", t == StarType.Bamboo ? typeof(BambooStar) : typeof(Star));
+				Wire.Set(star.GetComponent<Star>(), "_type", t);   // each star prefab is of its type
+				stars.Add(new AssetManager.StarAsset { type = t, obj = star });
+			}
 		Wire.Set(am, "stars", stars);
 		Wire.Set(am, "obstacles", new List<AssetManager.ObstacleAsset> {
-			new AssetManager.ObstacleAsset { type = ObstacleType.Iron, obj = Wire.Prefab("Iron Obstacle", typeof(IronObstacle)) },
-			new AssetManager.ObstacleAsset { type = ObstacleType.FlatIron, obj = Wire.Prefab("FlatIron Obstacle", typeof(FlatIronObstacle)) },
-			new AssetManager.ObstacleAsset { type = ObstacleType.Wood, obj = Wire.Prefab("Wood Obstacle", typeof(Obstacle)) },
+			new AssetManager.ObstacleAsset { type = ObstacleType.Iron, obj = Wire.Prefab("Iron Obstacle", typeof(IronObstacle), typeof(ObstacleShape)) },
+			new AssetManager.ObstacleAsset { type = ObstacleType.FlatIron, obj = Wire.Prefab("FlatIron Obstacle", typeof(FlatIronObstacle), typeof(ObstacleShape)) },
+			new AssetManager.ObstacleAsset { type = ObstacleType.Wood, obj = Wire.Prefab("Wood Obstacle", typeof(Obstacle), typeof(ObstacleShape)) },
 		});
 		var bonuses = new List<AssetManager.BonusAsset>();
 		foreach (BonusType t in Enum.GetValues(typeof(BonusType)))
-			if (t != BonusType.None) bonuses.Add(new AssetManager.BonusAsset { type = t, obj = Wire.Prefab(t + " Bonus", typeof(Bonus)) });
+			if (t != BonusType.None) {
+				GameObject bonus = Wire.Prefab(t + " Bonus", typeof(Bonus));
+				bonus.GetComponent<Bonus>().type = t;
+				bonuses.Add(new AssetManager.BonusAsset { type = t, obj = bonus });
+			}
 		Wire.Set(am, "bonuses", bonuses);
 		// Materials: the fixed names the code asks for, and the shape materials the level data names.
 		var names = new HashSet<string> { "Shape Path Cap", "Shape Path", "Shape Decal", "SpriteDefault", "SpriteStencil" };
@@ -263,12 +320,22 @@ public static class Scenes
 		foreach (string n in names) materials.Add(new AssetManager.MaterialAsset { name = n, obj = new Material(Shader.Find("Sprites/Default")) { name = n } });
 		Wire.Set(am, "materials", materials);
 		Wire.Set(am, "textures", new List<AssetManager.Texture2DAsset> { new AssetManager.Texture2DAsset { name = "Shape Path Cap", obj = new Texture2D(4, 4) { name = "Shape Path Cap" } } });
+		GameObject smokeBoss = Wire.Prefab("Smoke Boss", typeof(BossSmoke), typeof(BossAnimator), typeof(Animator));
+		GameObject smokeAttack = DestroyerOff(smokeBoss.GetComponent<BossSmoke>().attackPrefab);
+		DestroyerOff(smokeAttack.GetComponent<BossSmokeAttack>().smokePrefab);
 		Wire.Set(am, "bosses", new List<AssetManager.BossAsset> {
-			new AssetManager.BossAsset { type = BossType.Smoke, obj = Wire.Prefab("Smoke Boss", typeof(BossSmoke)) },
-			new AssetManager.BossAsset { type = BossType.Time, obj = Wire.Prefab("Time Boss", typeof(BossTime)) },
-			new AssetManager.BossAsset { type = BossType.Iron, obj = Wire.Prefab("Iron Boss", typeof(BossIron)) },
+			new AssetManager.BossAsset { type = BossType.Smoke, obj = smokeBoss },
+			new AssetManager.BossAsset { type = BossType.Time, obj = Wire.Prefab("Time Boss", typeof(BossTime), typeof(BossAnimator), typeof(Animator), typeof(GameSoundPlayer)) },
+			new AssetManager.BossAsset { type = BossType.Iron, obj = Wire.Prefab("Iron Boss", typeof(BossIron), typeof(BossAnimator), typeof(Animator)) },
 		});
 		return am;
+	}
+
+	/// <summary>A prefab's ParticleDestroyer starts off: the code turns it on when the particles are to end.</summary>
+	static GameObject DestroyerOff(GameObject prefab)
+	{
+		prefab.GetComponent<ParticleDestroyer>().enabled = false;
+		return prefab;
 	}
 
 	/// <summary>The scene's PopupController with a prefab for every popup name.</summary>
@@ -278,6 +345,11 @@ public static class Scenes
 		Wire.shared.Add(pc);
 		pc.popupPrefabs = new List<GameObject>();
 		foreach (var p in popups) pc.popupPrefabs.Add(PopupPrefab(p.name, p.content, p.buttons));
+		// The settings' round buttons: sound and music switch on and off, language and quality step through their items.
+		var settings = pc.popupPrefabs.Find(x => x.name == "Settings").GetComponent<Popup>().contentPrefab.GetComponent<SettingsPopupContent>();
+		settings.buttonSound.isToggle = settings.buttonMusic.isToggle = true;
+		settings.buttonLangugage.itemNames = new List<string> { "en", "es" };
+		settings.buttonQuality.itemNames = new List<string>(Enum.GetNames(typeof(QualityManager.QualityPreset)));
 		return pc;
 	}
 
