@@ -35,6 +35,7 @@ public class JobTests
 		Assert.All(levels, l => Assert.NotEmpty(l.shape.points));
 		Assert.Contains(levels, l => l.boss == null && l.settings.targetSlash > 0);
 		Assert.Equal(3, levels.Where(l => l.boss != null).Select(l => l.boss.type).Distinct().Count());
+		Assert.Equal(10, Data.basicSettings.levelCompleteReward);
 
 		int reloads = 0;
 		EventManager.OnGameSettingsChanged += () => reloads++;
@@ -45,6 +46,7 @@ public class JobTests
 		EngineHost.Run(60);
 		Assert.Equal("whale", Data.userData.segments["spender"]);
 		Assert.Equal(1, reloads);
+		Assert.Equal(20, Data.basicSettings.levelCompleteReward);
 	}
 
 	[Fact]
