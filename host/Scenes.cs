@@ -224,7 +224,9 @@ public static class Scenes
 		};
 		Wire.shared.AddRange(controllers);
 		foreach (Component c in controllers) Wire.FillAll(c.gameObject, 0);
-		((GameBoard)controllers[6]).energyButton.gameObject.AddComponent<Animator>();   // it plays its win and lose animations
+		var board = (GameBoard)controllers[6];
+		board.energyButton.gameObject.AddComponent<Animator>();   // it plays its win and lose animations
+		foreach (GameBoardButton b in board.GetComponentsInChildren<GameBoardButton>(true)) b.useBroadcast = false;   // they report to the board themselves
 		foreach (Component c in controllers) Wire.On(c.gameObject);
 	}
 
@@ -295,10 +297,12 @@ public static class Scenes
 				stars.Add(new AssetManager.StarAsset { type = t, obj = star });
 			}
 		Wire.Set(am, "stars", stars);
+		GameObject wood = Wire.Prefab("Wood Obstacle", typeof(Obstacle), typeof(ObstacleShape));
+		wood.GetComponent<Obstacle>().obstacleForBlade = false;   // the blade cuts wood; iron stops it
 		Wire.Set(am, "obstacles", new List<AssetManager.ObstacleAsset> {
 			new AssetManager.ObstacleAsset { type = ObstacleType.Iron, obj = Wire.Prefab("Iron Obstacle", typeof(IronObstacle), typeof(ObstacleShape)) },
 			new AssetManager.ObstacleAsset { type = ObstacleType.FlatIron, obj = Wire.Prefab("FlatIron Obstacle", typeof(FlatIronObstacle), typeof(ObstacleShape)) },
-			new AssetManager.ObstacleAsset { type = ObstacleType.Wood, obj = Wire.Prefab("Wood Obstacle", typeof(Obstacle), typeof(ObstacleShape)) },
+			new AssetManager.ObstacleAsset { type = ObstacleType.Wood, obj = wood },
 		});
 		var bonuses = new List<AssetManager.BonusAsset>();
 		foreach (BonusType t in Enum.GetValues(typeof(BonusType)))
