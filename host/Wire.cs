@@ -137,8 +137,9 @@ public static class Wire
 		if (g.GetComponent<Button>() != null && g.GetComponent<Collider2D>() == null && g.GetComponent<Collider>() == null) g.AddComponent<BoxCollider2D>();
 	}
 
-	/// <summary>Fields the scenes leave empty: a button's receiver is set where it reports taps.</summary>
-	static readonly HashSet<string> leaveEmpty = new HashSet<string> { "Button.receiverGameObject" };
+	/// <summary>Fields the scenes leave empty: a button's receiver is set where it reports taps; a plain
+	/// button has no icon.</summary>
+	static readonly HashSet<string> leaveEmpty = new HashSet<string> { "Button.receiverGameObject", "StandardButton._iconSprite" };
 
 	static bool Serialized(FieldInfo f)
 	{
