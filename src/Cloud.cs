@@ -119,7 +119,7 @@ public class Cloud : MonoBehaviour
         }
         else
         {
-            if (!_isEnterScreen && cam.WorldToScreenPoint(transform.position - size2).x > Screen.width)
+            if (!_isEnterScreen && cam.WorldToScreenPoint(transform.position - size2).x < Screen.width)
             {
                 OnEnterScreen();
             }

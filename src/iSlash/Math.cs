@@ -370,8 +370,8 @@ namespace iSlash
 		/// </summary>
 		public static int CalculateLevelStar(int score)
 		{
-			if (score >= Config.maxScore * 0.6f) return 3;
-			if (score >= Config.maxScore * 0.3f) return 2;
+			if (score * 10 >= Config.maxScore * 6) return 3;
+			if (score * 10 >= Config.maxScore * 3) return 2;
 			return 1;
 		}
 	}
