@@ -25,6 +25,7 @@ public static class Scenes
 		{ "GameController.bossBarPrefab", new[] { typeof(SliceBar) } },
 		{ "GameController.bossSlashCounterPrefab", new[] { typeof(SlashCounter) } },
 		{ "GameBoard.confirmPopupPrefab", new[] { typeof(BoosterConfirmPopup) } },
+		{ "BaseObstacle.fireAnimPrefab", new[] { typeof(FireObstacleAnimation), typeof(ParticleSystem) } },
 		{ "EnergyButton.energyBarPrefab", new[] { typeof(BuildCircleMesh) } },
 		{ "PowerUpController.timerPrefab", new[] { typeof(PowerUpHudTimer), typeof(Animator) } },
 		{ "PowerUpController.counterPrefab", new[] { typeof(PowerUpHudCounter), typeof(Animator) } },
@@ -213,6 +214,11 @@ public static class Scenes
 		Sound<GameSoundManager>();
 		Wire.On(Music());
 		Wire.On(Assets().gameObject);
+		// The level backgrounds in Resources are pictures: a renderer the game tints (thunderbolt fades).
+		foreach (SetSettingsData set in DataManager.Instance.setSettings) {
+			var bg = (GameObject)Resources.Load("Bg/" + set.backgroundName, typeof(GameObject));
+			if (bg.GetComponent<Renderer>() == null) bg.AddComponent<MeshRenderer>();
+		}
 		Wire.On(Popups().gameObject);
 
 		// GameController wakes first: the others take its level stats in their Awake.

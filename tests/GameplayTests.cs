@@ -94,9 +94,14 @@ public class GameplayTests
 	static DataManager Data { get { return DataManager.Instance; } }
 
 	[Fact]
-	public void Job24_StartingALevelBuildsTheShapeHudObjectsAndBoosterButtons()
+	public void Job24_ThePreviewAndTheStartedLevelHaveTheShapeHudObjectsAndBoosterButtons()
 	{
 		GameFixture.Start();
+		PopupManager.CreateLevelStartPopup(6).Show();   // the preview: the shape, its iron edge and its resting obstacle
+		LevelStartShowcase preview = Act.Live<LevelStartShowcase>();
+		Assert.Equal(6, preview.shape.shapePoints.Length);
+		Assert.Equal(1, preview.shape.ironEdgeContainer.GetComponentsInChildren<IronEdge>().Length);
+		Assert.Equal(1, preview.shape.obstacleContainer.GetComponentsInChildren<Obstacle>().Length);
 		SceneManager.LoadGame(6);
 		Assert.True(Play.Until(() => Play.Shows("Collect")));   // Shield unlocks at level 3
 		Assert.NotEqual(GameStatus.Playing, Play.Game.status);
@@ -138,7 +143,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job26_AStarHitTakesTheShieldFirst_ThenFailsTheLevel()
+	public void Job26_AStarHitTakesTheShieldFirst_ThenFailsTheLevel_NearTheTargetSaveMeIsOffered()
 	{
 		GameController gc = Play.Level(2);
 		Assert.True(gc.powerUpContoller.AddShieldPowerUp(false));
@@ -151,6 +156,24 @@ public class GameplayTests
 		Play.Cut(star + new Vector2(-4f, 0.01f), star + new Vector2(4f, 0.01f));
 		Assert.Equal(GameStatus.GameOver, gc.status);
 		Assert.Equal(energy - 1, Data.energyItem.count);
+
+		// Within saveMinPercentage (0.1) of the 0.35 target a hit offers Save Me; giving up fails the level.
+		Assert.True(Play.Until(() => gc.status == GameStatus.Playing));
+		Play.CutBeside(0);
+		Assert.InRange(gc.boundaryShape.areaPercentage, 0.35f, 0.45f);
+		star = gc.stars[0].position;
+		Play.Cut(star + new Vector2(-4f, 0.01f), star + new Vector2(4f, 0.01f));
+		Assert.True(Play.Until(() => Act.Live<SaveMeContent>() != null));
+		Assert.NotEqual(GameStatus.GameOver, gc.status);
+		Data.hardCoin = 10;   // its price: the request goes to the server; offline it fails after 3 s
+		Play.Tap("Purchase");
+		Assert.True(Play.Until(() => Act.Live<ErrorPopupContent>() != null, 300));
+		Assert.Equal(10, Data.hardCoin);
+		EngineHost.Run(60);   // it slides in
+		Play.Press(() => Act.Live<ErrorPopupContent>().button);
+		Play.Tap("Skip");
+		Assert.True(Play.Until(() => gc.status == GameStatus.GameOver));
+		Assert.Equal(energy - 2, Data.energyItem.count);
 	}
 
 	[Fact]
@@ -246,7 +269,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job31_BoosterButtonsGiveAShieldAndAPowerSlash()
+	public void Job31_BoosterButtonsGiveAShieldAPowerSlashAndAThunderbolt()
 	{
 		GameFixture.Start();
 		foreach (BoosterType t in new[] { BoosterType.Shield, BoosterType.Bomb, BoosterType.Thunderbolt, BoosterType.PowerSlash }) Data.BoosterUnlocked(t, true);
@@ -258,6 +281,21 @@ public class GameplayTests
 		Assert.Equal(2, Play.Item(BoosterType.Shield).count);
 		Play.Tap("BoosterButtons3");
 		Assert.Equal(SlashType.PowerSlash, gc.slashType);
+
+		// The Thunderbolt selects the iron edge: a cut cancels it for free; Ok shatters the edge.
+		int bolts = Play.Item(BoosterType.Thunderbolt).count;
+		Func<bool> shown = () => Act.Live<BoosterConfirmPopup>() != null && Act.Live<BoosterConfirmPopup>().status == BoosterConfirmPopup.ConfirmPopupStatus.Visible;
+		Play.Tap("BoosterButtons2");
+		Assert.True(Play.Until(shown));
+		Play.Cut(new Vector2(-3f, 1.2f), new Vector2(0.5f, 1.2f));
+		Assert.True(Play.Until(() => Act.Live<BoosterConfirmPopup>() == null));
+		Assert.Equal(bolts, Play.Item(BoosterType.Thunderbolt).count);
+		Play.Tap("BoosterButtons2");
+		Assert.True(Play.Until(shown));
+		Play.Tap("Ok");
+		Assert.Empty(gc.ironEdges);
+		Assert.Equal(bolts - 1, Play.Item(BoosterType.Thunderbolt).count);
+		EngineHost.Run(60);   // the bolt and the shatter
 		Assert.Empty(Play.Errors);
 	}
 
@@ -300,6 +338,11 @@ public class GameplayTests
 		Clouds clouds = null;
 		Assert.True(Play.Until(() => (clouds = UnityEngine.Object.FindObjectOfType<Clouds>()) != null, 1200));
 		Assert.True(Play.Until(() => gc.levelStats.isCloudVisible, 1200));
+		Camera cam = GameController.cameraPerspective;
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Cloud>(), c => {   // seen only once a cloud is on screen
+			Bounds b = c.GetComponent<Renderer>().bounds;
+			return cam.WorldToScreenPoint(b.max).x > 0 && cam.WorldToScreenPoint(b.min).x < UnityEngine.Screen.width;
+		});
 		gc.OnDragonBreathPowerUpUsed();
 		Assert.True(Play.Until(() => !gc.levelStats.isCloudVisible, 1200));
 		Assert.Empty(Play.Errors);
@@ -409,9 +452,9 @@ public class GameplayTests
 		Assert.Equal(new[] { 10000, 5000, 3750, 1250 }, new[] { slash, time, bamboo, combo });   // 40%, 20%, 30% x half, 10% x half
 		iSlash.Math.CalculateScore(5, 40f, 0.4f, 0, settings, LevelMode.Casual, out slash, out time, out bamboo, out combo);
 		Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { slash, time, bamboo, combo });
-		Assert.Equal(3, iSlash.Math.CalculateLevelStar(15001));
+		Assert.Equal(3, iSlash.Math.CalculateLevelStar(15000));   // from 60% of maxScore
 		Assert.Equal(2, iSlash.Math.CalculateLevelStar(14999));
-		Assert.Equal(2, iSlash.Math.CalculateLevelStar(7501));
+		Assert.Equal(2, iSlash.Math.CalculateLevelStar(7500));
 		Assert.Equal(1, iSlash.Math.CalculateLevelStar(7499));
 	}
 
@@ -470,14 +513,51 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void IronEdge_StopsTheBladeWithASparkAlongTheSwipe()
+	public void BossHelper_EverySecondFailOffersAStrongerBladeForTheRetry()
+	{
+		GameController gc = Play.Level(5, 0);
+		for (int i = 0; i < 2; i++) {
+			Assert.True(Play.Until(() => gc.status == GameStatus.Playing));
+			Vector2 star = gc.stars[0].position;
+			Play.Cut(star + new Vector2(-4f, 0.01f), star + new Vector2(4f, 0.01f));
+			Assert.Equal(GameStatus.GameOver, gc.status);
+			Assert.Equal(i == 1, Play.Until(() => Act.Live<BossBoosterHelperPopupContent>() != null, 150));
+		}
+		Data.softCoin = 200;   // the middle booster's price
+		Play.Tap("BoosterPurchase1");
+		Assert.True(Play.Until(() => gc.status == GameStatus.Playing));
+		Assert.Equal(SlashType.BossMid, gc.slashType);
+		Assert.Equal(0, Data.softCoin);
+	}
+
+	[Fact]
+	public void IronBoss_AddsNoIronOnceItCoversThreeQuartersOfTheOutline()
+	{
+		// Two long edges (76% of the outline) and, between them, short ones still open to iron after both.
+		GameFixture.Start();
+		Data.GetLevelData(5).shape.points = Outline(-3f, -1f, 3f, -1f, 3f, 0.05f, 3f, 0.35f, 3f, 0.65f, 3f, 1.7f, -3f, 0.05f)
+			.Select(p => new LevelShapePointData(new Vector2(p.x, p.y), ShapePointType.Normal)).ToList();
+		GameController gc = Play.Level(5, 0, start: false);
+		Assert.True(Play.Until(() => gc.ironEdges.Count == 2, 1800));
+		Assert.False(Play.Until(() => gc.ironEdges.Count > 2, 1800));
+		Assert.Empty(Play.Errors);
+	}
+
+	[Fact]
+	public void IronEdge_StopsTheBladeWithASparkAlongTheSwipe_ABurningOneHurts()
 	{
 		GameController gc = Play.Level(6);
 		Play.Cut(new Vector2(1.2f, -0.5f), new Vector2(3f, -0.5f));   // out through the iron edge at x 2
 		GameObject spark = EngineHost.AllObjects().Single(g => g.name.StartsWith("Iron Hit Anim"));
 		Assert.Equal(270f, spark.transform.localEulerAngles.z, 1);   // rightwards: -90, not 90 (from the far end)
 		Assert.Equal(1f, gc.boundaryShape.areaPercentage);
+		Assert.Equal(GameStatus.Playing, gc.status);
 
+		Data.GetLevelData(6).shape.ironEdgeSettings[0].fireModeEnabled = true;   // a burning edge hurts
+		gc = Play.Level(6, start: false);
+		Play.Cut(new Vector2(1.2f, -0.5f), new Vector2(3f, -0.5f));
+		Assert.Equal(GameStatus.GameOver, gc.status);
+		Assert.Empty(Play.Errors);
 	}
 
 	[Fact]
