@@ -120,13 +120,13 @@ public static class Scenes
 	/// MainController keeps across scene loads (MainTimer wakes first).</summary>
 	public static void First()
 	{
-		Wire.shared.Clear();
+		Wire.NewScene();
 		Wire.On(Wire.Make<MainTimer>("MainController", null, typeof(DownloadManager), typeof(MainController)).gameObject);
 	}
 
 	static void Loader()
 	{
-		Wire.shared.Clear();
+		Wire.NewScene();
 		GameObject cam = MainCamera();
 		Wire.On(cam);
 		Wire.On(Wire.Make<LoaderAnimation>("Loader Animation").gameObject);
@@ -135,7 +135,7 @@ public static class Scenes
 
 	static void Menu()
 	{
-		Wire.shared.Clear();
+		Wire.NewScene();
 		Wire.On(MainCamera());
 		Sound<SoundManager>();
 		Wire.On(Music());
@@ -153,6 +153,10 @@ public static class Scenes
 		Wire.AddButton("Play", mainMenu.transform, menu.gameObject, typeof(StandardButton));
 		menu.mainMenu = mainMenu; menu.mapScreen = mapScreen; menu.mapMenu = mapMenu;
 		Wire.FillAll(dashboard.gameObject, 0);
+		// The dashboard's cells make one row along the top, clear of the map menu's buttons.
+		dashboard.energyCell.transform.localPosition = new Vector3(-1.5f, 0f, 0f);
+		dashboard.hardCoinCell.transform.localPosition = Vector3.zero;
+		dashboard.softCoinCell.transform.localPosition = new Vector3(1.5f, 0f, 0f);
 		FillMap(map);
 		Wire.FillAll(mapMenu.gameObject, 0);
 		// The mode and starter pack buttons report to the map menu under the names it switches on.
@@ -196,7 +200,7 @@ public static class Scenes
 
 	static void Game()
 	{
-		Wire.shared.Clear();
+		Wire.NewScene();
 		GameObject cam = MainCamera();
 		cam.AddComponent<CameraFade>();
 		Wire.On(cam);

@@ -32,6 +32,11 @@ public static class Wire
 	public static readonly Dictionary<string, Type> keyed = new Dictionary<string, Type>();
 
 	static int slot;
+
+	/// <summary>A new scene: no shared objects yet, and the button places start again, so a scene is
+	/// laid out the same way every time.</summary>
+	public static void NewScene() { shared.Clear(); slot = 0; }
+
 	/// <summary>A place of its own for the next button, so buttons shown together don't cover each other, a little in front of what the code lays out.</summary>
 	public static Vector3 NextSlot()
 	{
