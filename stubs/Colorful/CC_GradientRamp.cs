@@ -4,6 +4,5 @@ using UnityEngine;
 
 public class CC_GradientRamp : MonoBehaviour
 {
-	public Texture rampTexture;
 	public float amount = 1f;
 }

@@ -62,7 +62,6 @@ namespace Facebook.Unity
 
 		public static void LogOut() { }
 		public static void ActivateApp() { }
-		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null) { }
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
 			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",

@@ -67,7 +67,6 @@ public static class Unibiller
 	public static event Action<PurchasableItem> onPurchaseDeferred;
 
 	public static bool Initialised { get; private set; }
-	public static PurchasableItem[] AllPurchasableItems { get { return items.ToArray(); } }
 
 	public static void Initialise(IList<PurchasableItem> runtimeItems = null)
 	{

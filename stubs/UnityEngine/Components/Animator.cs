@@ -16,11 +16,8 @@ namespace UnityEngine
 		public void SetTrigger(string name) { Set(name, 1f); }
 		public void ResetTrigger(string name) { Set(name, 0f); }
 		public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
-		public bool GetBool(string name) { return Get(name) != 0f; }
 		public void SetFloat(string name, float value) { Set(name, value); }
 		public float GetFloat(string name) { return Get(name); }
-		public void SetInteger(string name, int value) { Set(name, value); }
-		public int GetInteger(string name) { return (int)Get(name); }
 		public void Play(string stateName) { }
 	}
 }

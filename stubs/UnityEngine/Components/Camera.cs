@@ -1,12 +1,10 @@
-// Stands in for UnityEngine.Camera (+ CameraClearFlags): holds its settings and converts between screen (pixels),
+// Stands in for UnityEngine.Camera: holds its settings and converts between screen (pixels),
 // viewport (0..1) and world points with real math from Screen's size (or its target texture's), its viewport
 // rect and its transform. Camera.main is the first enabled camera on an active object tagged "MainCamera".
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		float? _aspect;
@@ -15,11 +13,9 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -32,14 +28,11 @@ namespace UnityEngine
 				return new Rect(r.x * w, r.y * h, r.width * w, r.height * h);
 			}
 		}
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect
 		{
 			get { if (_aspect.HasValue) return _aspect.Value; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
 			set { _aspect = value; }
 		}
-		public void ResetAspect() { _aspect = null; }
 
 		// Every enabled camera on an active object.
 		public static Camera[] allCameras
@@ -55,7 +48,6 @@ namespace UnityEngine
 				return list.ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public static Camera main
 		{

@@ -4,7 +4,7 @@ namespace UnityEngine
 {
 	public static class GL
 	{
-		public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1, LINE_STRIP = 2;
+		public const int QUADS = 7;
 
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 		public static void PushMatrix() { }
@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static void Color(Color c) { }
 		public static void TexCoord2(float x, float y) { }
 		public static void Vertex3(float x, float y, float z) { }
-		public static void Vertex(Vector3 v) { }
 	}
 
 	public static class Graphics

@@ -15,12 +15,9 @@ namespace UnityEngine
 			get { return _positions.Length; }
 			set { Vector3[] p = new Vector3[System.Math.Max(value, 0)]; System.Array.Copy(_positions, p, System.Math.Min(p.Length, _positions.Length)); _positions = p; }
 		}
-		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 position) { Vector3[] p = (Vector3[])_positions.Clone(); p[index] = position; _positions = p; }
 		public Vector3 GetPosition(int index) { return _positions[index]; }
-		public void SetPositions(Vector3[] positions) { _positions = (Vector3[])positions.Clone(); }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
 
 	public class TrailRenderer : Renderer

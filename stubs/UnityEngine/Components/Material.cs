@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Material and UnityEngine.Shader: a material holds its shader and its named colour,
-// float, vector and texture properties ("_Color" is color, "_MainTex" is mainTexture). Renders nothing.
+// float and texture properties ("_Color" is color, "_MainTex" is mainTexture). Renders nothing.
 using System.Collections.Immutable;
 
 namespace UnityEngine
@@ -11,14 +11,12 @@ namespace UnityEngine
 
 		// Shaders are not compiled here: any name gives a shader of that name.
 		public static Shader Find(string name) { return new Shader(name); }
-		public static int PropertyToID(string name) { return name == null ? 0 : name.GetHashCode(); }
 	}
 
 	public class Material : Object
 	{
 		// Immutable maps: a copy made by Instantiate never shares later changes with its source.
 		ImmutableDictionary<string, Color> _colors = ImmutableDictionary<string, Color>.Empty;
-		ImmutableDictionary<string, Vector4> _vectors = ImmutableDictionary<string, Vector4>.Empty;
 		ImmutableDictionary<string, float> _floats = ImmutableDictionary<string, float>.Empty;
 		ImmutableDictionary<string, Texture> _textures = ImmutableDictionary<string, Texture>.Empty;
 
@@ -28,20 +26,15 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			renderQueue = source.renderQueue;
-			_colors = source._colors; _vectors = source._vectors; _floats = source._floats; _textures = source._textures;
+			_colors = source._colors; _floats = source._floats; _textures = source._textures;
 			name = source.name;
 		}
 
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
-		public int passCount { get { return 1; } }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
-		public bool HasProperty(string n) { return _colors.ContainsKey(n) || _floats.ContainsKey(n) || _textures.ContainsKey(n) || _vectors.ContainsKey(n); }
 
 		public void SetColor(string n, Color c) { _colors = _colors.SetItem(n, c); }
 		public Color GetColor(string n) { Color c; return _colors.TryGetValue(n, out c) ? c : (n == "_Color" ? Color.white : Color.clear); }
@@ -49,18 +42,10 @@ namespace UnityEngine
 		public float GetFloat(string n) { float v; return _floats.TryGetValue(n, out v) ? v : 0f; }
 		public void SetInt(string n, int v) { SetFloat(n, v); }
 		public int GetInt(string n) { return (int)GetFloat(n); }
-		public void SetVector(string n, Vector4 v) { _vectors = _vectors.SetItem(n, v); }
-		public Vector4 GetVector(string n) { Vector4 v; return _vectors.TryGetValue(n, out v) ? v : Vector4.zero; }
 		public void SetTexture(string n, Texture t) { _textures = _textures.SetItem(n, t); }
 		public Texture GetTexture(string n) { Texture t; return _textures.TryGetValue(n, out t) ? t : null; }
-		public void SetTextureOffset(string n, Vector2 v) { Vector4 st = ST(n); SetVector(n + "_ST", new Vector4(st.x, st.y, v.x, v.y)); }
-		public Vector2 GetTextureOffset(string n) { Vector4 st = ST(n); return new Vector2(st.z, st.w); }
-		public void SetTextureScale(string n, Vector2 v) { Vector4 st = ST(n); SetVector(n + "_ST", new Vector4(v.x, v.y, st.z, st.w)); }
-		public Vector2 GetTextureScale(string n) { Vector4 st = ST(n); return new Vector2(st.x, st.y); }
-		Vector4 ST(string n) { Vector4 v; return _vectors.TryGetValue(n + "_ST", out v) ? v : new Vector4(1f, 1f, 0f, 0f); }
 
 		// Nothing is drawn; the pass is always "ready".
 		public bool SetPass(int pass) { return true; }
-		public void CopyPropertiesFromMaterial(Material m) { _colors = m._colors; _vectors = m._vectors; _floats = m._floats; _textures = m._textures; }
 	}
 }

@@ -23,11 +23,6 @@ namespace UnityEngine
 		public Vector2[] uv { get { return Copy(_uv); } set { _uv = Copy(value); } }
 		public Vector2[] uv2 { get { return Copy(_uv2); } set { _uv2 = Copy(value); } }
 		public Color[] colors { get { return Copy(_colors); } set { _colors = Copy(value); } }
-		public Color32[] colors32
-		{
-			get { Color32[] c = new Color32[_colors.Length]; for (int i = 0; i < c.Length; i++) c[i] = _colors[i]; return c; }
-			set { Color[] c = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < c.Length; i++) c[i] = value[i]; _colors = c; }
-		}
 		public int vertexCount { get { return _vertices.Length; } }
 		public Bounds bounds { get { return _bounds; } set { _bounds = value; } }
 
@@ -57,7 +52,6 @@ namespace UnityEngine
 			}
 		}
 		public int[] GetTriangles(int submesh) { return Copy(_sub[submesh]); }
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 		public void SetTriangles(int[] tris, int submesh) { SetTriangles(tris, submesh, true); }
 		public void SetTriangles(int[] tris, int submesh, bool calculateBounds)
 		{
@@ -104,8 +98,6 @@ namespace UnityEngine
 			_normals = n;
 		}
 
-		public void MarkDynamic() { }
-		public void Optimize() { }
 	}
 
 	public sealed class MeshFilter : Component

@@ -61,8 +61,6 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 
 		const float FixedStep = 0.02f; // Unity's default physics step

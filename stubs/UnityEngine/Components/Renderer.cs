@@ -19,7 +19,6 @@ namespace UnityEngine
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public bool isVisible { get { return _enabled && gameObject.activeInHierarchy; } }
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
-		public bool receiveShadows { get; set; } = true;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get { return _sortingLayerName; } set { _sortingLayerName = value ?? "Default"; } }
 		public int sortingLayerID { get { return SortingLayer.NameToID(_sortingLayerName); } set { _sortingLayerName = SortingLayer.IDToName(value); } }
@@ -95,8 +94,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		internal override Bounds LocalBounds()
 		{

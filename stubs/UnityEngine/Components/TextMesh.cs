@@ -1,8 +1,6 @@
 // Stands in for UnityEngine.TextMesh and UnityEngine.Font: a text component that holds its text and style.
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
 	public class Font : Object
 	{
 		public Font() { }
@@ -13,8 +11,6 @@ namespace UnityEngine
 		public string text { get; set; } = "Hello World";
 		public Color color { get; set; } = Color.white;
 		public int fontSize { get; set; }
-		public float characterSize { get; set; } = 1f;
-		public TextAnchor anchor { get; set; }
 		public Font font { get; set; }
 	}
 }

@@ -1,20 +1,14 @@
 // Stands in for UnityEngine.Texture, Texture2D, RenderTexture, Sprite and GUITexture: images as data (size and
 // pixels), sprites as a rectangle of a texture with its pivot and pixels per unit. Nothing is drawn.
-using System;
-
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
 	{
 		protected int _width = 100, _height = 100; // a blank placeholder is 100 x 100 pixels
 		public virtual int width { get { return _width; } set { _width = value; } }
 		public virtual int height { get { return _height; } set { _height = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -32,12 +26,6 @@ namespace UnityEngine
 			if (_pixels == null || _pixels.Length != _width * _height) _pixels = new Color[_width * _height];
 			return _pixels;
 		}
-		public Color GetPixel(int x, int y)
-		{
-			if (_width == 0 || _height == 0) return Color.clear;
-			x = Mathf.Clamp(x, 0, _width - 1); y = Mathf.Clamp(y, 0, _height - 1);
-			return Pixels()[y * _width + x];
-		}
 		public void SetPixel(int x, int y, Color c)
 		{
 			if (x < 0 || y < 0 || x >= _width || y >= _height) return;
@@ -45,16 +33,9 @@ namespace UnityEngine
 			p[y * _width + x] = c;
 			_pixels = p;
 		}
-		public Color[] GetPixels() { return (Color[])Pixels().Clone(); }
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != _width * _height) throw new ArgumentException("Array size must be at least width*height");
-			_pixels = (Color[])colors.Clone();
-		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public bool Resize(int width, int height) { _width = width; _height = height; _pixels = null; return true; }
 
 		// Takes the size from a PNG or JPEG file's header (pixels are not decoded: nothing is drawn here).
 		public bool LoadImage(byte[] data)
@@ -74,41 +55,6 @@ namespace UnityEngine
 			return true;
 		}
 		static int BE(byte[] d, int at, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | d[at + i]; return v; }
-
-		// A PNG file (8-bit RGBA) of the texture's pixels.
-		public byte[] EncodeToPNG()
-		{
-			Color[] px = Pixels();
-			var raw = new System.IO.MemoryStream();
-			using (var z = new System.IO.Compression.ZLibStream(raw, System.IO.Compression.CompressionLevel.Optimal, true))
-				for (int y = _height - 1; y >= 0; y--) // PNG rows run top to bottom, Unity's bottom to top
-				{
-					z.WriteByte(0);
-					for (int x = 0; x < _width; x++) { Color32 c = px[y * _width + x]; z.WriteByte(c.r); z.WriteByte(c.g); z.WriteByte(c.b); z.WriteByte(c.a); }
-				}
-			var png = new System.IO.MemoryStream();
-			png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-			Chunk(png, "IHDR", new byte[] { (byte)(_width >> 24), (byte)(_width >> 16), (byte)(_width >> 8), (byte)_width,
-				(byte)(_height >> 24), (byte)(_height >> 16), (byte)(_height >> 8), (byte)_height, 8, 6, 0, 0, 0 });
-			Chunk(png, "IDAT", raw.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-		static void Chunk(System.IO.Stream s, string type, byte[] data)
-		{
-			byte[] t = System.Text.Encoding.ASCII.GetBytes(type);
-			byte[] len = { (byte)(data.Length >> 24), (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length };
-			s.Write(len, 0, 4); s.Write(t, 0, 4); s.Write(data, 0, data.Length);
-			uint crc = 0xFFFFFFFF;
-			foreach (byte[] part in new[] { t, data })
-				foreach (byte b in part)
-				{
-					crc ^= b;
-					for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-				}
-			crc ^= 0xFFFFFFFF;
-			s.Write(new byte[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc }, 0, 4);
-		}
 
 		// Reads back from RenderTexture.active; nothing is rendered here, so the area reads as cleared (black).
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -162,7 +108,6 @@ namespace UnityEngine
 
 		public Texture2D texture { get { return _texture; } }
 		public Rect rect { get { return _rect; } }
-		public Rect textureRect { get { return _rect; } }
 		public Vector2 pivot { get { return _pivot; } }
 		public float pixelsPerUnit { get { return _ppu; } }
 		public Vector4 border { get { return Vector4.zero; } }
@@ -183,6 +128,5 @@ namespace UnityEngine
 	{
 		public Texture texture { get; set; }
 		public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-		public Rect pixelInset { get; set; }
 	}
 }

@@ -1,7 +1,6 @@
-// Stands in for UnityEngine.Application (+ RuntimePlatform, SystemLanguage, NetworkReachability,
-// LogType), Time, Screen (+ ScreenOrientation, SleepTimeout), SystemInfo (+ DeviceType) and
-// QualitySettings. Paths, platform and screen size are set by the host; Time is advanced by
-// EngineHost.Step.
+// Stands in for UnityEngine.Application (+ RuntimePlatform, SystemLanguage, LogType), Time,
+// Screen, SystemInfo (+ DeviceType) and QualitySettings. Paths, platform and screen size are set
+// by the host; Time is advanced by EngineHost.Step.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -11,7 +10,6 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 	public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -19,24 +17,16 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath { get; set; } = Path.GetFullPath("save");
 		public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Assets");
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static string version { get; set; } = "1.0";
-		public static string bundleIdentifier { get; set; } = "com.standin.game";
 		public static string productName { get; set; } = "Game";
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get; internal set; } = -1;
-		public static int levelCount { get { return Engine.scenes.Count; } }
 		public static bool isLoadingLevel { get; internal set; }
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, null); }
 		public static void LoadLevel(int index) { Engine.LoadLevel(index >= 0 && index < Engine.scenes.Count ? Engine.scenes[index] : "#" + index, null); }
@@ -44,7 +34,7 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(index >= 0 && index < Engine.scenes.Count ? Engine.scenes[index] : "#" + index); }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		public static void Quit() { Engine.quitRequested = true; Debug.Log("Application.Quit"); }
+		public static void Quit() { Debug.Log("Application.Quit"); }
 
 		public static event LogCallback logMessageReceived;
 		internal static void Log(string text, string stack, LogType type)
@@ -64,12 +54,8 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
-		internal static float levelLoadTime;
 		static float scale = 1f;
 		public static float timeScale
 		{
@@ -88,27 +74,15 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
 			frameCount = 0; scale = 1f; fixedDeltaTime = 0.02f;
 		}
-	}
-
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class Screen
 	{
 		public static int width { get; set; } = 720;
 		public static int height { get; set; } = 1280;
-		public static float dpi { get; set; } = 320f;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
 	}
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -123,14 +97,8 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get { return "Stand-in Device"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string operatingSystem { get { return "Android OS (stand-in)"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
-		public static bool supportsAccelerometer { get { return true; } }
 	}
 
 	public static class QualitySettings

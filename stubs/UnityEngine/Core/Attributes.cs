@@ -40,12 +40,6 @@ namespace UnityEngine
 			if (!project.TryGetValue(layerName, out i)) { i = 8 + project.Count; if (i > 31) return -1; project[layerName] = i; }
 			return i;
 		}
-		public static string LayerToName(int layer)
-		{
-			if (layer >= 0 && layer < builtIn.Length && builtIn[layer] != null) return builtIn[layer];
-			foreach (var p in project) if (p.Value == layer) return p.Key;
-			return "";
-		}
 		public static int GetMask(params string[] layerNames)
 		{
 			int m = 0;

@@ -67,7 +67,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour && go != null && !go.isAsset && !destroyed) Engine.RefreshOne((MonoBehaviour)this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledField && go != null && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour

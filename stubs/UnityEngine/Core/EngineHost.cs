@@ -53,9 +53,7 @@ namespace UnityEngine
 		public static void LoadScene(string name) { Engine.LoadNow(name); }
 
 		public static void SendApplicationPause(bool paused) { Engine.SendAll("OnApplicationPause", paused); }
-		public static void SendApplicationFocus(bool focus) { Engine.SendAll("OnApplicationFocus", focus); }
 		public static void SendApplicationQuit() { Engine.SendAll("OnApplicationQuit", null); }
-		public static bool QuitRequested { get { return Engine.quitRequested; } }
 
 		// Prefabs: objects made inside build() are assets (not in the scene, no messages) until
 		// they are instantiated.
@@ -73,8 +71,6 @@ namespace UnityEngine
 
 		// Input for the following frame(s).
 		public static void Touch(int fingerId, Vector2 position, TouchPhase phase, int tapCount = 1) { Input.FeedTouch(fingerId, position, phase, tapCount); }
-		public static void SetMouse(Vector2 position, bool button0) { Input.fedMouse = position; Input.fedButtons[0] = button0; }
-		public static void SetMouseButton(int button, bool down) { Input.fedButtons[button] = down; }
 		public static void SetKey(KeyCode key, bool down) { if (down) Input.fedKeys.Add(key); else Input.fedKeys.Remove(key); }
 		public static void SetAcceleration(Vector3 a) { Input.acceleration = a; }
 
@@ -89,7 +85,7 @@ namespace UnityEngine
 			foreach (GameObject g in Engine.Roots()) Engine.DestroyNow(g);
 			Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.invokes.Clear(); Engine.pendingDestroy.Clear();
 			Coroutines.all.Clear(); Engine.seen.Clear();
-			Engine.scenes.Clear(); Engine.setups.Clear(); Engine.pendingLoad = null; Engine.pendingOp = null; Engine.quitRequested = false; Engine.inStep = false; Engine.assetMode = false;
+			Engine.scenes.Clear(); Engine.setups.Clear(); Engine.pendingLoad = null; Engine.pendingOp = null; Engine.inStep = false; Engine.assetMode = false;
 			Application.loadedLevelName = ""; Application.loadedLevel = -1;
 			Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Resources.Reset(); LayerMask.Reset();
 			Screen.width = 720; Screen.height = 1280;
@@ -108,7 +104,7 @@ namespace UnityEngine
 		internal static Dictionary<string, Action> setups = new Dictionary<string, Action>();
 		internal static string pendingLoad;
 		internal static AsyncOperation pendingOp;
-		internal static bool inStep, assetMode, quitRequested;
+		internal static bool inStep, assetMode;
 
 		internal class Invocation { internal MonoBehaviour owner; internal string method; internal float due, rate; }
 
@@ -210,7 +206,6 @@ namespace UnityEngine
 			pendingDestroy.RemoveAll(p => !Object.Alive(p.Key));
 			Application.loadedLevelName = name;
 			Application.loadedLevel = scenes.IndexOf(name);
-			Time.levelLoadTime = Time.time;
 			try { setup(); }
 			catch (Exception e) { Debug.LogException(e); }
 			Application.isLoadingLevel = false;

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Input (+ Touch, TouchPhase, KeyCode): the touches, mouse, keys and
+// Stands in for UnityEngine.Input (+ Touch, TouchPhase, KeyCode): the touches, keys and
 // acceleration that the host feeds through EngineHost, as seen during one frame. As on a phone,
 // the first touch also works the mouse (simulateMouseWithTouches).
 using System.Collections.Generic;
@@ -31,18 +31,15 @@ namespace UnityEngine
 	{
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 		public static Vector3 acceleration { get; internal set; }
 
 		// What the host has fed for the next frame, and what this frame sees.
 		internal static List<Touch> fedTouches = new List<Touch>();
-		internal static Vector2 fedMouse;
-		internal static bool[] fedButtons = new bool[3];
 		internal static HashSet<KeyCode> fedKeys = new HashSet<KeyCode>();
 		static Touch[] frameTouches = new Touch[0];
 		static readonly Dictionary<int, Vector2> lastTouchPos = new Dictionary<int, Vector2>();
-		static bool[] buttons = new bool[3], prevButtons = new bool[3];
-		static HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>();
+		static bool[] buttons = new bool[3];
+		static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		static Vector3 mouse;
 
 		internal static void FeedTouch(int fingerId, Vector2 position, TouchPhase phase, int tapCount)
@@ -61,23 +58,21 @@ namespace UnityEngine
 			if (!multiTouchEnabled && list.Count > 1) list.RemoveRange(1, list.Count - 1);
 			frameTouches = list.ToArray();
 			fedTouches.Clear();
-			prevButtons = buttons;
-			buttons = (bool[])fedButtons.Clone();
-			mouse = fedMouse;
+			buttons = new bool[3];
+			mouse = Vector3.zero;
 			if (simulateMouseWithTouches && frameTouches.Length > 0) {
 				mouse = frameTouches[0].position;
 				buttons[0] = frameTouches[0].phase != TouchPhase.Ended && frameTouches[0].phase != TouchPhase.Canceled;
 			}
-			prevKeys = keys;
 			keys = new HashSet<KeyCode>(fedKeys);
 		}
 		internal static void EndFrame() { }
 		internal static void Reset()
 		{
 			fedTouches.Clear(); fedKeys.Clear(); lastTouchPos.Clear();
-			fedButtons = new bool[3]; buttons = new bool[3]; prevButtons = new bool[3];
-			keys = new HashSet<KeyCode>(); prevKeys = new HashSet<KeyCode>();
-			frameTouches = new Touch[0]; fedMouse = Vector2.zero; mouse = Vector3.zero;
+			buttons = new bool[3];
+			keys = new HashSet<KeyCode>();
+			frameTouches = new Touch[0]; mouse = Vector3.zero;
 			acceleration = Vector3.zero; multiTouchEnabled = true;
 		}
 
@@ -87,12 +82,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static bool GetMouseButton(int button) { return buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return buttons[button] && !prevButtons[button]; }
-		public static bool GetMouseButtonUp(int button) { return !buttons[button] && prevButtons[button]; }
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !prevKeys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && prevKeys.Contains(key); }
-		public static bool anyKey { get { return keys.Count > 0 || buttons[0] || buttons[1] || buttons[2]; } }
 	}
 }

@@ -85,7 +85,6 @@ namespace UnityEngine
 		{
 			foreach (var p in new List<KeyValuePair<string, Object>>(cache)) if (ReferenceEquals(p.Value, assetToUnload)) cache.Remove(p.Key);
 		}
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
 		internal static void Reset() { cache.Clear(); }
 	}
 }

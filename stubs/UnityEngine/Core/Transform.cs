@@ -50,17 +50,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
-		public int GetSiblingIndex() { return (object)parentField == null ? Engine.Roots().IndexOf(gameObject) : parentField.children.IndexOf(this); }
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)parentField == null) return;
-			parentField.children.Remove(this);
-			parentField.children.Insert(Mathf.Clamp(index, 0, parentField.children.Count), this);
-		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 		public Transform Find(string name)
 		{
 			Transform t = this;
@@ -72,7 +61,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string name) { return Find(name); }
 
 		// ---- local values ----
 		public Vector3 localPosition { get { return localPositionField; } set { localPositionField = value; hasChanged = true; } }
@@ -104,7 +92,6 @@ namespace UnityEngine
 				return (object)parentField == null ? m : parentField.localToWorldMatrix * m;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		// ---- conversions ----
 		public Vector3 TransformPoint(Vector3 p)
@@ -162,12 +149,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) localRotation = localRotationField * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }

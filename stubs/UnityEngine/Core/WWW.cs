@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		Task task;
@@ -49,6 +49,5 @@ namespace UnityEngine
 		public byte[] bytes { get { Poll(); return _done ? (_bytes ?? new byte[0]) : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public override bool keepWaiting { get { return !isDone; } }
-		public void Dispose() { }
 	}
 }

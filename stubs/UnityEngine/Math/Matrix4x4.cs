@@ -43,13 +43,7 @@ namespace UnityEngine
 		}
 		public float this[int row, int column] { get { return this[row + column * 4]; } set { this[row + column * 4] = value; } }
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
-		public void SetRow(int i, Vector4 r) { this[i, 0] = r.x; this[i, 1] = r.y; this[i, 2] = r.z; this[i, 3] = r.w; }
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
@@ -83,14 +77,6 @@ namespace UnityEngine
 				m10 * p.x + m11 * p.y + m12 * p.z + m13,
 				m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
-		// Direction transform (no translation).
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
 
 		public static Matrix4x4 Translate(Vector3 v) { Matrix4x4 m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
 		public static Matrix4x4 Scale(Vector3 v) { Matrix4x4 m = identity; m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; return m; }
@@ -113,16 +99,7 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
 		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left); m.m03 = -(right + left) / (right - left);
-			m.m11 = 2f / (top - bottom); m.m13 = -(top + bottom) / (top - bottom);
-			m.m22 = -2f / (zFar - zNear); m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
 		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
 			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
@@ -131,53 +108,6 @@ namespace UnityEngine
 			m.m22 = -(zFar + zNear) / (zFar - zNear); m.m23 = -2f * zFar * zNear / (zFar - zNear);
 			m.m32 = -1f;
 			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 r = new Matrix4x4();
-				for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
-				return r;
-			}
-		}
-
-		public float determinant { get { return Det(this); } }
-		static float Det(Matrix4x4 m)
-		{
-			float a = m.m22 * m.m33 - m.m23 * m.m32, b = m.m21 * m.m33 - m.m23 * m.m31, c = m.m21 * m.m32 - m.m22 * m.m31;
-			float d = m.m20 * m.m33 - m.m23 * m.m30, e = m.m20 * m.m32 - m.m22 * m.m30, f = m.m20 * m.m31 - m.m21 * m.m30;
-			return m.m00 * (m.m11 * a - m.m12 * b + m.m13 * c)
-				- m.m01 * (m.m10 * a - m.m12 * d + m.m13 * e)
-				+ m.m02 * (m.m10 * b - m.m11 * d + m.m13 * f)
-				- m.m03 * (m.m10 * c - m.m11 * e + m.m12 * f);
-		}
-
-		// General inverse by Gauss-Jordan elimination; zero when singular.
-		public Matrix4x4 inverse { get { return Inverse(this); } }
-		public static Matrix4x4 Inverse(Matrix4x4 m)
-		{
-			double[,] a = new double[4, 8];
-			for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = m[i, j]; a[i, 4 + i] = 1; }
-			for (int c = 0; c < 4; c++)
-			{
-				int p = c;
-				for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-				if (Math.Abs(a[p, c]) < 1e-12) return zero;
-				if (p != c) for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-				double inv = 1.0 / a[c, c];
-				for (int j = 0; j < 8; j++) a[c, j] *= inv;
-				for (int r = 0; r < 4; r++)
-				{
-					if (r == c || a[r, c] == 0) continue;
-					double f = a[r, c];
-					for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
-				}
-			}
-			Matrix4x4 res = new Matrix4x4();
-			for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) res[i, j] = (float)a[i, 4 + j];
-			return res;
 		}
 
 		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }

@@ -13,12 +13,8 @@ namespace UnityEngine
 		public Vector3 normal { get { return _normal; } set { _normal = value; } }
 		public float distance { get { return _distance; } set { _distance = value; } }
 
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
-		public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
 		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(_normal, p) + _distance; }
 		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
-		public bool SameSide(Vector3 a, Vector3 b) { return GetSide(a) == GetSide(b); }
-		public Vector3 ClosestPointOnPlane(Vector3 p) { return p - _normal * GetDistanceToPoint(p); }
 		public Plane flipped { get { return new Plane(-_normal, -_distance); } }
 
 		// Distance along the ray to the plane; false when parallel or behind the origin.

@@ -14,14 +14,6 @@ namespace UnityEngine
 		public static float Range(float min, float max) { return min + (max - min) * value; }
 		public static int Range(int min, int max) { return max > min ? _rng.Next(min, max) : min; }
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double a = _rng.NextDouble() * 2.0 * System.Math.PI, r = System.Math.Sqrt(_rng.NextDouble());
-				return new Vector2((float)(r * System.Math.Cos(a)), (float)(r * System.Math.Sin(a)));
-			}
-		}
 		public static Vector3 onUnitSphere
 		{
 			get
@@ -30,7 +22,6 @@ namespace UnityEngine
 				return new Vector3((float)(r * System.Math.Cos(a)), (float)(r * System.Math.Sin(a)), (float)z);
 			}
 		}
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)System.Math.Pow(_rng.NextDouble(), 1.0 / 3.0); } }
 		public static Quaternion rotation { get { return Quaternion.AngleAxis(Range(0f, 360f), onUnitSphere); } }
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return _origin; } set { _origin = value; } }
 		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return _origin + _direction * distance; }
 		public override string ToString() { return "Origin: " + _origin + ", Dir: " + _direction; }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
 		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
 		public float x { get { return _x; } set { _x = value; } }
@@ -28,7 +27,6 @@ namespace UnityEngine
 		public void Set(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-		public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
 
 		public static bool operator ==(Rect a, Rect b) { return a._x == b._x && a._y == b._y && a._w == b._w && a._h == b._h; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
