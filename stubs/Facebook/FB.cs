@@ -13,7 +13,6 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		bool Cancelled { get; }
-		string RawResult { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 
@@ -34,7 +33,6 @@ namespace Facebook.Unity
 		public OfflineResult(string error) { Error = error; Cancelled = error == null; }
 		public string Error { get; private set; }
 		public bool Cancelled { get; private set; }
-		public string RawResult { get { return Cancelled ? "{\"cancelled\":true}" : "{\"error\":\"" + Error + "\"}"; } }
 		public IDictionary<string, object> ResultDictionary
 		{
 			get { return new Dictionary<string, object> { { Cancelled ? "cancelled" : "error", Cancelled ? (object)true : Error } }; }

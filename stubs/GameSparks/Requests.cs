@@ -89,20 +89,4 @@ namespace GameSparks.Api.Requests
 		public PushRegistrationRequest() : base(".PushRegistrationRequest") { }
 		public PushRegistrationRequest SetPushId(string pushId) { request.AddString("pushId", pushId); return this; }
 	}
-
-	public class LeaderboardDataRequest : GSTypedRequest<LeaderboardDataRequest, LeaderboardDataResponse>
-	{
-		public LeaderboardDataRequest() : base(".LeaderboardDataRequest") { }
-		public LeaderboardDataRequest SetLeaderboardShortCode(string shortCode) { request.AddString("leaderboardShortCode", shortCode); return this; }
-		public LeaderboardDataRequest SetEntryCount(long entryCount) { request.AddNumber("entryCount", entryCount); return this; }
-		public LeaderboardDataRequest SetSocial(bool social) { request.AddBoolean("social", social); return this; }
-	}
-
-	public class AroundMeLeaderboardRequest : GSTypedRequest<AroundMeLeaderboardRequest, AroundMeLeaderboardResponse>
-	{
-		public AroundMeLeaderboardRequest() : base(".AroundMeLeaderboardRequest") { }
-		public AroundMeLeaderboardRequest SetLeaderboardShortCode(string shortCode) { request.AddString("leaderboardShortCode", shortCode); return this; }
-		public AroundMeLeaderboardRequest SetEntryCount(long entryCount) { request.AddNumber("entryCount", entryCount); return this; }
-		public AroundMeLeaderboardRequest SetSocial(bool social) { request.AddBoolean("social", social); return this; }
-	}
 }

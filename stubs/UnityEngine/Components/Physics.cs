@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 		internal virtual Bounds LocalBounds() { return new Bounds(); }
 		public Bounds bounds { get { return Renderer.TransformBounds(transform.localToWorldMatrix, LocalBounds()); } }
 	}
@@ -37,7 +36,6 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public Vector2 offset { get; set; }
-		public bool isTrigger { get; set; }
 		internal virtual Vector2 LocalSize() { return Vector2.zero; }
 		// World box of the shape (flat: no depth).
 		public Bounds bounds { get { return Renderer.TransformBounds(transform.localToWorldMatrix, new Bounds(offset, LocalSize())); } }

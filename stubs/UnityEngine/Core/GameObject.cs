@@ -42,7 +42,6 @@ namespace UnityEngine
 			activeSelfField = value;
 			Engine.Refresh(this);
 		}
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		// ---- components ----
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
