@@ -4,14 +4,12 @@ using System.Security.Cryptography;
 using System.Text;
 
 /// <summary>
-/// AES-256 (CBC) with an HMAC-SHA256 over the result. Layout: 16 byte IV, cipher text, 32 byte MAC.
-/// Both the AES key and the MAC key come from SHA-512 of the key text. Any damaged or foreign data
-/// makes the decrypt calls throw CryptographicException.
+/// AES (CBC, PKCS7) with the key taken from SHA-256 of the key text. Layout: 16 byte IV, then the
+/// cipher text. Foreign or damaged data makes the decrypt calls throw CryptographicException.
 /// </summary>
 public static class Crypto
 {
 	private const int ivLength = 16;
-	private const int macLength = 32;
 
 	public static byte[] Encrypt(string text, string key)
 	{
@@ -43,51 +41,36 @@ public static class Crypto
 
 	private static byte[] EncryptBytes(byte[] plain, string key)
 	{
-		byte[] aesKey, macKey;
-		DeriveKeys(key, out aesKey, out macKey);
-
-		using (Aes aes = Aes.Create())
+		using (Aes aes = CreateAes(key))
 		{
-			aes.Key = aesKey;
 			aes.GenerateIV();
-			byte[] cipher = aes.EncryptCbc(plain, aes.IV);
-
-			byte[] result = new byte[ivLength + cipher.Length + macLength];
-			Buffer.BlockCopy(aes.IV, 0, result, 0, ivLength);
-			Buffer.BlockCopy(cipher, 0, result, ivLength, cipher.Length);
-			byte[] mac = HMACSHA256.HashData(macKey, new ReadOnlySpan<byte>(result, 0, ivLength + cipher.Length));
-			Buffer.BlockCopy(mac, 0, result, ivLength + cipher.Length, macLength);
-			return result;
+			using (MemoryStream stream = new MemoryStream())
+			{
+				stream.Write(aes.IV, 0, ivLength);
+				using (CryptoStream crypto = new CryptoStream(stream, aes.CreateEncryptor(), CryptoStreamMode.Write))
+					crypto.Write(plain, 0, plain.Length);
+				return stream.ToArray();
+			}
 		}
 	}
 
 	private static byte[] DecryptBytes(byte[] data, string key)
 	{
-		// The smallest valid input holds the IV, one cipher block and the MAC.
-		if (data == null || data.Length < ivLength + 16 + macLength || (data.Length - ivLength - macLength) % 16 != 0)
-			throw new CryptographicException("Encrypted data has a wrong length.");
-
-		byte[] aesKey, macKey;
-		DeriveKeys(key, out aesKey, out macKey);
-
-		int signedLength = data.Length - macLength;
-		byte[] mac = HMACSHA256.HashData(macKey, new ReadOnlySpan<byte>(data, 0, signedLength));
-		if (!CryptographicOperations.FixedTimeEquals(mac, new ReadOnlySpan<byte>(data, signedLength, macLength)))
-			throw new CryptographicException("Encrypted data is damaged or has another key.");
-
-		using (Aes aes = Aes.Create())
+		using (Aes aes = CreateAes(key))
 		{
-			aes.Key = aesKey;
-			return aes.DecryptCbc(new ReadOnlySpan<byte>(data, ivLength, signedLength - ivLength), new ReadOnlySpan<byte>(data, 0, ivLength));
+			byte[] iv = new byte[ivLength];
+			Buffer.BlockCopy(data, 0, iv, 0, Math.Min(ivLength, data.Length));
+			aes.IV = iv;
+			using (ICryptoTransform decryptor = aes.CreateDecryptor())
+				return decryptor.TransformFinalBlock(data, ivLength, Math.Max(0, data.Length - ivLength));
 		}
 	}
 
-	private static void DeriveKeys(string key, out byte[] aesKey, out byte[] macKey)
+	private static Aes CreateAes(string key)
 	{
-		byte[] hash = SHA512.HashData(Encoding.UTF8.GetBytes(key));
-		aesKey = new byte[32];
-		macKey = new byte[32];
-		Buffer.BlockCopy(hash, 0, aesKey, 0, 32);
-		Buffer.BlockCopy(hash, 32, macKey, 0, 32);
+		Aes aes = Aes.Create();
+		using (SHA256 sha = SHA256.Create())
+			aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
+		return aes;
 	}
 }

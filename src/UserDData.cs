@@ -5,8 +5,8 @@
 /// </summary>
 public static class UserDData
 {
-	private static readonly string playerFileKey = "iSlash.PlayerFiles.Key.2016";
-	private static readonly string gameDataKey = "iSlash.GameData.Key.2016";
+	private static readonly string playerFileKey = "player-files-key";
+	private static readonly string gameDataKey = "game-data-key";
 
 	public static string GP11()
 	{
