@@ -1,4 +1,5 @@
-// One test a job (JOBS.md 24-38), each from the game's start through the host's Game scene, with
+// One test a job (gameplay: levels, cuts, hazards, win and loss, bosses, boosters, bonuses,
+// tilt, tutorials, sound, editor), each from the game's start through the host's Game scene, with
 // swipes and taps on the screen; then the rules those jobs rest on.
 using System;
 using System.Linq;

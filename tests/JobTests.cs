@@ -1,4 +1,5 @@
-// One test a job (JOBS.md 1-11), each through the game as the program starts it.
+// One test a job (start, data, saves, timers, server, downloads, rewards, notifications, achievements,
+// ads, quality), each through the game as the program starts it.
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -232,12 +233,20 @@ public class JobTests
 	{
 		GameFixture.Start();
 		Assert.False(AdManager.ShouldShowAdInLocation(AdManager.AdLocation.Map));   // no locations yet
-		SessionDataManager.Instance.CheckResponseForSessionData(Act.Answer(
-			"{\"SessionData\":{\"adLocations\":{\"Map\":{\"frequency\":2,\"firstShow\":1}},\"minSecondsBetweenAds\":0}}"));
 		var sessions = SessionDataManager.Instance;
+		sessions.CheckResponseForSessionData(Act.Answer(
+			"{\"SessionData\":{\"adLocations\":{\"Map\":{\"frequency\":2,\"firstShow\":1},\"LevelFail\":{\"frequency\":0,\"firstShow\":1}},\"minSecondsBetweenAds\":0}}"));
 		Assert.True(sessions.ShouldShowAdInLocation("Map"));
 		Assert.False(sessions.ShouldShowAdInLocation("LevelFail"));
 		Assert.False(AdManager.ShouldShowAdInLocation(AdManager.AdLocation.Map));   // the ad network has none loaded
+		sessions.DidShowAdInLocation("Map");
+		Assert.False(sessions.ShouldShowAdInLocation("Map"));
+		Assert.True(sessions.ShouldShowAdInLocation("Map"));   // every second attempt after the first show
+
+		sessions.CheckResponseForSessionData(Act.Answer("{\"SessionData\":{\"minSecondsBetweenAds\":100}}"));
+		sessions.DidShowAdInLocation("Map");
+		sessions.ShouldShowAdInLocation("Map");
+		Assert.False(sessions.ShouldShowAdInLocation("Map"));
 	}
 
 	[Fact]

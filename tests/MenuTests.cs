@@ -1,4 +1,4 @@
-// One test a job (JOBS.md 12-23: main menu, map and menus), each through the game as the program
+// One test a job (main menu, map and menus), each through the game as the program
 // starts it and taps its buttons; then the rules and branches those jobs rest on.
 using System.Linq;
 using System.Reflection;

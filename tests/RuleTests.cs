@@ -84,25 +84,6 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void AdsFollowFrequency_DisabledLocationsAndTheCooldown()
-	{
-		GameFixture.Start(menu: false);
-		var sessions = SessionDataManager.Instance;
-		sessions.CheckResponseForSessionData(Act.Answer(
-			"{\"SessionData\":{\"adLocations\":{\"Map\":{\"frequency\":2,\"firstShow\":1},\"LevelFail\":{\"frequency\":0,\"firstShow\":1}},\"minSecondsBetweenAds\":0}}"));
-		Assert.True(sessions.ShouldShowAdInLocation("Map"));
-		sessions.DidShowAdInLocation("Map");
-		Assert.False(sessions.ShouldShowAdInLocation("Map"));
-		Assert.True(sessions.ShouldShowAdInLocation("Map"));   // every second attempt after the first show
-		Assert.False(sessions.ShouldShowAdInLocation("LevelFail"));
-
-		sessions.CheckResponseForSessionData(Act.Answer("{\"SessionData\":{\"minSecondsBetweenAds\":100}}"));
-		sessions.DidShowAdInLocation("Map");
-		sessions.ShouldShowAdInLocation("Map");
-		Assert.False(sessions.ShouldShowAdInLocation("Map"));
-	}
-
-	[Fact]
 	public void ARequiredUpdateStopsDownloads_FailedOrBrokenDownloadsKeepTheData()
 	{
 		GameFixture.Start();
