@@ -328,9 +328,9 @@ public class GameplayTests
 	{
 		GameController gc = Play.Level(6);
 		Obstacle wood = gc.obstacles.Single();
-		float angle = wood.transform.localEulerAngles.z;
+		float angle = wood.transform.localRotation.eulerAngles.z;
 		EngineHost.Run(30);
-		Assert.NotEqual(angle, wood.transform.localEulerAngles.z);   // it turns on the spot
+		Assert.NotEqual(angle, wood.transform.localRotation.eulerAngles.z);   // it turns on the spot
 		Play.Cut(new Vector2(-3f, 1.2f), new Vector2(0.5f, 1.2f));   // through the wood and off the top left
 		Assert.True(gc.boundaryShape.areaPercentage < 1f);
 
@@ -550,7 +550,7 @@ public class GameplayTests
 		GameController gc = Play.Level(6);
 		Play.Cut(new Vector2(1.2f, -0.5f), new Vector2(3f, -0.5f));   // out through the iron edge at x 2
 		GameObject spark = EngineHost.AllObjects().Single(g => g.name.StartsWith("Iron Hit Anim"));
-		Assert.Equal(270f, spark.transform.localEulerAngles.z, 1);   // rightwards: -90, not 90 (from the far end)
+		Assert.Equal(270f, spark.transform.localRotation.eulerAngles.z, 1);   // rightwards: -90, not 90 (from the far end)
 		Assert.Equal(1f, gc.boundaryShape.areaPercentage);
 		Assert.Equal(GameStatus.Playing, gc.status);
 

@@ -256,9 +256,9 @@ public class JobTests
 		PlayerPrefs.SetString("QualityPreset", "Low");
 		GameFixture.Start(keepSave: true);
 		Assert.Equal(QualityManager.QualityPreset.Low, QualityManager.selectedQualityPreset);
-		Assert.Equal(0, QualitySettings.GetQualityLevel());
+		Assert.Equal(QualityManager.QualityLevel.Low, QualityManager.qualitySettings.gameQuality);
 		QualityManager.SetQualityPreset("High");
-		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Assert.Equal(QualityManager.QualityLevel.Medium, QualityManager.qualitySettings.gameQuality);
 		Assert.Equal("High", PlayerPrefs.GetString("QualityPreset"));
 
 		Data.IngestHandShakeData(new HandShakeData { valid = true, minWarnVersion = "99.0" });

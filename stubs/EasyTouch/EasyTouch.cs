@@ -13,9 +13,8 @@ using UnityEngine;
 public class ECamera
 {
 	public Camera camera;
-	public bool guiCamera;
 
-	public ECamera(Camera cam, bool gui) { camera = cam; guiCamera = gui; }
+	public ECamera(Camera cam) { camera = cam; }
 }
 
 public class Gesture
@@ -80,7 +79,7 @@ public class EasyTouch : MonoBehaviour
 
 	public static void AddCamera(Camera cam, bool guiCam)
 	{
-		cameras.Add(new ECamera(cam, guiCam));
+		cameras.Add(new ECamera(cam));
 	}
 
 	public static GameObject GetCurrentPickedObject(int fingerIndex)

@@ -14,9 +14,8 @@ namespace GoogleMobileAds.Api
 
 	public class InterstitialAd
 	{
-		public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
+		public InterstitialAd(string adUnitId) { }
 
-		public string AdUnitId { get; private set; }
 		public event EventHandler<EventArgs> AdOpened;
 		public event EventHandler<EventArgs> AdClosing;
 		public event EventHandler<EventArgs> AdClosed;

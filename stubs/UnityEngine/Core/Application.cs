@@ -103,10 +103,6 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int level = 5;
-		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 }

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Debug (log lines printed to the console through the host's log
-// output; DrawLine/DrawRay draw nothing) and Gizmos (draws nothing).
+// output; DrawLine draws nothing) and Gizmos (draws nothing).
 using System;
 
 namespace UnityEngine
@@ -20,9 +20,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 
 	public static class Gizmos

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.GameObject (and SendMessageOptions): components, activation raising
-// Awake/OnEnable/OnDisable, layer and tag, GetComponent(s)/InChildren/InParent, Find/FindWithTag,
+// Awake/OnEnable/OnDisable, layer and tag, GetComponent(s)/InChildren/InParent, Find,
 // SendMessage/BroadcastMessage/SendMessageUpwards by method name through reflection.
 using System;
 using System.Collections.Generic;
@@ -67,11 +67,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in comps) if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		public Component[] GetComponents(Type type)
 		{
 			var r = new List<Component>();
@@ -79,17 +74,7 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			Component[] all = GetComponentsInChildren(type, includeInactive);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var r = new List<Component>();
@@ -111,7 +96,6 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component[] GetComponentsInParent(Type type) { return GetComponentsInParent(type, false); }
 		public Component[] GetComponentsInParent(Type type, bool includeInactive)
 		{
 			var r = new List<Component>();
@@ -119,8 +103,6 @@ namespace UnityEngine
 				if (includeInactive || t.gameObject.activeInHierarchy) r.AddRange(t.gameObject.GetComponents(type));
 			return r.ToArray();
 		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInParent(typeof(T), includeInactive), c => (T)(object)c); }
 
 		// ---- messages ----
 		public void SendMessage(string methodName) { Send(methodName, null, false, SendMessageOptions.RequireReceiver); }
@@ -185,16 +167,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject g in Engine.objects.ToArray()) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.objects.FindAll(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 	}
 }

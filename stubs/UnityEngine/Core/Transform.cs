@@ -66,7 +66,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPositionField; } set { localPositionField = value; hasChanged = true; } }
 		public Quaternion localRotation { get { return localRotationField; } set { localRotationField = value; hasChanged = true; } }
 		public Vector3 localScale { get { return localScaleField; } set { localScaleField = value; hasChanged = true; } }
-		public Vector3 localEulerAngles { get { return localRotationField.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		// ---- world values ----
 		public Vector3 position

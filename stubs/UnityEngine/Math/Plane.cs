@@ -17,16 +17,6 @@ namespace UnityEngine
 		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
 		public Plane flipped { get { return new Plane(-_normal, -_distance); } }
 
-		// Distance along the ray to the plane; false when parallel or behind the origin.
-		public bool Raycast(Ray ray, out float enter)
-		{
-			float vdot = Vector3.Dot(ray.direction, _normal);
-			float ndot = -Vector3.Dot(ray.origin, _normal) - _distance;
-			if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
-			enter = ndot / vdot;
-			return enter > 0f;
-		}
-
 		public override string ToString() { return "(normal:" + _normal + ", distance:" + _distance.ToString("F1", System.Globalization.CultureInfo.InvariantCulture) + ")"; }
 	}
 }

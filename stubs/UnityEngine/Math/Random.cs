@@ -1,13 +1,11 @@
-// Stands in for UnityEngine.Random: a seedable generator (InitState/seed), Range with an exclusive int max and inclusive float max.
+// Stands in for UnityEngine.Random: a seedable generator (InitState), Range with an exclusive int max and inclusive float max.
 namespace UnityEngine
 {
 	public static class Random
 	{
-		static int _seed = System.Environment.TickCount;
-		static System.Random _rng = new System.Random(_seed);
+		static System.Random _rng = new System.Random();
 
-		public static void InitState(int seed) { _seed = seed; _rng = new System.Random(seed); }
-		public static int seed { get { return _seed; } set { InitState(value); } }
+		public static void InitState(int seed) { _rng = new System.Random(seed); }
 
 		// 0..1, both ends included.
 		public static float value { get { return (float)(_rng.Next(0, 0x1000001) / (double)0x1000000); } }
