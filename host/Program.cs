@@ -1,6 +1,8 @@
 // The start: plays the engine's part. It makes the game data (the editor step), builds the first
 // scene, loads the main menu and runs frames, then reads typed commands, one a line:
 //   frames N | tap NAME | swipe X1 Y1 X2 Y2 | back | pause | resume | print | quit
+//   editor N: the editor's part: opens the level editor on level N of the raw level data, draws it
+//   (OnDrawGizmosSelected) and tells the lines drawn and the triangles of the level shape's mesh
 using System;
 using System.IO;
 using System.Linq;
@@ -33,6 +35,7 @@ public static class Program
 			case "pause": EngineHost.SendApplicationPause(true); break;
 			case "resume": EngineHost.SendApplicationPause(false); break;
 			case "print": Print(); break;
+			case "editor": Editor(int.Parse(arg)); break;
 			case "quit": EngineHost.SendApplicationQuit(); return 0;
 			default: Console.WriteLine("> unknown command: " + w[0]); break;
 			}
@@ -82,6 +85,16 @@ public static class Program
 		}
 		EngineHost.Touch(0, b, TouchPhase.Ended);
 		EngineHost.Step();
+	}
+
+	/// <summary>Opens the level editor on level n and draws it as the scene view does when it is selected.</summary>
+	static void Editor(int n)
+	{
+		LevelEditor editor = LevelEditorLoader.Open(n);
+		Gizmos.lineCount = 0;
+		editor.SendMessage("OnDrawGizmosSelected");
+		Mesh mesh = editor.GetComponentInChildren<MeshFilter>().sharedMesh;
+		Console.WriteLine("> level editor, data version " + editor.version + ", level " + n + ": " + Gizmos.lineCount + " lines drawn, shape mesh of " + mesh.triangles.Length / 3 + " triangles");
 	}
 
 	/// <summary>The live objects by hierarchy, with their texts; inactive ones are left out.</summary>

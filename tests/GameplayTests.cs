@@ -393,15 +393,14 @@ public class GameplayTests
 	public void Job38_TheLevelEditorDrawsEveryShippedLevel()
 	{
 		GameFixture.Start();
-		var editor = new GameObject("Level Editor").AddComponent<LevelEditor>();
-		editor.levels.AddRange(Data.levels);
-		var shape = new GameObject("Shape", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<LevelEditorShape>();
-		var draw = typeof(LevelEditor).GetMethod("OnDrawGizmosSelected", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-		for (editor.selectedLevel = 0; editor.selectedLevel < editor.levels.Count; editor.selectedLevel++) {
-			draw.Invoke(editor, null);
-			LevelShapeData data = editor.levels[editor.selectedLevel].shape;
-			shape.DrawShape(data.points);
-			Mesh mesh = shape.GetComponent<MeshFilter>().sharedMesh;
+		for (int level = 1; level <= Config.totalLevel; level++) {
+			LevelEditor editor = LevelEditorLoader.Open(level, 0, 0);
+			Assert.Equal(Data.levelDataVersion, editor.version);
+			Gizmos.lineCount = 0;
+			editor.SendMessage("OnDrawGizmosSelected");
+			LevelShapeData data = editor.levels[level - 1].shape;
+			Assert.Equal(data.points.Count, Gizmos.lineCount);   // the closed outline, one line an edge
+			Mesh mesh = editor.GetComponentInChildren<MeshFilter>().sharedMesh;
 			float area = 0f;
 			for (int i = 0; i < mesh.triangles.Length; i += 3) {
 				Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];

@@ -15,13 +15,12 @@ public static class GameDataBuilder
 
 	public static void Build()
 	{
-		string projectPath = Path.GetFullPath(Path.Combine(Application.dataPath, ".."));
 		string outputFolder = Path.Combine(Application.dataPath, "Resources", "Data");
 		Directory.CreateDirectory(outputFolder);
 
 		foreach (string filename in dataFilenames)
 		{
-			string xmlText = File.ReadAllText(Path.Combine(projectPath, Config.rawDataPath, filename + ".xml"));
+			string xmlText = ReadRawData(filename);
 
 			// A file that does not parse throws here, so broken data is never shipped.
 			XmlDocument doc = new XmlDocument();
@@ -36,5 +35,12 @@ public static class GameDataBuilder
 			File.WriteAllBytes(Path.Combine(outputFolder, filename + ".bytes"), Crypto.Encrypt(xmlText, UserDData.GP21()));
 			Debug.Log("Game data built: " + filename);
 		}
+	}
+
+	/// <summary>The raw XML text of a data file at Config.rawDataPath.</summary>
+	public static string ReadRawData(string filename)
+	{
+		string projectPath = Path.GetFullPath(Path.Combine(Application.dataPath, ".."));
+		return File.ReadAllText(Path.Combine(projectPath, Config.rawDataPath, filename + ".xml"));
 	}
 }

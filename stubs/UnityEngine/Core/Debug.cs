@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.Debug (log lines printed to the console through the host's log
-// output; DrawLine/DrawRay draw nothing) and Gizmos (draws nothing).
+// output; DrawLine/DrawRay draw nothing) and Gizmos (draws nothing;
+// lineCount counts the lines it was asked to draw).
 using System;
 
 namespace UnityEngine
@@ -28,6 +29,7 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Color color { get; set; }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static int lineCount;
+		public static void DrawLine(Vector3 from, Vector3 to) { lineCount++; }
 	}
 }
