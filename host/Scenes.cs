@@ -14,6 +14,7 @@ public static class Scenes
 	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]> {
 		{ "MainController.waitIndicatorPrefab", new[] { typeof(WaitIndicator) } },
 		{ "PopupController.leaderboardPopupPrefab", new[] { typeof(LeaderboardPopup) } },
+		{ "LeaderboardPopup.leaderboardItemPrefab", new[] { typeof(LeaderboardItem) } },
 		{ "Map.piecePrefab", new[] { typeof(MapPiece) } },
 		{ "Map.playerAvatarPrefab", new[] { typeof(MapPlayerAvatar) } },
 		{ "TutorialMapNinjaMode.handPrefab", new[] { typeof(TutorialHand), typeof(Animator) } },

@@ -52,6 +52,7 @@ public static class GSEventManager {
 	public static void MessageSendSuccess() { if (OnMessageSendSuccess != null) OnMessageSendSuccess(); }
 	public static void MessageSendFail() { if (OnMessageSendFail != null) OnMessageSendFail(); }
 	public static void MessageSendCancel() { if (OnMessageSendCancel != null) OnMessageSendCancel(); }
+	public static void LeaderboardUpdated(string mode, int level) { if (OnLeaderboardUpdated != null) OnLeaderboardUpdated(mode, level); }
 	public static void LeaderboardUpdateFailed(string mode, int level) { if (OnLeaderboardUpdateFailed != null) OnLeaderboardUpdateFailed(mode, level); }
 	public static void FinishProcessingMessage(ISMessages.Message message) { if (OnFinishProcessingMessage != null) OnFinishProcessingMessage(message); }
 }

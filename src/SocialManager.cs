@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using Facebook.Unity;
+using GameSparks.Api.Requests;
+using GameSparks.Api.Responses;
+using GameSparks.Core;
 using Ixtefen;
 
 /// <summary>
@@ -40,6 +43,8 @@ public class SocialManager {
 
 	public List<FriendProfile> friendProfiles = new List<FriendProfile>();
 	public List<ISMessages.Message> messages = new List<ISMessages.Message>();
+	private Dictionary<int, LevelLeaderboard> casualLeaderboards = new Dictionary<int, LevelLeaderboard>();
+	private Dictionary<int, LevelLeaderboard> ninjaLeaderboards = new Dictionary<int, LevelLeaderboard>();
 	/// <summary>GMT seconds of the last messages load.</summary>
 	public long messagesLastUpdateTime;
 
@@ -118,19 +123,61 @@ public class SocialManager {
 	}
 
 	/// <summary>
-	/// The friends leaderboards are the game server's, and the build reaches no leaderboard
-	/// service: a download reports failure and no leaderboard is held.
+	/// Asks the game server for the friends board of the level in the mode: the "LevelProgress"
+	/// leaderboard, kept apart for each mode and level number of the LevelComplete event.
 	/// </summary>
 	public void DownloadLevelLeaderboard(string mode, int level) {
-		GSEventManager.LeaderboardUpdateFailed(mode, level);
+		new LeaderboardDataRequest()
+			.SetLeaderboardShortCode("LevelProgress.Mode." + mode + ".LevelNumber." + level)
+			.SetSocial(true)
+			.Send(response => OnLevelLeaderboardResponse(mode, level, response));
+	}
+
+	/// <summary>
+	/// Keeps the board for the getters. A friend on the board has completed the level, so their
+	/// highest completed level in the mode is at least this one.
+	/// </summary>
+	private void OnLevelLeaderboardResponse(string mode, int level, LeaderboardDataResponse response) {
+		if (response.HasErrors) {
+			GSEventManager.LeaderboardUpdateFailed(mode, level);
+			return;
+		}
+		bool casual = mode == LevelMode.Casual.ToString();
+		bool friendsChanged = false;
+		LevelLeaderboard leaderboard = new LevelLeaderboard();
+		foreach (_LeaderboardEntry_LevelProgress entry in new LeaderboardDataResponse_LevelProgress(new GSData(response.JSONData)).Data_LevelProgress) {
+			ScoreEntry score = new ScoreEntry();
+			score.rank = (int?)entry.Rank;
+			score.displayName = entry.UserName;
+			score.score = entry.Score ?? 0;
+			score.facebookId = entry.ExternalIds != null ? entry.ExternalIds.GetString("FB") : null;
+			leaderboard.scores.Add(score);
+
+			FriendProfile friend = friendProfiles.Find(f => f.facebookId == score.facebookId);
+			if (friend != null && (casual ? friend.hclCasual : friend.hclNinja) < level) {
+				if (casual) {
+					friend.hclCasual = level;
+				} else {
+					friend.hclNinja = level;
+				}
+				friendsChanged = true;
+			}
+		}
+		(casual ? casualLeaderboards : ninjaLeaderboards)[level] = leaderboard;
+		GSEventManager.LeaderboardUpdated(mode, level);
+		if (friendsChanged) {
+			GSEventManager.FriendsListUpdated();
+		}
 	}
 
 	public LevelLeaderboard CasualLeaderBoardForLevel(int level) {
-		return null;
+		LevelLeaderboard leaderboard;
+		return casualLeaderboards.TryGetValue(level, out leaderboard) ? leaderboard : null;
 	}
 
 	public LevelLeaderboard NinjaLeaderBoardForLevel(int level) {
-		return null;
+		LevelLeaderboard leaderboard;
+		return ninjaLeaderboards.TryGetValue(level, out leaderboard) ? leaderboard : null;
 	}
 
 	/// <summary>The "data" list of a graph answer.</summary>

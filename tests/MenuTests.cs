@@ -387,4 +387,23 @@ public class MenuTests
 		list.OnButtonStatusChanged(false);
 		Assert.All(rows, r => Assert.False(r.checkbox.isActive));
 	}
+
+	[Fact]
+	public void Leaderboard_TheServersFriendsBoardListsTheScoresAndPlacesTheFriendOnTheMap_OfflineThePanelCloses()
+	{
+		Map map = ToMap(3);
+		SocialManager.Instance.friendProfiles.Add(new SocialManager.FriendProfile { facebookId = "7", displayName = "Ann" });
+		var panel = Act.Live<PopupController>().CreateLeaderboardPopup(2);
+		Call(panel, "ShowLeaderboard");   // logged in: the panel asks the (offline) server for the board
+		var answer = (System.Collections.Generic.IDictionary<string, object>)GameSparks.Core.GSJson.From(
+			"{\"data\":[{\"rank\":1,\"userName\":\"Ann\",\"Score\":2400,\"externalIds\":{\"FB\":\"7\"}},{\"rank\":2,\"userName\":\"Me\",\"Score\":900}]}");
+		Call(SocialManager.Instance, "OnLevelLeaderboardResponse", "Casual", 2,
+			new GameSparks.Api.Responses.LeaderboardDataResponse(new GameSparks.Core.GSData(answer)));
+		Assert.Equal(new[] { "2400", "900" }, panel.GetComponentsInChildren<LeaderboardItem>().Select(i => i.labelScore.text));
+		Assert.Equal(2, SocialManager.Instance.friendProfiles[0].hclCasual);
+		var avatar = GameFixture.Get<System.Collections.Generic.List<MapPlayerAvatar>>(map, "friendsAvatars").Single();
+		Assert.Equal(2, avatar.level);
+		EngineHost.Run(60);
+		Assert.True(panel == null);   // the offline request failed: the panel closes as it did
+	}
 }

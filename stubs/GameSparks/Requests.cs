@@ -89,4 +89,11 @@ namespace GameSparks.Api.Requests
 		public PushRegistrationRequest() : base(".PushRegistrationRequest") { }
 		public PushRegistrationRequest SetPushId(string pushId) { request.AddString("pushId", pushId); return this; }
 	}
+
+	public class LeaderboardDataRequest : GSTypedRequest<LeaderboardDataRequest, LeaderboardDataResponse>
+	{
+		public LeaderboardDataRequest() : base(".LeaderboardDataRequest") { }
+		public LeaderboardDataRequest SetLeaderboardShortCode(string shortCode) { request.AddString("leaderboardShortCode", shortCode); return this; }
+		public LeaderboardDataRequest SetSocial(bool social) { request.AddBoolean("social", social); return this; }
+	}
 }

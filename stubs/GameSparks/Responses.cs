@@ -29,6 +29,7 @@ namespace GameSparks.Api.Responses
 			public long? Rank { get { return response.GetNumber("rank"); } }
 			public string UserId { get { return response.GetString("userId"); } }
 			public string UserName { get { return response.GetString("userName"); } }
+			public GSData ExternalIds { get { return response.GetGSData("externalIds"); } }
 		}
 	}
 

@@ -9,5 +9,10 @@ namespace GameSparks.Api.Responses
 		public _LeaderboardEntry_LevelProgress(GameSparks.Core.GSData data) : base(data)
 		{
 		}
+
+		public long? Score
+		{
+			get { return response.GetNumber("Score"); }
+		}
 	}
 }
