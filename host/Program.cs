@@ -93,7 +93,7 @@ public static class Program
 		LevelEditor editor = LevelEditorLoader.Open(n);
 		Gizmos.lineCount = 0;
 		editor.SendMessage("OnDrawGizmosSelected");
-		Mesh mesh = editor.GetComponentInChildren<MeshFilter>().sharedMesh;
+		Mesh mesh = editor.transform.Find("Shape").GetComponent<MeshFilter>().sharedMesh;
 		Console.WriteLine("> level editor, data version " + editor.version + ", level " + n + ": " + Gizmos.lineCount + " lines drawn, shape mesh of " + mesh.triangles.Length / 3 + " triangles");
 	}
 

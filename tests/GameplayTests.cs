@@ -401,7 +401,7 @@ public class GameplayTests
 			editor.SendMessage("OnDrawGizmosSelected");
 			LevelShapeData data = editor.levels[level - 1].shape;
 			Assert.Equal(data.points.Count, Gizmos.lineCount);   // the closed outline, one line an edge
-			Mesh mesh = editor.GetComponentInChildren<MeshFilter>().sharedMesh;
+			Mesh mesh = editor.transform.Find("Shape").GetComponent<MeshFilter>().sharedMesh;
 			float area = 0f;
 			for (int i = 0; i < mesh.triangles.Length; i += 3) {
 				Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];
