@@ -206,8 +206,8 @@ namespace iSlash
 		}
 
 		/// <summary>
-		/// Ear clipping: vertices are the outline points (z 0), triangles clockwise as seen from the
-		/// front (-z).
+		/// Vertices are the outline points (z 0), triangles (Shatter Toolkit's ear clipping) clockwise
+		/// as seen from the front (-z).
 		/// </summary>
 		public static void Triangulate(ShapePoint[] points, out Vector3[] vertices, out int[] triangles)
 		{
@@ -224,82 +224,18 @@ namespace iSlash
 
 		public static int[] Triangulate(Vector2[] polygon)
 		{
-			int count = polygon.Length;
-			List<int> result = new List<int>(count * 3);
-			if (count < 3)
+			List<Vector3> points = new List<Vector3>(polygon.Length);
+			List<int> edges = new List<int>(polygon.Length * 2);
+			for (int i = 0; i < polygon.Length; i++)
 			{
-				return result.ToArray();
+				points.Add(polygon[i]);
+				edges.Add(i);
+				edges.Add((i + 1) % polygon.Length);
 			}
-
-			float area = 0;
-			for (int i = 0, j = count - 1; i < count; j = i++)
-			{
-				area += polygon[j].x * polygon[i].y - polygon[i].x * polygon[j].y;
-			}
-			bool ccw = area > 0;
-
-			List<int> remaining = new List<int>(count);
-			for (int i = 0; i < count; i++) remaining.Add(i);
-
-			int guard = 0;
-			while (remaining.Count > 3 && guard < count * count)
-			{
-				guard++;
-				int n = remaining.Count;
-				bool clipped = false;
-
-				for (int k = 0; k < n; k++)
-				{
-					int a = remaining[(k + n - 1) % n], b = remaining[k], c = remaining[(k + 1) % n];
-					float cross = Cross(polygon[a], polygon[b], polygon[c]);
-					if (ccw ? cross <= 0 : cross >= 0) continue;
-
-					bool empty = true;
-					for (int m = 0; m < n && empty; m++)
-					{
-						int p = remaining[m];
-						if (p != a && p != b && p != c && InTriangle(polygon[p], polygon[a], polygon[b], polygon[c], ccw))
-						{
-							empty = false;
-						}
-					}
-					if (!empty) continue;
-
-					AddTriangle(result, a, b, c, ccw);
-					remaining.RemoveAt(k);
-					clipped = true;
-					break;
-				}
-
-				// A degenerate outline has no ear left: the rest is closed with a fan.
-				if (!clipped)
-				{
-					for (int k = 1; k < n - 1; k++) AddTriangle(result, remaining[0], remaining[k], remaining[k + 1], ccw);
-					return result.ToArray();
-				}
-			}
-
-			if (remaining.Count == 3) AddTriangle(result, remaining[0], remaining[1], remaining[2], ccw);
-			return result.ToArray();
-		}
-
-		static float Cross(Vector2 a, Vector2 b, Vector2 c)
-		{
-			return (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
-		}
-
-		static bool InTriangle(Vector2 p, Vector2 a, Vector2 b, Vector2 c, bool ccw)
-		{
-			float s = ccw ? 1 : -1;
-			return Cross(a, b, p) * s >= 0 && Cross(b, c, p) * s >= 0 && Cross(c, a, p) * s >= 0;
-		}
-
-		static void AddTriangle(List<int> triangles, int a, int b, int c, bool ccw)
-		{
-			// Clockwise as seen from -z is clockwise in the xy plane.
-			triangles.Add(a);
-			triangles.Add(ccw ? c : b);
-			triangles.Add(ccw ? b : c);
+			// Clockwise as seen from the front (-z) is clockwise in the xy plane.
+			int[] newEdges, triangles, triangleEdges;
+			new Triangulator(points, edges, new Vector3(0, 0, -1)).Fill(out newEdges, out triangles, out triangleEdges);
+			return triangles;
 		}
 
 		/// <summary>
