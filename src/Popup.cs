@@ -645,7 +645,7 @@ public class Popup : MonoBehaviour
         // ignore it.
         if (isButtonsEnabled && buttonClose.isActive && closeButtonVisible)
         {
-            Close();
+            On_ButtonUp(buttonClose);
         }
     }
     #endregion

@@ -163,7 +163,8 @@ public class MenuTests
 		Wire.Set(timer, "_endTime", Ixtefen.Utils.GetGMTInSeconds() - 1);   // a day later
 		EngineHost.Run(150);
 		Assert.True(Data.IsRoadblockUnlocked("R2"));
-		Back(150);
+		Back(150);   // the coin shop closes, the roadblock comes back
+		Press("Unlock", 150);
 		Assert.False(map.points[20].isDisabled);
 	}
 
@@ -237,6 +238,7 @@ public class MenuTests
 
 		Data.softCoin = 400;
 		Back(90);   // the coin shop closes, the booster popup comes back
+		Assert.NotNull(Shown<BoosterBuyPopupContent>());
 		Press("Purchase", 90);
 		Assert.Equal(100, Data.softCoin);
 		Assert.Equal(3, shield.count);
