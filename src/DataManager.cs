@@ -2159,10 +2159,10 @@ public class DataManager
 			{
 				string lastRecommended = PlayerPrefs.GetString(lastRecommendedAppVersion);
 				// The recommendation is raised again only when no warn version was stored or the
-				// stored one is older than the current warn version. This code only reads that
-				// key.
+				// stored one is older than the current warn version.
 				if(string.IsNullOrEmpty(lastRecommended) || (new Version(lastRecommended) < warnVersion))
 				{
+					PlayerPrefs.SetString(lastRecommendedAppVersion, minWarnVersion);
 					_appUpdateRecommended = true;
 					EventManager.AppUpdateRecommended();
 				}

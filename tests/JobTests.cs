@@ -262,5 +262,9 @@ public class JobTests
 		Vector3 local = popup.updateButton.transform.localPosition;
 		popup.Init(false);
 		Assert.Equal(new Vector3(-1.18f, local.y, local.z), popup.updateButton.transform.localPosition);
+
+		GameFixture.Start(keepSave: true);   // the next start's handshake recommends the same version: no prompt
+		Data.IngestHandShakeData(new HandShakeData { valid = true, minWarnVersion = "99.0" });
+		Assert.False(Data.appUpdateRecommended);
 	}
 }
