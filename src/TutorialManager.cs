@@ -116,8 +116,8 @@ public class TutorialManager : MonoBehaviour {
 		_packshot = CreatePackShot(_currentTutorialType);
 
 		dataManager.TutorialCompleted(_currentTutorialType, true);
+		LogEvent("Complete");
 
-		// Cleared before the Complete log, so that event is logged under type None.
 		_currentTutorialType = TutorialType.None;
 		_actions = null;
 		_currentAction = null;
@@ -125,8 +125,6 @@ public class TutorialManager : MonoBehaviour {
 		if (_tutorialAsset != null) {
 			_tutorialAsset.Hide(1f);
 		}
-
-		LogEvent("Complete");
 	}
 
 	private TutorialType GetTutorialType (int level, LevelMode levelMode) {

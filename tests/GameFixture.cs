@@ -51,6 +51,7 @@ public static class GameFixture
 		GameSparks.Core.GS.TestSetConnection(false, false);
 		GameSparks.Core.GS.TestClearDurableQueue();
 		Prime31.EtceteraAndroid.scheduledNotifications.Clear();
+		GameAnalyticsSDK.GameAnalytics.designEvents.Clear();
 	}
 
 	/// <summary>A private field of the game's (the tests read what the game keeps to itself).</summary>

@@ -371,6 +371,7 @@ public class GameplayTests
 		Assert.Equal(TutorialAction.TutorialActionType.Point, gc.tutorialManager.currentAction.type);   // the hand points at the bar
 		Program.Swipe(Play.Screen(Vector2.zero), Play.Screen(Vector2.zero));   // a touch anywhere ends it
 		Assert.True(Play.Until(() => Data.IsTutorialCompleted(TutorialType.Slash)));
+		Assert.Contains("Tutorial:Slash:Complete", GameAnalyticsSDK.GameAnalytics.designEvents);
 	}
 
 	[Fact]

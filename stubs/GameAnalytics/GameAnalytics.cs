@@ -1,4 +1,5 @@
-// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): takes the events, sends nothing.
+// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): takes the events, sends nothing; the design
+// events are kept in a list (designEvents).
 namespace GameAnalyticsSDK
 {
 	public class GA_Setup
@@ -17,7 +18,8 @@ namespace GameAnalyticsSDK
 		public static void NewResourceEvent(GA_Resource.GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId) { }
 		public static void NewProgressionEvent(GA_Progression.GAProgressionStatus status, string progression01, string progression02) { }
 		public static void NewProgressionEvent(GA_Progression.GAProgressionStatus status, string progression01, string progression02, int score) { }
-		public static void NewDesignEvent(string eventName) { }
+		public static readonly System.Collections.Generic.List<string> designEvents = new System.Collections.Generic.List<string>();
+		public static void NewDesignEvent(string eventName) { designEvents.Add(eventName); }
 		public static void NewDesignEvent(string eventName, float eventValue) { }
 		public static void NewErrorEvent(GA_Error.GAErrorSeverity severity, string message) { }
 	}
