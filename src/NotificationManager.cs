@@ -119,9 +119,10 @@ public class NotificationManager
 			// add local notification for energy
 			if(gainableEnergyCount < maxEnergyCount)
 			{
-				// Seconds left until refill ends; with start 1000, amount 600 and now 1300 it
-				// fires in 300 seconds.
-				long secondForAutoFillingCompletedAt = (energyItem.fillStartTime + energyItemSettings.timeCost.amount) - currentSecondsGMT;
+				// Seconds left until the refill periods for the missing energy end; with start 1000,
+				// amount 600, two periods missing and now 1300 it fires in 900 seconds.
+				InGameItemTimeCost timeCost = energyItemSettings.timeCost;
+				long secondForAutoFillingCompletedAt = (energyItem.fillStartTime + timeCost.amount * ((timeCost.maxAutoFillCount - energyItem.count + timeCost.itemCount - 1) / timeCost.itemCount)) - currentSecondsGMT;
 				// A refill that already finished or is due now schedules nothing.
 				if(secondForAutoFillingCompletedAt > 0)
 				{

@@ -179,7 +179,7 @@ public class JobTests
 		Data.ChangeInGameItemCount(Data.energyItem, 2);
 		EngineHost.SendApplicationPause(true);
 		Assert.Subset(scheduled.Select(n => n.cancelsNotificationId).ToHashSet(), new System.Collections.Generic.HashSet<int> { 4501, 4502, 4503 });
-		Assert.Contains(scheduled, n => n.cancelsNotificationId == 4500 && n.secondsFromNow > 1700);   // energy full
+		Assert.Contains(scheduled, n => n.cancelsNotificationId == 4500 && n.secondsFromNow > 5300);   // energy full: 3 of 5 missing, 1800 s each
 		EngineHost.SendApplicationPause(false);
 		Assert.Empty(scheduled);
 		EngineHost.SendApplicationQuit();
