@@ -180,7 +180,7 @@ public class JobTests
 		Data.ChangeInGameItemCount(Data.energyItem, 2);
 		EngineHost.SendApplicationPause(true);
 		Assert.Subset(scheduled.Select(n => n.cancelsNotificationId).ToHashSet(), new System.Collections.Generic.HashSet<int> { 4501, 4502, 4503 });
-		Assert.Contains(scheduled, n => n.cancelsNotificationId == 4500 && n.secondsFromNow > 1700);   // energy full
+		Assert.Contains(scheduled, n => n.cancelsNotificationId == 4500 && n.secondsFromNow > 5300);   // energy full: 3 of 5 missing, 1800 s each
 		EngineHost.SendApplicationPause(false);
 		Assert.Empty(scheduled);
 		EngineHost.SendApplicationQuit();
@@ -271,5 +271,9 @@ public class JobTests
 		Vector3 local = popup.updateButton.transform.localPosition;
 		popup.Init(false);
 		Assert.Equal(new Vector3(-1.18f, local.y, local.z), popup.updateButton.transform.localPosition);
+
+		GameFixture.Start(keepSave: true);   // the next start's handshake recommends the same version: no prompt
+		Data.IngestHandShakeData(new HandShakeData { valid = true, minWarnVersion = "99.0" });
+		Assert.False(Data.appUpdateRecommended);
 	}
 }
