@@ -143,8 +143,9 @@ public static class Wire
 	}
 
 	/// <summary>Fields the scenes leave empty: a button's receiver is set where it reports taps; a plain
-	/// button has no icon.</summary>
-	static readonly HashSet<string> leaveEmpty = new HashSet<string> { "Button.receiverGameObject", "StandardButton._iconSprite" };
+	/// button has no icon; a boss takes the scene's sound manager when it starts (a placeholder one would
+	/// wake as the sound manager's instance).</summary>
+	static readonly HashSet<string> leaveEmpty = new HashSet<string> { "Button.receiverGameObject", "StandardButton._iconSprite", "BossAnimator.soundManager" };
 
 	static bool Serialized(FieldInfo f)
 	{
