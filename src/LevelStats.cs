@@ -37,6 +37,7 @@ public class LevelStats
 
 		EventManager.OnCloudEnterScreen += OnCloudEnterScreen;
 		EventManager.OnCloudExitScreen += OnCloudExitScreen;
+		EventManager.OnGameReset += OnGameReset;
 	}
 
 	public float levelTime
@@ -169,6 +170,7 @@ public class LevelStats
 	{
 		EventManager.OnCloudEnterScreen -= OnCloudEnterScreen;
 		EventManager.OnCloudExitScreen -= OnCloudExitScreen;
+		EventManager.OnGameReset -= OnGameReset;
 
 		AnalyticsManager.LogEvent("Gameplay:Stats:Time", _levelTime);
 		AnalyticsManager.LogEvent("Gameplay:Stats:SlashCount", _slashCount);
@@ -176,6 +178,25 @@ public class LevelStats
 		AnalyticsManager.LogEvent("Gameplay:Stats:BoosterUseCount", GetTotalBoosterUseCount());
 		foreach (KeyValuePair<string, int> pair in _collidedObjects)
 			AnalyticsManager.LogEvent("Gameplay:Stats:Collided:" + pair.Key, pair.Value);
+	}
+
+	/// <summary>
+	/// A restart or a refresh starts the level over; the clouds on screen stay.
+	/// </summary>
+	private void OnGameReset()
+	{
+		_levelTime = 0f;
+		_slashCount = 0;
+		_shapePercentage = 1f;
+		_maxCombo = 0;
+		_combo = 0;
+		_collidedObjects.Clear();
+		_slicedObjects.Clear();
+		_bonusThrowCounts.Clear();
+		_bonusUseCounts.Clear();
+		_bonusMissCounts.Clear();
+		_boosterUseCounts.Clear();
+		_bossAttackCounts.Clear();
 	}
 
 	private void OnCloudEnterScreen()

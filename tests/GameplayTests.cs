@@ -196,7 +196,7 @@ public class GameplayTests
 		Play.Win();
 		Play.Tap("Next");
 		Assert.True(Play.Until(() => Act.Live<MenuController>() != null));
-		Assert.Equal(10 * stars, Data.softCoin);   // no more stars, no more coins
+		Assert.Equal(10 * Data.GetUserLevelProgress(4).stars, Data.softCoin);   // coins only for stars above the best
 		Assert.Equal(5, SceneManager.GetSceneArguments()["level_to_show"]);
 	}
 
@@ -239,6 +239,7 @@ public class GameplayTests
 		Play.Pause(p => p.btnRestart);
 		Assert.True(Play.Until(() => gc.status == GameStatus.Playing && !gc.isPaused));
 		Assert.Equal(1f, gc.boundaryShape.areaPercentage);
+		Assert.Equal(0, gc.levelStats.slashCount);   // the level's stats start over: the new try is scored alone
 		Assert.Equal(energy - 1, Data.energyItem.count);
 
 		EngineHost.SendApplicationPause(true);   // leaving the app pauses the game
