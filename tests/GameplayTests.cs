@@ -270,6 +270,18 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void Job30_ABossBeatenAfterTenSecondsStillScores()
+	{
+		Play.Level(15, 2);   // no slash target: after two cuts and ten seconds no slash or time part is left
+		EngineHost.Run(600);
+		Play.Win();
+		Assert.True(Play.Until(() => Act.Live<LevelCompletePopupContent>() != null));
+		EngineHost.Run(300);   // the score counts up
+		Assert.Equal(7500 + 500, Data.GetUserLevelProgress(15).score);   // the whole bamboo part, and a combo of the two cuts
+		Assert.Empty(Play.Errors);
+	}
+
+	[Fact]
 	public void Job31_BoosterButtonsGiveAShieldAPowerSlashAndAThunderbolt()
 	{
 		GameFixture.Start();

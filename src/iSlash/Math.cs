@@ -349,7 +349,8 @@ namespace iSlash
 		/// <summary>
 		/// The level score out of Config.maxScore: 40% for the slashes left of the level's target
 		/// (the target of the level mode), 30% for how far the shape went below the target
-		/// percentage, 20% for the time (full under 2 s a target slash, none at 10 s) and 10% for the
+		/// percentage (all of it on a boss level, which has no target and is won by beating the
+		/// boss), 20% for the time (full under 2 s a target slash, none at 10 s) and 10% for the
 		/// best combo (full at 10).
 		/// </summary>
 		public static void CalculateScore(int slashCount, float levelTime, float shapePercentage, int maxCombo, LevelSettings settings, LevelMode levelMode,
@@ -360,7 +361,7 @@ namespace iSlash
 			float targetPercent = settings.targetPercent;
 
 			score = Mathf.RoundToInt(maxScore * 0.4f * Mathf.Clamp01((targetSlash - slashCount + 1) / targetSlash));
-			bambooScore = targetPercent > 0 ? Mathf.RoundToInt(maxScore * 0.3f * Mathf.Clamp01((targetPercent - shapePercentage) / targetPercent)) : 0;
+			bambooScore = Mathf.RoundToInt(maxScore * 0.3f * (targetPercent > 0 ? Mathf.Clamp01((targetPercent - shapePercentage) / targetPercent) : 1f));
 			timeScore = Mathf.RoundToInt(maxScore * 0.2f * Mathf.Clamp01((targetSlash * 10f - levelTime) / (targetSlash * 8f)));
 			comboScore = Mathf.RoundToInt(maxScore * 0.1f * Mathf.Clamp01(maxCombo / 10f));
 		}
