@@ -4,27 +4,11 @@ using UnityEngine;
 /// Brings clouds over the board in a level with clouds: a group ("Clouds") drifts across after a
 /// random wait, and after it has left (on its own, or blown away by the dragon breath) the next one
 /// comes after another wait. At the end of a level the clouds slow down, or blow away when
-/// removeAtEndOfLevel is set.
+/// removeAtEndOfLevel is set. Speeds, scales, alphas and waits are the shipped cloud settings.
 /// </summary>
 public class CloudController : MonoBehaviour
 {
-	public Cloud.CloudSettings settings = new Cloud.CloudSettings {
-		removeAtEndOfLevel = true,
-		speed = 0.6f,
-		slowDownSpeed = 0.25f,
-		minAppearTime = 3f,
-		maxAppearTime = 8f,
-		minReappearTime = 8f,
-		maxReappearTime = 15f,
-		minAfterWindAppearTime = 15f,
-		maxAfterWindAppearTime = 25f,
-		cloudsBaseScale = 1f,
-		maxCloudScale = 1.2f,
-		minCloudScale = 0.8f,
-		motherCloudAlpha = 1f,
-		minChildCloudAlpha = 0.6f,
-		maxChildCloudAlpha = 0.9f,
-	};
+	private Cloud.CloudSettings settings;
 
 	private GameController gameController;
 	private BoundaryShape boundaryShape;
@@ -38,6 +22,7 @@ public class CloudController : MonoBehaviour
 	{
 		gameController = controller;
 		boundaryShape = shape;
+		settings = DataManager.Instance.cloudSettings;
 		appearTime = Random.Range(settings.minAppearTime, settings.maxAppearTime);
 	}
 

@@ -350,6 +350,7 @@ public class GameplayTests
 		gc = Play.Level(8, start: false);
 		Clouds clouds = null;
 		Assert.True(Play.Until(() => (clouds = UnityEngine.Object.FindObjectOfType<Clouds>()) != null, 1200));
+		Assert.Equal(0.5f, UnityEngine.Object.FindObjectsOfType<Cloud>().Max(c => c.speed));   // the shipped cloud speed
 		Assert.True(Play.Until(() => gc.levelStats.isCloudVisible, 1200));
 		Camera cam = GameController.cameraPerspective;
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Cloud>(), c => {   // seen only once a cloud is on screen
