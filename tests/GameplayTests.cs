@@ -197,7 +197,7 @@ public class GameplayTests
 		Play.Win();
 		Play.Tap("Next");
 		Assert.True(Play.Until(() => Act.Live<MenuController>() != null));
-		Assert.Equal(10 * stars, Data.softCoin);   // no more stars, no more coins
+		Assert.Equal(10 * Data.GetUserLevelProgress(4).stars, Data.softCoin);   // coins only for stars above the best
 		Assert.Equal(5, SceneManager.GetSceneArguments()["level_to_show"]);
 	}
 
@@ -240,6 +240,7 @@ public class GameplayTests
 		Play.Pause(p => p.btnRestart);
 		Assert.True(Play.Until(() => gc.status == GameStatus.Playing && !gc.isPaused));
 		Assert.Equal(1f, gc.boundaryShape.areaPercentage);
+		Assert.Equal(0, gc.levelStats.slashCount);   // the level's stats start over: the new try is scored alone
 		Assert.Equal(energy - 1, Data.energyItem.count);
 
 		EngineHost.SendApplicationPause(true);   // leaving the app pauses the game
@@ -266,6 +267,18 @@ public class GameplayTests
 		gc = Play.Level(10, 0);   // Smoke
 		Data.TutorialCompleted(TutorialType.SmokeBomb);
 		Assert.True(Play.Until(() => UnityEngine.Object.FindObjectOfType<BossSmokeBomb>() != null));
+		Assert.Empty(Play.Errors);
+	}
+
+	[Fact]
+	public void Job30_ABossBeatenAfterTenSecondsStillScores()
+	{
+		Play.Level(15, 2);   // no slash target: after two cuts and ten seconds no slash or time part is left
+		EngineHost.Run(600);
+		Play.Win();
+		Assert.True(Play.Until(() => Act.Live<LevelCompletePopupContent>() != null));
+		EngineHost.Run(300);   // the score counts up
+		Assert.Equal(7500 + 500, Data.GetUserLevelProgress(15).score);   // the whole bamboo part, and a combo of the two cuts
 		Assert.Empty(Play.Errors);
 	}
 
@@ -338,6 +351,7 @@ public class GameplayTests
 		gc = Play.Level(8, start: false);
 		Clouds clouds = null;
 		Assert.True(Play.Until(() => (clouds = UnityEngine.Object.FindObjectOfType<Clouds>()) != null, 1200));
+		Assert.Equal(0.5f, UnityEngine.Object.FindObjectsOfType<Cloud>().Max(c => c.speed));   // the shipped cloud speed
 		Assert.True(Play.Until(() => gc.levelStats.isCloudVisible, 1200));
 		Camera cam = GameController.cameraPerspective;
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Cloud>(), c => {   // seen only once a cloud is on screen
