@@ -19,7 +19,7 @@ static class Play
 
 	public static InGameItem Item(BoosterType t) { return Data.GetInGameItem(InGameItemKeys.GetBoosterKey(t)); }
 
-	/// <summary>A new player at the level: pre-boosters are used up unless kept; a booster unlock is collected.</summary>
+	/// <summary>A new player at the level, with three of each pre-booster if asked; a booster unlock is collected.</summary>
 	public static GameController Level(int level, int bossBooster = -1, bool preBoosters = false, bool start = true)
 	{
 		if (start) GameFixture.Start();
@@ -28,7 +28,7 @@ static class Play
 		Errors.Clear();
 		Random.InitState(3);
 		Data.TutorialCompleted(TutorialType.FirstBonus);   // a player who has tapped a bonus before
-		if (!preBoosters) { Data.ChangeInGameItemCount(Item(BoosterType.ExtraSlash), 0); Data.ChangeInGameItemCount(Item(BoosterType.ExtraBamboo), 0); }
+		if (preBoosters) { Data.ChangeInGameItemCount(Item(BoosterType.ExtraSlash), 3); Data.ChangeInGameItemCount(Item(BoosterType.ExtraBamboo), 3); }
 		SceneManager.LoadGame(level, bossBooster);
 		Assert.True(Until(() => {
 			if (Shows("Collect")) Program.Tap("Collect");
@@ -302,7 +302,9 @@ public class GameplayTests
 	[Fact]
 	public void Job32_OwnedPreBoostersAddSlashesAndBambooAtTheStart()
 	{
-		GameController gc = Play.Level(4, preBoosters: true);
+		GameFixture.Start();
+		Assert.Equal(0, Play.Item(BoosterType.ExtraSlash).count + Play.Item(BoosterType.ExtraBamboo).count);   // a new player has none: they unlock later
+		GameController gc = Play.Level(4, preBoosters: true, start: false);
 		Assert.Equal(4 + 3, Play.Get<int>("_remainingSlashCount"));
 		Assert.Equal(0.4f + 0.05f, Play.Get<float>("targetPercent"), 4);
 		Assert.Equal(2, Play.Item(BoosterType.ExtraSlash).count);
@@ -363,6 +365,7 @@ public class GameplayTests
 	{
 		GameController gc = Play.Level(1);
 		Assert.True(Play.Until(() => gc.isTutorialEnabled));
+		EngineHost.Run(840);   // the star moves, but stays clear of the hand's cuts
 		Play.Cut(new Vector2(-3f, -2f), new Vector2(3f, -2f));   // not the cut the hand shows
 		Assert.Equal(1f, gc.boundaryShape.areaPercentage);
 		Play.Cut(new Vector2(1f, 3f), new Vector2(1f, -3f));
@@ -371,6 +374,23 @@ public class GameplayTests
 		Assert.Equal(TutorialAction.TutorialActionType.Point, gc.tutorialManager.currentAction.type);   // the hand points at the bar
 		Program.Swipe(Play.Screen(Vector2.zero), Play.Screen(Vector2.zero));   // a touch anywhere ends it
 		Assert.True(Play.Until(() => Data.IsTutorialCompleted(TutorialType.Slash)));
+	}
+
+	[Fact]
+	public void Job36_TheIceAndBambooTutorialsShowACutThenTheBonusToTap()
+	{
+		foreach (var (level, type) in new[] { (9, TutorialType.IceBonus), (13, TutorialType.BambooStar) }) {
+			GameController gc = Play.Level(level);
+			Assert.True(Play.Until(() => gc.isTutorialEnabled));
+			Play.Cut(new Vector2(-3f, 1.2f), new Vector2(3f, 1.2f));   // the hand's cut throws the bonus
+			Bonus bonus = null;
+			Assert.True(Play.Until(() => (bonus = UnityEngine.Object.FindObjectsOfType<Bonus>().FirstOrDefault(b => b.isActive)) != null));
+			Act.Tap(bonus);
+			Assert.True(Play.Until(() => Data.IsTutorialCompleted(type)));
+			float left = gc.boundaryShape.areaPercentage;
+			Play.CutBeside(0);   // the board takes cuts again
+			Assert.True(gc.boundaryShape.areaPercentage < left);
+		}
 	}
 
 	[Fact]
@@ -553,9 +573,9 @@ public class GameplayTests
 		Assert.Equal(1f, gc.boundaryShape.areaPercentage);
 		Assert.Equal(GameStatus.Playing, gc.status);
 
-		Data.GetLevelData(6).shape.ironEdgeSettings[0].fireModeEnabled = true;   // a burning edge hurts
-		gc = Play.Level(6, start: false);
-		Play.Cut(new Vector2(1.2f, -0.5f), new Vector2(3f, -0.5f));
+		gc = Play.Level(7, start: false);   // its obstacle and iron edge burn
+		Assert.True(gc.obstacles.Single().isBurning && gc.ironEdges.Single().isBurning);
+		Play.Cut(new Vector2(1.2f, -0.5f), new Vector2(3f, -0.5f));   // a burning edge hurts
 		Assert.Equal(GameStatus.GameOver, gc.status);
 		Assert.Empty(Play.Errors);
 	}
