@@ -382,13 +382,13 @@ public class GameplayTests
 		foreach (var (level, type) in new[] { (9, TutorialType.IceBonus), (13, TutorialType.BambooStar) }) {
 			GameController gc = Play.Level(level);
 			Assert.True(Play.Until(() => gc.isTutorialEnabled));
-			Play.Cut(new Vector2(-3f, 1.2f), new Vector2(3f, 1.2f));   // the hand's cut throws the bonus
+			Play.Cut(new Vector2(-3f, 0.2f), new Vector2(3f, 0.2f));   // the hand's cut throws the bonus
 			Bonus bonus = null;
 			Assert.True(Play.Until(() => (bonus = UnityEngine.Object.FindObjectsOfType<Bonus>().FirstOrDefault(b => b.isActive)) != null));
 			Act.Tap(bonus);
 			Assert.True(Play.Until(() => Data.IsTutorialCompleted(type)));
 			float left = gc.boundaryShape.areaPercentage;
-			Play.CutBeside(0);   // the board takes cuts again
+			Play.CutBeside(2);   // the board takes cuts again
 			Assert.True(gc.boundaryShape.areaPercentage < left);
 		}
 	}
