@@ -104,16 +104,6 @@ public class TutorialData
             {
                 actions[i] = new TutorialBonusAction(Bonus.GetType(rawdata), asset);
             }
-            else if (type == "Point")
-            {
-                // Point data holds the position, and optionally the circle size (1 if not given).
-                string[] data = rawdata.Split(',');
-                actions[i] = new TutorialPointAction(new Vector2(float.Parse(data[0]), float.Parse(data[1])), data.Length > 2 ? float.Parse(data[2]) : 1f, asset);
-            }
-            else if (type == "Booster")
-            {
-                actions[i] = new TutorialBoosterAction(Booster.GetType(rawdata), asset);
-            }
         }
         return actions;
     }
