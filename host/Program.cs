@@ -1,6 +1,6 @@
 // The start: plays the engine's part. It makes the game data (the editor step), builds the first
 // scene, loads the main menu and runs frames, then reads typed commands, one a line:
-//   frames N | tap NAME | swipe X1 Y1 X2 Y2 | back | pause | resume | print | quit
+//   frames N | tap NAME | swipe X1 Y1 X2 Y2 | tilt X Y Z | back | pause | resume | print | quit
 using System;
 using System.IO;
 using System.Linq;
@@ -18,7 +18,7 @@ public static class Program
 		Scenes.First();
 		SceneManager.LoadMainMenu();
 		EngineHost.Run(60);
-		Console.WriteLine("> ready (frames N, tap NAME, swipe X1 Y1 X2 Y2, back, pause, resume, print, quit)");
+		Console.WriteLine("> ready (frames N, tap NAME, swipe X1 Y1 X2 Y2, tilt X Y Z, back, pause, resume, print, quit)");
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -29,6 +29,7 @@ public static class Program
 			case "frames": EngineHost.Run(int.Parse(arg)); break;
 			case "tap": Tap(arg); break;
 			case "swipe": Swipe(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4]))); break;
+			case "tilt": EngineHost.SetAcceleration(new Vector3(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]))); break;
 			case "back": EngineHost.SetKey(KeyCode.Escape, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Escape, false); EngineHost.Step(); break;
 			case "pause": EngineHost.SendApplicationPause(true); break;
 			case "resume": EngineHost.SendApplicationPause(false); break;
@@ -42,12 +43,13 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>Touches the screen where the live object of that name shows, through the camera that sees it.</summary>
+	/// <summary>Touches the screen where the live object of that name shows, through the camera that sees it;
+	/// a point off the screen can't be touched.</summary>
 	public static bool Tap(string name)
 	{
 		GameObject g = EngineHost.AllObjects().LastOrDefault(o => o.name == name && o.activeInHierarchy);
-		Vector2 p;
-		if (g == null || !ScreenPoint(g, out p)) { Console.WriteLine("> no live object on screen named " + name); return false; }
+		Vector2 p = Vector2.zero;
+		if (g == null || !ScreenPoint(g, out p)) { Console.WriteLine(g == null ? "> no live object named " + name : "> " + name + " is off the screen (" + p + ")"); return false; }
 		GameObject top = EasyTouch.Pick(p);
 		if (top != g) Console.WriteLine("> " + name + " at " + p + " is under " + (top != null ? top.name : "nothing"));
 		EngineHost.Touch(0, p, TouchPhase.Began);
@@ -67,7 +69,7 @@ public static class Program
 		p = Vector2.zero;
 		if (cam == null) return false;
 		p = cam.WorldToScreenPoint(world);
-		return true;
+		return p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
 	}
 
 	/// <summary>A finger down at a, moved to b over ten frames, lifted.</summary>

@@ -44,6 +44,8 @@ public static class Scenes
 	static readonly Dictionary<string, Type> keyed = new Dictionary<string, Type> {
 		{ "PowerUpShowController.prefabs", typeof(PowerUpShowAnimation) },
 		{ "BoosterButton.sprites", typeof(SpriteRenderer) },
+		{ "PreBoosterButton.sprites", typeof(SpriteRenderer) },
+		{ "LevelRewardContent.boosterSprites", typeof(SpriteRenderer) },
 	};
 
 	// Lists and arrays the code indexes: how many entries the scene holds.
@@ -57,6 +59,9 @@ public static class Scenes
 		{ "LevelCompletePopupContent.soundStars", 3 },
 		{ "BossAnimator.hits", 4 }, { "BossAnimator.heads", 4 }, { "BossAnimator.eyesClosed", 4 },
 		{ "BossAnimator.eyesLeft", 4 }, { "BossAnimator.eyesRight", 4 }, { "BossAnimator.attacks", 4 },
+		{ "RoadblockContent.avatars", 3 }, { "LevelRewardContent.icons", 3 },
+		{ "GameSoundManager.slashWrongSounds", 1 }, { "GameSoundManager.ironCollideSounds", 1 },
+		{ "GameSoundManager.bossHitSounds", 1 }, { "GameSoundManager.bossDefeatSounds", 1 },
 	};
 
 	// Buttons whose name their field does not tell.
@@ -69,6 +74,15 @@ public static class Scenes
 		{ "BossBoosterHelperPopupContent.buttonBooster_1", "BoosterPurchase1" },
 		{ "BossBoosterHelperPopupContent.buttonBooster_2", "BoosterPurchase2" },
 		{ "SettingsPopupContent.buttonLangugage", "Language" },
+		{ "EnergyBuyBasePopupContent.refillButton", "EnergyPurchase" },
+		{ "EnergyBuyBigPopupContent.slotBuyButton", "SlotPurchase" },
+		{ "EnergyBuyBigPopupContent.friendButton", "RequestEnergy" },
+		{ "PausePopupContent.btnEndGame", "End Game" },
+	};
+
+	// Placeholders the scene holds hidden until the code shows them.
+	static readonly string[] hidden = {
+		"MapPoint.stars", "LevelStartPopupContent.stars", "RoadblockContent.buttonUnlock", "AppUpdatePopupContent.cancelButton",
 	};
 
 	// The popups PopupManager builds by name, with their content class; the content's buttons
@@ -111,6 +125,7 @@ public static class Scenes
 		foreach (var p in sizes) Wire.sizes[p.Key] = p.Value;
 		foreach (var p in keyed) Wire.keyed[p.Key] = p.Value;
 		foreach (var p in buttonNames) Wire.buttonNames[p.Key] = p.Value;
+		Wire.hidden.UnionWith(hidden);
 		EngineHost.RegisterScene("Loader", Loader);
 		EngineHost.RegisterScene("Menu", Menu);
 		EngineHost.RegisterScene("Game", Game);
@@ -236,8 +251,22 @@ public static class Scenes
 		foreach (Component c in controllers) Wire.FillAll(c.gameObject, 0);
 		var board = (GameBoard)controllers[6];
 		board.energyButton.gameObject.AddComponent<Animator>();   // it plays its win and lose animations
+		Clips(board.energyButton.gameObject, "Win", "OnChangeMajorValue", "Lose", "OnMajorLoseCount");
+		Clips(((TutorialManager)controllers[4]).handPrefab, "End", "OnHandAnimDidFinish", "Tap End", "OnHandAnimDidFinish");
+		Clips(((PowerUpController)controllers[3]).timerPrefab, "Disappear", "OnDisapearAnimDidFinish");
+		Clips(((PowerUpController)controllers[3]).counterPrefab, "Disappear", "OnDisapearAnimDidFinish");
 		foreach (GameBoardButton b in board.GetComponentsInChildren<GameBoardButton>(true)) b.useBroadcast = false;   // they report to the board themselves
+		// The booster confirm bar's parts slide up with it, its buttons on the bar.
+		BoosterConfirmPopup confirm = board.confirmPopupPrefab.GetComponent<BoosterConfirmPopup>();
+		foreach (Component part in new Component[] { confirm.icon, confirm.bg.transform, confirm.buttonOk, confirm.buttonCancel }) part.transform.parent = confirm.popup.transform;
+		confirm.buttonOk.transform.localPosition = confirm.buttonCancel.transform.localPosition = new Vector3(0f, 0f, -0.5f);
 		foreach (Component c in controllers) Wire.On(c.gameObject);
+	}
+
+	/// <summary>The end events of the clips the object's Animator plays (trigger, method; each clip half a second).</summary>
+	static void Clips(GameObject g, params string[] events)
+	{
+		for (int i = 0; i < events.Length; i += 2) g.GetComponent<Animator>().events[events[i]] = (0.5f, events[i + 1]);
 	}
 
 	static GameObject MainCamera()
@@ -260,9 +289,14 @@ public static class Scenes
 		return m.gameObject;
 	}
 
+	/// <summary>The scene's one sound manager (the boss gets it too), with the effects the code plays by name.</summary>
 	static void Sound<T>() where T : SoundManager
 	{
-		Wire.On(Wire.Make<T>("Sound Manager", null, typeof(AudioSource)).gameObject);
+		T s = Wire.Make<T>("Sound Manager", null, typeof(AudioSource));
+		s.sounds = Array.ConvertAll(new[] { "Slash", "Slash Shape", "Shape Slice", "Star Collide", "Level Refresh", "New Level Unlock",
+			"Booster Unlock", "Booster Buddha", "Booster Shield Intro", "Booster Shield Break" }, n => new SoundManager.SoundItem { name = n, sound = new AudioClip { name = n } });
+		Wire.shared.Add(s);
+		Wire.On(s.gameObject);
 	}
 
 	/// <summary>The scene's AssetManager: a prefab for every name and type the code asks it for.</summary>
@@ -282,6 +316,7 @@ public static class Scenes
 			("Star Explosion", null),
 		})
 			objects.Add(new AssetManager.GameObjectAsset { name = a.Item1, obj = a.Item2 == null ? Wire.Prefab(a.Item1) : Wire.Prefab(a.Item1, a.Item2) });
+		Clips(objects.Find(o => o.name == "Tutorial Ninja Mode").obj.GetComponent<TutorialMapNinjaMode>().handPrefab, "Tap End", "OnHandAnimDidFinish");
 		// Prefabs with more than one component, or a particle child (the regeneration fx).
 		objects.Add(new AssetManager.GameObjectAsset { name = "Iron Edge", obj = Wire.Prefab("Iron Edge", typeof(IronEdge), typeof(ObstacleShape)) });
 		objects.Add(new AssetManager.GameObjectAsset { name = "Obstacle Smoke", obj = Wire.Prefab("Obstacle Smoke", typeof(ObstacleSmoke), typeof(ParticleSystem)) });
@@ -370,7 +405,10 @@ public static class Scenes
 	static GameObject PopupPrefab(string name, Type contentType, string[] buttons)
 	{
 		return EngineHost.Asset(() => {
-			GameObject content = Wire.Prefab(name + " Content", contentType);
+			// The energy shops animate their energy count on an Animator; its clips set the count's label.
+			bool energy = typeof(EnergyBuyBasePopupContent).IsAssignableFrom(contentType);
+			GameObject content = Wire.Prefab(name + " Content", energy ? new[] { contentType, typeof(Animator) } : new[] { contentType });
+			if (energy) Clips(content, "EnergyCountChanged", "UpdateEnergyCountLabel", "EnergyPurchased", "UpdateEnergyCountLabel");
 			foreach (string b in buttons)
 				if (Array.Find(content.GetComponentsInChildren<Button>(true), x => x.buttonName == b) == null)
 					Wire.AddButton(b, content.transform, content, ButtonType(contentType)).transform.localPosition = Wire.NextSlot();

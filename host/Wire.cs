@@ -31,6 +31,9 @@ public static class Wire
 	/// item for each value of the key, its GameObject fields prefabs holding that component.</summary>
 	public static readonly Dictionary<string, Type> keyed = new Dictionary<string, Type>();
 
+	/// <summary>Placeholders the scene holds hidden ("Type.field"; an array's entries too).</summary>
+	public static readonly HashSet<string> hidden = new HashSet<string>();
+
 	static int slot;
 
 	/// <summary>A new scene: no shared objects yet, and the button places start again, so a scene is
@@ -143,8 +146,8 @@ public static class Wire
 	}
 
 	/// <summary>Fields the scenes leave empty: a button's receiver is set where it reports taps; a plain
-	/// button has no icon.</summary>
-	static readonly HashSet<string> leaveEmpty = new HashSet<string> { "Button.receiverGameObject", "StandardButton._iconSprite" };
+	/// button has no icon; a tutorial hand reports to no one.</summary>
+	static readonly HashSet<string> leaveEmpty = new HashSet<string> { "Button.receiverGameObject", "StandardButton._iconSprite", "TutorialHand.receiverObject" };
 
 	static bool Serialized(FieldInfo f)
 	{
@@ -203,6 +206,7 @@ public static class Wire
 			key.SetValue(item, k);
 			foreach (FieldInfo x in it.GetFields())
 				if (x.FieldType == typeof(GameObject)) x.SetValue(item, Prefab(k + " " + x.Name, component));
+				else if (x.FieldType == typeof(Sprite)) x.SetValue(item, BlankSprite(k + " " + x.Name));
 			Fill(item, MaxDepth);
 			list.Add(item);
 		}
@@ -242,6 +246,7 @@ public static class Wire
 				if (b != null) { Tap(b, name, owner.gameObject); g.transform.localPosition = NextSlot(); }
 				FillAll(g, depth + 1);
 				if (asset) g.SetActive(true);
+				else if (hidden.Contains(owner.GetType().Name + "." + field.TrimEnd("0123456789".ToCharArray()))) g.SetActive(false);
 				return g;
 			};
 			GameObject made = asset ? EngineHost.Asset(build) : build();

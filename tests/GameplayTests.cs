@@ -82,10 +82,11 @@ static class Play
 	static PausePopupContent PausePopup { get { return Act.Live<PausePopupContent>(); } }
 	public static void Pause(Func<PausePopupContent, Button> button) { Press(() => PausePopup != null ? button(PausePopup) : null); }
 
-	/// <summary>A live object of the name; a button must also take taps.</summary>
+	/// <summary>A live object of the name on the screen; a button must also take taps.</summary>
 	public static bool Shows(string name)
 	{
-		return EngineHost.AllObjects().Any(g => g.name == name && g.activeInHierarchy && (g.GetComponent<Button>() == null || g.GetComponent<Button>().isActive));
+		Vector2 p;
+		return EngineHost.AllObjects().Any(g => g.name == name && g.activeInHierarchy && (g.GetComponent<Button>() == null || g.GetComponent<Button>().isActive) && Program.ScreenPoint(g, out p));
 	}
 }
 
@@ -265,6 +266,16 @@ public class GameplayTests
 		gc = Play.Level(10, 0);   // Smoke
 		Data.TutorialCompleted(TutorialType.SmokeBomb);
 		Assert.True(Play.Until(() => UnityEngine.Object.FindObjectOfType<BossSmokeBomb>() != null));
+		Assert.Empty(Play.Errors);
+	}
+
+	[Fact]
+	public void Bosses_AWinShowsItsPopup_DragonBreathBlowsTheSmokeAway()
+	{
+		GameController gc = Play.Level(10, 2);   // Smoke, with the strongest booster
+		gc.OnDragonBreathPowerUpUsed();
+		Play.Win();
+		Assert.True(Play.Until(() => Act.Live<LevelCompletePopupContent>() != null, 900));
 		Assert.Empty(Play.Errors);
 	}
 

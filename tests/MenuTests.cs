@@ -149,6 +149,7 @@ public class MenuTests
 	{
 		Map map = ToMap(20, false);
 		Assert.True(map.points[20].isDisabled);
+		Data.userData.RoadblockPassReceivedFromFriend(LevelMode.Casual, "R2", "friend", false);   // a friend's pass shows as an avatar
 		Assert.True(Program.Tap("Roadblock R2"));
 		EngineHost.Run(60);
 		var roadblock = Shown<RoadblockContent>();
@@ -185,6 +186,23 @@ public class MenuTests
 		Assert.NotNull(Shown<ErrorPopupContent>());
 		Assert.Equal(10, Data.hardCoin);
 		Assert.Equal(2, Data.energyItem.count);
+	}
+
+	[Fact]
+	public void EnergyShop_AnEnergyRefillWhileItIsOpenShowsOnIt_AndTheTimersGoOn()
+	{
+		ToMap();
+		Press("Energy");
+		InGameItem energy = Data.energyItem;
+		Data.userData.SetInGameItem(energy, 5, Ixtefen.Utils.GetGMTInSeconds() - 1801, true);   // an energy is due
+		Data.ChangeInGameItemCount(energy, 2);
+		EngineHost.Run(61);   // MainTimer ticks once a second
+		Assert.Equal(3, energy.count);
+		Assert.NotNull(Shown<EnergyBuyBigPopupContent>());
+		Data.userData.SetInGameItem(energy, 3, Ixtefen.Utils.GetGMTInSeconds() - 1801, true);   // half an hour on, the next one
+		Wire.Set(MainTimer.Instance.GetTimer("Energy"), "_endTime", Ixtefen.Utils.GetGMTInSeconds() - 1);
+		EngineHost.Run(61);
+		Assert.Equal(4, energy.count);
 	}
 
 	[Fact]
@@ -236,7 +254,9 @@ public class MenuTests
 		Assert.Equal(0, shield.count);
 
 		Data.softCoin = 400;
-		Back(90);   // the coin shop closes, the booster popup comes back
+		Back(90);   // the coin shop closes; the booster popup stays closed
+		Act.Tap(buttons[0]);
+		EngineHost.Run(60);
 		Press("Purchase", 90);
 		Assert.Equal(100, Data.softCoin);
 		Assert.Equal(3, shield.count);
