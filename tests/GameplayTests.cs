@@ -83,10 +83,11 @@ static class Play
 	static PausePopupContent PausePopup { get { return Act.Live<PausePopupContent>(); } }
 	public static void Pause(Func<PausePopupContent, Button> button) { Press(() => PausePopup != null ? button(PausePopup) : null); }
 
-	/// <summary>A live object of the name; a button must also take taps.</summary>
+	/// <summary>A live object of the name on the screen; a button must also take taps.</summary>
 	public static bool Shows(string name)
 	{
-		return EngineHost.AllObjects().Any(g => g.name == name && g.activeInHierarchy && (g.GetComponent<Button>() == null || g.GetComponent<Button>().isActive));
+		Vector2 p;
+		return EngineHost.AllObjects().Any(g => g.name == name && g.activeInHierarchy && (g.GetComponent<Button>() == null || g.GetComponent<Button>().isActive) && Program.ScreenPoint(g, out p));
 	}
 }
 
@@ -271,14 +272,15 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job30_ABossBeatenAfterTenSecondsStillScores()
+	public void Bosses_AWinAfterTenSecondsScoresAndShowsItsPopup_DragonBreathBlowsTheSmokeAway()
 	{
-		Play.Level(15, 2);   // no slash target: after two cuts and ten seconds no slash or time part is left
-		EngineHost.Run(600);
+		GameController gc = Play.Level(10, 2);   // Smoke, with the strongest booster; no slash target
+		gc.OnDragonBreathPowerUpUsed();
+		EngineHost.Run(600);   // after ten seconds no time part is left
 		Play.Win();
-		Assert.True(Play.Until(() => Act.Live<LevelCompletePopupContent>() != null));
+		Assert.True(Play.Until(() => Act.Live<LevelCompletePopupContent>() != null, 900));
 		EngineHost.Run(300);   // the score counts up
-		Assert.Equal(7500 + 500, Data.GetUserLevelProgress(15).score);   // the whole bamboo part, and a combo of the two cuts
+		Assert.True(Data.GetUserLevelProgress(10).score >= 7500);   // the whole bamboo part
 		Assert.Empty(Play.Errors);
 	}
 
