@@ -20,7 +20,7 @@ public static class Program
 		Scenes.First();
 		SceneManager.LoadMainMenu();
 		EngineHost.Run(60);
-		Console.WriteLine("> ready (frames N, tap NAME, swipe X1 Y1 X2 Y2, tilt X Y Z, back, pause, resume, print, quit)");
+		Console.WriteLine("> ready (frames N, tap NAME, swipe X1 Y1 X2 Y2, tilt X Y Z, back, pause, resume, print, editor N, quit)");
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -99,7 +99,7 @@ public static class Program
 		Console.WriteLine("> level editor, data version " + editor.version + ", level " + n + ": " + Gizmos.lineCount + " lines drawn, shape mesh of " + mesh.triangles.Length / 3 + " triangles");
 	}
 
-	/// <summary>The live objects by hierarchy, with their texts; inactive ones are left out.</summary>
+	/// <summary>The live objects by hierarchy, with their texts and turns; inactive ones are left out.</summary>
 	public static void Print()
 	{
 		foreach (GameObject g in EngineHost.Roots()) Print(g.transform, 0);
@@ -109,7 +109,8 @@ public static class Program
 	{
 		if (!t.gameObject.activeSelf) return;
 		var text = t.GetComponent<TextMeshPro>();
-		Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && text.text != "" ? "  \"" + text.text + "\"" : ""));
+		Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && text.text != "" ? "  \"" + text.text + "\"" : "")
+			+ (t.localRotation != Quaternion.identity ? "  turned " + t.localRotation.eulerAngles : ""));
 		foreach (Transform c in t) Print(c, depth + 1);
 	}
 }
