@@ -253,7 +253,7 @@ public static class Scenes
 		var board = (GameBoard)controllers[6];
 		board.energyButton.gameObject.AddComponent<Animator>();   // it plays its win and lose animations
 		Clips(board.energyButton.gameObject, "Win", "OnChangeMajorValue", "Lose", "OnMajorLoseCount");
-		Clips(((TutorialManager)controllers[4]).handPrefab, "End", "OnHandAnimDidFinish", "Tap End", "OnHandAnimDidFinish");
+		Clips(((TutorialManager)controllers[4]).handPrefab, "End", "OnHandAnimDidFinish", "Tap End", "OnHandAnimDidFinish", "Point End", "OnHandAnimDidFinish");
 		Clips(((PowerUpController)controllers[3]).timerPrefab, "Disappear", "OnDisapearAnimDidFinish");
 		Clips(((PowerUpController)controllers[3]).counterPrefab, "Disappear", "OnDisapearAnimDidFinish");
 		foreach (GameBoardButton b in board.GetComponentsInChildren<GameBoardButton>(true)) b.useBroadcast = false;   // they report to the board themselves
@@ -317,7 +317,7 @@ public static class Scenes
 			("Star Explosion", null),
 		})
 			objects.Add(new AssetManager.GameObjectAsset { name = a.Item1, obj = a.Item2 == null ? Wire.Prefab(a.Item1) : Wire.Prefab(a.Item1, a.Item2) });
-		Clips(objects.Find(o => o.name == "Tutorial Ninja Mode").obj.GetComponent<TutorialMapNinjaMode>().handPrefab, "Tap End", "OnHandAnimDidFinish");
+		Clips(objects.Find(o => o.name == "Tutorial Ninja Mode").obj.GetComponent<TutorialMapNinjaMode>().handPrefab, "Tap End", "OnHandAnimDidFinish", "Point End", "OnHandAnimDidFinish");
 		// Prefabs with more than one component, or a particle child (the regeneration fx).
 		objects.Add(new AssetManager.GameObjectAsset { name = "Iron Edge", obj = Wire.Prefab("Iron Edge", typeof(IronEdge), typeof(ObstacleShape)) });
 		objects.Add(new AssetManager.GameObjectAsset { name = "Obstacle Smoke", obj = Wire.Prefab("Obstacle Smoke", typeof(ObstacleSmoke), typeof(ParticleSystem)) });

@@ -322,6 +322,12 @@ public class TutorialHand : MonoBehaviour
             }
             return;
         }
+
+        // A point ends when stopped; its end event is the last one.
+        if (animType == HandAnimType.Point && !isPlaying && willDestroy)
+        {
+            Destroy(gameObject);
+        }
     }
 
     /// <summary>

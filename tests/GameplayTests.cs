@@ -392,6 +392,7 @@ public class GameplayTests
 		Program.Swipe(Play.Screen(Vector2.zero), Play.Screen(Vector2.zero));   // a touch anywhere ends it
 		Assert.True(Play.Until(() => Data.IsTutorialCompleted(TutorialType.Slash)));
 		Assert.Contains("Tutorial:Slash:Complete", GameAnalyticsSDK.GameAnalytics.designEvents);
+		Assert.True(Play.Until(() => UnityEngine.Object.FindObjectOfType<TutorialHand>() == null));   // the pointing hand goes
 	}
 
 	[Fact]
