@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Animator: holds the parameters (triggers, bools, floats, ints) and the speed.
+// Stands in for UnityEngine.Animator: holds the parameters (triggers, bools) and the speed.
 // No controller runs; the clips' end events that the scene names (events) are sent when a clip would end.
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -15,7 +15,6 @@ namespace UnityEngine
 		/// method called on the object's script that has it.</summary>
 		public Dictionary<string, (float seconds, string method)> events = new Dictionary<string, (float, string)>();
 
-		float Get(string name) { float v; return _params.TryGetValue(name, out v) ? v : 0f; }
 		void Set(string name, float v)
 		{
 			_params = _params.SetItem(name, v);
@@ -28,8 +27,5 @@ namespace UnityEngine
 		public void SetTrigger(string name) { Set(name, 1f); }
 		public void ResetTrigger(string name) { Set(name, 0f); }
 		public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
-		public void SetFloat(string name, float value) { Set(name, value); }
-		public float GetFloat(string name) { return Get(name); }
-		public void Play(string stateName) { }
 	}
 }

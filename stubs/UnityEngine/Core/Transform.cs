@@ -80,8 +80,6 @@ namespace UnityEngine
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return (object)parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		public Matrix4x4 localToWorldMatrix
@@ -107,18 +105,6 @@ namespace UnityEngine
 		}
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 v)
-		{
-			Vector3 r = localRotationField * Vector3.Scale(localScaleField, v);
-			return (object)parentField == null ? r : parentField.TransformVector(r);
-		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			if (parentField != null) v = parentField.InverseTransformVector(v);
-			Vector3 r = Quaternion.Inverse(localRotationField) * v;
-			return new Vector3(Div(r.x, localScaleField.x), Div(r.y, localScaleField.y), Div(r.z, localScaleField.z));
-		}
 
 		// ---- moves ----
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
