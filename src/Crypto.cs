@@ -59,10 +59,10 @@ public static class Crypto
 		using (Aes aes = CreateAes(key))
 		{
 			byte[] iv = new byte[ivLength];
-			Buffer.BlockCopy(data, 0, iv, 0, Math.Min(ivLength, data.Length));
+			Buffer.BlockCopy(data, 0, iv, 0, ivLength);
 			aes.IV = iv;
 			using (ICryptoTransform decryptor = aes.CreateDecryptor())
-				return decryptor.TransformFinalBlock(data, ivLength, Math.Max(0, data.Length - ivLength));
+				return decryptor.TransformFinalBlock(data, ivLength, data.Length - ivLength);
 		}
 	}
 

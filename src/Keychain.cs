@@ -13,7 +13,9 @@ public static class Keychain
 	/// </summary>
 	public static string CreateChecksumForString(string str)
 	{
-		byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(str));
+		byte[] hash;
+		using (SHA256 sha = SHA256.Create())
+			hash = sha.ComputeHash(Encoding.UTF8.GetBytes(str));
 		StringBuilder sb = new StringBuilder(hash.Length * 2);
 		foreach (byte b in hash)
 			sb.Append(b.ToString("x2"));
