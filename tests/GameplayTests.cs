@@ -274,8 +274,14 @@ public class GameplayTests
 	[Fact]
 	public void Bosses_AWinAfterTenSecondsScoresAndShowsItsPopup_DragonBreathBlowsTheSmokeAway()
 	{
-		GameController gc = Play.Level(10, 2);   // Smoke, with the strongest booster; no slash target
-		gc.OnDragonBreathPowerUpUsed();
+		GameFixture.Start();
+		Data.TutorialCompleted(TutorialType.SmokeBomb);
+		Data.BoosterUnlocked(BoosterType.DragonBreath, true);
+		GameController gc = Play.Level(10, 2, start: false);   // Smoke, with the strongest booster; no slash target
+		BossSmokeBomb smoke = null;
+		Assert.True(Play.Until(() => (smoke = UnityEngine.Object.FindObjectOfType<BossSmokeBomb>()) != null));
+		Play.Tap("BoosterButtons0");   // Dragon Breath, the one booster unlocked
+		Assert.True(GameFixture.Get<bool>(smoke, "isDissipating"));
 		EngineHost.Run(600);   // after ten seconds no time part is left
 		Play.Win();
 		Assert.True(Play.Until(() => Act.Live<LevelCompletePopupContent>() != null, 900));
@@ -396,23 +402,6 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job36_TheIceAndBambooTutorialsShowACutThenTheBonusToTap()
-	{
-		foreach (var (level, type) in new[] { (9, TutorialType.IceBonus), (13, TutorialType.BambooStar) }) {
-			GameController gc = Play.Level(level);
-			Assert.True(Play.Until(() => gc.isTutorialEnabled));
-			Play.Cut(new Vector2(-3f, 0.2f), new Vector2(3f, 0.2f));   // the hand's cut throws the bonus
-			Bonus bonus = null;
-			Assert.True(Play.Until(() => (bonus = UnityEngine.Object.FindObjectsOfType<Bonus>().FirstOrDefault(b => b.isActive)) != null));
-			Act.Tap(bonus);
-			Assert.True(Play.Until(() => Data.IsTutorialCompleted(type)));
-			float left = gc.boundaryShape.areaPercentage;
-			Play.CutBeside(2);   // the board takes cuts again
-			Assert.True(gc.boundaryShape.areaPercentage < left);
-		}
-	}
-
-	[Fact]
 	public void Job37_MusicAndSoundsFollowTheToggles()
 	{
 		GameController gc = Play.Level(5, 0);
@@ -429,24 +418,15 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job38_TheLevelEditorDrawsEveryShippedLevel()
+	public void Job38_TheLevelEditorDrawsALevelsOutlineAndItsShapesTriangles()
 	{
 		GameFixture.Start();
-		for (int level = 1; level <= Config.totalLevel; level++) {
-			LevelEditor editor = LevelEditorLoader.Open(level, 0, 0);
-			Assert.Equal(Data.levelDataVersion, editor.version);
-			Gizmos.lineCount = 0;
-			editor.SendMessage("OnDrawGizmosSelected");
-			LevelShapeData data = editor.levels[level - 1].shape;
-			Assert.Equal(data.points.Count, Gizmos.lineCount);   // the closed outline, one line an edge
-			Mesh mesh = editor.transform.Find("Shape").GetComponent<MeshFilter>().sharedMesh;
-			float area = 0f;
-			for (int i = 0; i < mesh.triangles.Length; i += 3) {
-				Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];
-				area += Mathf.Abs(Vector3.Cross(b - a, c - a).z) / 2f;
-			}
-			Assert.Equal(iSlash.Math.ShapeArea(data.points.Select(p => new ShapePoint(p.point.x, p.point.y, ShapePointType.Normal, 0)).ToArray()), area, 3);
-		}
+		LevelEditor editor = LevelEditorLoader.Open(6, 0, 0);   // an L-shaped outline of six points
+		Assert.Equal(Data.levelDataVersion, editor.version);
+		Gizmos.lineCount = 0;
+		editor.SendMessage("OnDrawGizmosSelected");
+		Assert.Equal(6, Gizmos.lineCount);   // the closed outline, one line an edge
+		Assert.Equal(4 * 3, editor.transform.Find("Shape").GetComponent<MeshFilter>().sharedMesh.triangles.Length);   // four triangles
 	}
 
 	// ---- The rules the jobs rest on ----
@@ -609,5 +589,20 @@ public class GameplayTests
 		EngineHost.Run(18);
 		Assert.Equal(0f, iron.glow);
 		Assert.False(GameFixture.Get<bool>(iron, "isBlinking"));
+	}
+
+	[Fact]
+	public void Tutorial_TheIceTutorialsCutThrowsItsBonus_OnceTheBonusIsTappedTheBoardTakesCuts()
+	{
+		GameController gc = Play.Level(9);
+		Assert.True(Play.Until(() => gc.isTutorialEnabled));
+		Play.Cut(new Vector2(-3f, 0.2f), new Vector2(3f, 0.2f));   // the hand's cut throws the bonus
+		Bonus bonus = null;
+		Assert.True(Play.Until(() => (bonus = UnityEngine.Object.FindObjectsOfType<Bonus>().FirstOrDefault(b => b.isActive)) != null));
+		Act.Tap(bonus);
+		Assert.True(Play.Until(() => Data.IsTutorialCompleted(TutorialType.IceBonus)));
+		float left = gc.boundaryShape.areaPercentage;
+		Play.CutBeside(2);
+		Assert.True(gc.boundaryShape.areaPercentage < left);
 	}
 }

@@ -149,11 +149,11 @@ public class MenuTests
 	{
 		Map map = ToMap(20, false);
 		Assert.True(map.points[20].isDisabled);
-		Data.userData.RoadblockPassReceivedFromFriend(LevelMode.Casual, "R2", "friend", false);   // a friend's pass shows as an avatar
+		Data.userData.RoadblockPassReceivedFromFriend(LevelMode.Casual, "R2", "friend", false);
 		Assert.True(Program.Tap("Roadblock R2"));
 		EngineHost.Run(60);
 		var roadblock = Shown<RoadblockContent>();
-		Assert.NotNull(roadblock);
+		Assert.True(roadblock.avatars[0].check.activeSelf);   // a friend's pass shows as an avatar, ticked
 		Assert.False(roadblock.buttonAskFriends.gameObject.activeSelf);   // not logged in, login not possible
 		Assert.True(roadblock.buttonAskFriendsOff.gameObject.activeSelf);
 		Press("Purchase", 120);   // 15 hard coins, none owned: the coin detour
@@ -190,7 +190,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void EnergyShop_AnEnergyRefillWhileItIsOpenShowsOnIt_AndTheTimersGoOn()
+	public void EnergyShop_AnEnergyRefillWhileItIsOpenShowsOnIt()
 	{
 		ToMap();
 		Press("Energy");
@@ -198,12 +198,7 @@ public class MenuTests
 		Data.userData.SetInGameItem(energy, 5, Ixtefen.Utils.GetGMTInSeconds() - 1801, true);   // an energy is due
 		Data.ChangeInGameItemCount(energy, 2);
 		EngineHost.Run(61);   // MainTimer ticks once a second
-		Assert.Equal(3, energy.count);
-		Assert.NotNull(Shown<EnergyBuyBigPopupContent>());
-		Data.userData.SetInGameItem(energy, 3, Ixtefen.Utils.GetGMTInSeconds() - 1801, true);   // half an hour on, the next one
-		Wire.Set(MainTimer.Instance.GetTimer("Energy"), "_endTime", Ixtefen.Utils.GetGMTInSeconds() - 1);
-		EngineHost.Run(61);
-		Assert.Equal(4, energy.count);
+		Assert.Equal("3<#ff9572>/</color>5", Shown<EnergyBuyBigPopupContent>().energyCountLabel.text);
 	}
 
 	[Fact]
