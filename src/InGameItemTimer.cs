@@ -2,8 +2,8 @@ using Ixtefen;
 
 /// <summary>
 /// Ends when the item's next refill period is over (fill start time plus the time cost). When time
-/// is up the listeners refill the item; while the item is still below its maximum the timer then
-/// arms itself for the next period instead of ending.
+/// is up the listeners refill the item; while the item is still below its maximum the timer runs on
+/// to the next period instead of ending.
 /// </summary>
 public class InGameItemTimer : Timer
 {
@@ -41,14 +41,21 @@ public class InGameItemTimer : Timer
 
 	protected override void TimeIsUp(long now)
 	{
-		base.TimeIsUp(now);
-
 		InGameItemSettings settings = _item.settings;
-		if (_isRunning && settings.timeCost.autoFillEnabled && _item.count < settings.maxAmount)
+		// Runs on before the listeners refill the item, so whoever hears of the refill sees the
+		// next period counting; it ends if the refill filled the item or stopped the timer.
+		if (settings.timeCost.autoFillEnabled && _item.count < settings.maxAmount)
 		{
-			_endTime = GetNextFillTime();
+			_endTime += settings.timeCost.amount;
 			_isTimeUp = false;
 		}
+
+		base.TimeIsUp(now);
+
+		if (_isRunning && settings.timeCost.autoFillEnabled && _item.count < settings.maxAmount)
+			_endTime = GetNextFillTime();
+		else
+			_isTimeUp = true;
 	}
 
 	/// <summary>

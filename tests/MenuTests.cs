@@ -190,7 +190,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void EnergyShop_AnEnergyRefillWhileItIsOpenShowsOnIt()
+	public void EnergyShop_AnEnergyRefillWhileItIsOpenShowsOnIt_AndItsTimerCountsOn()
 	{
 		ToMap();
 		Press("Energy");
@@ -198,7 +198,9 @@ public class MenuTests
 		Data.userData.SetInGameItem(energy, 5, Ixtefen.Utils.GetGMTInSeconds() - 1801, true);   // an energy is due
 		Data.ChangeInGameItemCount(energy, 2);
 		EngineHost.Run(61);   // MainTimer ticks once a second
-		Assert.Equal("3<#ff9572>/</color>5", Shown<EnergyBuyBigPopupContent>().energyCountLabel.text);
+		var shop = Shown<EnergyBuyBigPopupContent>();
+		Assert.Equal("3<#ff9572>/</color>5", shop.energyCountLabel.text);
+		Assert.StartsWith("More in 29:", shop.timeCounterLabel.text);   // counting on to the next energy
 	}
 
 	[Fact]
