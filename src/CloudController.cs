@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Brings clouds over the board in a level with clouds: a group ("Clouds") drifts across after a
-/// random wait, and after it has left (on its own, or blown away by the dragon breath) the next one
+/// random wait of play, and after it has left (on its own, or blown away by the dragon breath) the next one
 /// comes after another wait. At the end of a level the clouds slow down, or blow away when
 /// removeAtEndOfLevel is set. Speeds, scales, alphas and waits are the shipped cloud settings.
 /// </summary>
@@ -38,7 +38,8 @@ public class CloudController : MonoBehaviour
 
 	void Update()
 	{
-		if (_clouds != null || isStopped || gameController == null)
+		// The wait counts only while the level is played, not while it is still starting.
+		if (_clouds != null || isStopped || gameController == null || gameController.status != GameStatus.Playing)
 		{
 			return;
 		}

@@ -592,6 +592,27 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void Clouds_WaitForTheLevelToBePlayed_TheirTutorialThenLeavesTheGameRunning()
+	{
+		GameFixture.Start();
+		Data.BoosterUnlocked(BoosterType.Shield);
+		Data.BoosterUnlocked(BoosterType.Bomb);
+		SceneManager.LoadGame(8, -1);
+		Assert.True(Play.Until(() => Play.Shows("Collect")));   // Dragon Breath unlocked
+		EngineHost.Run(300);   // the popup left open for five seconds
+		Assert.Null(UnityEngine.Object.FindObjectOfType<Clouds>());
+		Program.Tap("Collect");
+		GameController gc = Play.Game;
+		Assert.True(Play.Until(() => gc.isTutorialEnabled, 1200));   // the clouds come: their tutorial
+		Play.Press(() => UnityEngine.Object.FindObjectsOfType<BoosterButton>().FirstOrDefault(b => b.boosterType == BoosterType.DragonBreath));
+		Assert.True(Play.Until(() => Data.IsTutorialCompleted(TutorialType.Cloud)));
+		float time = gc.levelStats.levelTime;
+		EngineHost.Run(60);
+		Assert.False(gc.isPaused);
+		Assert.True(gc.levelStats.levelTime > time);
+	}
+
+	[Fact]
 	public void Tutorial_TheIceTutorialsCutThrowsItsBonus_OnceTheBonusIsTappedTheBoardTakesCuts()
 	{
 		GameController gc = Play.Level(9);
