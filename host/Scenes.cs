@@ -264,10 +264,11 @@ public static class Scenes
 		foreach (Component c in controllers) Wire.On(c.gameObject);
 	}
 
-	/// <summary>The end events of the clips the object's Animator plays (trigger, method; each clip half a second).</summary>
+	/// <summary>The end events of the clips the object's Animator plays (trigger, method or methods in order
+	/// split by spaces; each clip half a second).</summary>
 	static void Clips(GameObject g, params string[] events)
 	{
-		for (int i = 0; i < events.Length; i += 2) g.GetComponent<Animator>().events[events[i]] = (0.5f, events[i + 1]);
+		for (int i = 0; i < events.Length; i += 2) g.GetComponent<Animator>().events[events[i]] = (0.5f, events[i + 1].Split(' '));
 	}
 
 	static GameObject MainCamera()
@@ -373,10 +374,22 @@ public static class Scenes
 		GameObject smokeBoss = Wire.Prefab("Smoke Boss", typeof(BossSmoke), typeof(BossAnimator), typeof(Animator));
 		GameObject smokeAttack = DestroyerOff(smokeBoss.GetComponent<BossSmoke>().attackPrefab);
 		DestroyerOff(smokeAttack.GetComponent<BossSmokeAttack>().smokePrefab);
+		GameObject timeBoss = Wire.Prefab("Time Boss", typeof(BossTime), typeof(BossAnimator), typeof(Animator), typeof(GameSoundPlayer));
+		GameObject ironBoss = Wire.Prefab("Iron Boss", typeof(BossIron), typeof(BossAnimator), typeof(Animator));
+		// The bosses' clips: a hit changes the head's sprite, then ends; an attack shows the attack face, its end the head
+		// again. A single attack, and the smoke boss's (nothing ends it), play to their end by themselves. Reset Idle cuts
+		// the eyes' clip.
+		const string hit = "OnChangeHitSprite OnHitAnimationDidFinish", attack = "OnAttackFaceSprite OnBackHeadSprite OnAttackAnimDidFinish";
+		foreach (GameObject boss in new[] { smokeBoss, timeBoss, ironBoss }) {
+			Clips(boss, "Hit 1", hit, "Hit 2", hit, "Hit Big 1", hit, "Hit Big 2", hit, "Look", "OnIdleAnimationDidFinish", "Close", "OnIdleAnimationDidFinish",
+				"Attack Start", "OnAttackFaceSprite", "Attack Once", attack, "Attack End", "OnBackHeadSprite OnAttackAnimDidFinish");
+			boss.GetComponent<Animator>().cuts["Reset Idle"] = new[] { "OnIdleAnimationDidFinish" };
+		}
+		Clips(smokeBoss, "Attack Start", attack);
 		Wire.Set(am, "bosses", new List<AssetManager.BossAsset> {
 			new AssetManager.BossAsset { type = BossType.Smoke, obj = smokeBoss },
-			new AssetManager.BossAsset { type = BossType.Time, obj = Wire.Prefab("Time Boss", typeof(BossTime), typeof(BossAnimator), typeof(Animator), typeof(GameSoundPlayer)) },
-			new AssetManager.BossAsset { type = BossType.Iron, obj = Wire.Prefab("Iron Boss", typeof(BossIron), typeof(BossAnimator), typeof(Animator)) },
+			new AssetManager.BossAsset { type = BossType.Time, obj = timeBoss },
+			new AssetManager.BossAsset { type = BossType.Iron, obj = ironBoss },
 		});
 		return am;
 	}
