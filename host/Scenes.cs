@@ -83,7 +83,7 @@ public static class Scenes
 
 	// Placeholders the scene holds hidden until the code shows them.
 	static readonly string[] hidden = {
-		"MapPoint.stars", "LevelStartPopupContent.stars", "RoadblockContent.buttonUnlock", "AppUpdatePopupContent.cancelButton",
+		"MapPoint.stars", "LevelStartPopupContent.stars", "RoadblockContent.buttonUnlock", "AppUpdatePopupContent.cancelButton", "LeaderboardPopup.loader",
 	};
 
 	// The popups PopupManager builds by name, with their content class; the content's buttons
@@ -93,7 +93,7 @@ public static class Scenes
 		("Soft Coin Buy", typeof(SoftCoinBuyPopupContent), new string[0]),
 		("Booster Buy", typeof(BoosterBuyPopupContent), new[] { "Purchase" }),
 		("Booster Unlock", typeof(BoosterUnlockPopupContent), new[] { "Collect" }),
-		("Energy Buy", typeof(EnergyBuyPopupContent), new[] { "EnergyPurchase", "Cancel", "Continue" }),
+		("Energy Buy", typeof(EnergyBuyPopupContent), new[] { "EnergyPurchase" }),
 		("Energy Buy Big", typeof(EnergyBuyBigPopupContent), new[] { "EnergyPurchase", "RequestEnergy", "SlotPurchase", "Watch" }),
 		("Extra Slash Buy", typeof(ExtraSlashBuyContent), new[] { "Purchase", "Skip" }),
 		("Item Buy Info", typeof(ItemBuyInfoPopupContent), new[] { "Continue" }),
@@ -175,6 +175,9 @@ public static class Scenes
 		dashboard.softCoinCell.transform.localPosition = new Vector3(1.5f, 0f, 0f);
 		FillMap(map);
 		Wire.FillAll(mapMenu.gameObject, 0);
+		// Home and Settings sit along the bottom edge, below the map's first points; the code sets their x (Messages and
+		// Invite go by Home), and places the mode buttons.
+		mapMenu.btnHome.transform.localPosition = mapMenu.btnSettings.transform.localPosition = new Vector3(0f, 0.5f - OrthoSize, -0.5f);
 		// The mode and starter pack buttons report to the map menu under the names it switches on.
 		Wire.Tap(mapMenu.btnNinjaMode.button, "NinjaMode", mapMenu.gameObject);
 		Wire.Tap(mapMenu.btnCasualMode.button, "CasualMode", mapMenu.gameObject);
