@@ -1,6 +1,6 @@
 // The start: plays the engine's part. It makes the game data (the editor step), builds the first
 // scene, loads the main menu and runs frames, then reads typed commands, one a line:
-//   frames N | tap NAME | swipe X1 Y1 X2 Y2 | tilt X Y Z | back | pause | resume | print | quit
+//   frames N | tap NAME [N] | swipe X1 Y1 X2 Y2 | tilt X Y Z | back | pause | resume | print | quit
 //   editor N: the editor's part: opens the level editor on level N of the raw level data, draws it
 //   (OnDrawGizmosSelected) and tells the lines drawn and the triangles of the level shape's mesh
 using System;
@@ -20,7 +20,7 @@ public static class Program
 		Scenes.First();
 		SceneManager.LoadMainMenu();
 		EngineHost.Run(60);
-		Console.WriteLine("> ready (frames N, tap NAME, swipe X1 Y1 X2 Y2, tilt X Y Z, back, pause, resume, print, editor N, quit)");
+		Console.WriteLine("> ready (frames N, tap NAME [N], swipe X1 Y1 X2 Y2, tilt X Y Z, back, pause, resume, print, editor N, quit)");
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -46,11 +46,14 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>Touches the screen where the live object of that name shows, through the camera that sees it;
-	/// a point off the screen can't be touched.</summary>
+	/// <summary>Touches the screen where the live object of that name shows (NAME N: the Nth of that name in
+	/// print's order), through the camera that sees it; a point off the screen can't be touched.</summary>
 	public static bool Tap(string name)
 	{
 		GameObject g = EngineHost.AllObjects().LastOrDefault(o => o.name == name && o.activeInHierarchy);
+		int sp = name.LastIndexOf(' '), n;
+		if (g == null && sp > 0 && int.TryParse(name.Substring(sp + 1), out n))
+			g = EngineHost.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(o => o.name == name.Substring(0, sp)).ElementAtOrDefault(n - 1);
 		Vector2 p = Vector2.zero;
 		if (g == null || !ScreenPoint(g, out p)) { Console.WriteLine(g == null ? "> no live object named " + name : "> " + name + " is off the screen (" + p + ")"); return false; }
 		GameObject top = EasyTouch.Pick(p);
@@ -92,11 +95,13 @@ public static class Program
 	/// <summary>Opens the level editor on level n and draws it as the scene view does when it is selected.</summary>
 	static void Editor(int n)
 	{
+		if (n < 1 || n > iSlash.Config.totalLevel) { Console.WriteLine("> no level " + n + " in the level data (1 to " + iSlash.Config.totalLevel + ")"); return; }
 		LevelEditor editor = LevelEditorLoader.Open(n);
 		Gizmos.lineCount = 0;
 		editor.SendMessage("OnDrawGizmosSelected");
 		Mesh mesh = editor.transform.Find("Shape").GetComponent<MeshFilter>().sharedMesh;
 		Console.WriteLine("> level editor, data version " + editor.version + ", level " + n + ": " + Gizmos.lineCount + " lines drawn, shape mesh of " + mesh.triangles.Length / 3 + " triangles");
+		UnityEngine.Object.DestroyImmediate(editor.gameObject);   // drawn: it leaves the scene
 	}
 
 	/// <summary>The live objects by hierarchy, with their texts and turns; inactive ones are left out.</summary>
