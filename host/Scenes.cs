@@ -83,7 +83,7 @@ public static class Scenes
 
 	// Placeholders the scene holds hidden until the code shows them.
 	static readonly string[] hidden = {
-		"MapPoint.stars", "LevelStartPopupContent.stars", "RoadblockContent.buttonUnlock", "AppUpdatePopupContent.cancelButton",
+		"MapPoint.stars", "LevelStartPopupContent.stars", "RoadblockContent.buttonUnlock", "AppUpdatePopupContent.cancelButton", "LeaderboardPopup.loader",
 	};
 
 	// The popups PopupManager builds by name, with their content class; the content's buttons
@@ -93,7 +93,7 @@ public static class Scenes
 		("Soft Coin Buy", typeof(SoftCoinBuyPopupContent), new string[0]),
 		("Booster Buy", typeof(BoosterBuyPopupContent), new[] { "Purchase" }),
 		("Booster Unlock", typeof(BoosterUnlockPopupContent), new[] { "Collect" }),
-		("Energy Buy", typeof(EnergyBuyPopupContent), new[] { "EnergyPurchase", "Cancel", "Continue" }),
+		("Energy Buy", typeof(EnergyBuyPopupContent), new[] { "EnergyPurchase" }),
 		("Energy Buy Big", typeof(EnergyBuyBigPopupContent), new[] { "EnergyPurchase", "RequestEnergy", "SlotPurchase", "Watch" }),
 		("Extra Slash Buy", typeof(ExtraSlashBuyContent), new[] { "Purchase", "Skip" }),
 		("Item Buy Info", typeof(ItemBuyInfoPopupContent), new[] { "Continue" }),
@@ -175,6 +175,9 @@ public static class Scenes
 		dashboard.softCoinCell.transform.localPosition = new Vector3(1.5f, 0f, 0f);
 		FillMap(map);
 		Wire.FillAll(mapMenu.gameObject, 0);
+		// Home and Settings sit along the bottom edge, below the map's first points; the code sets their x (Messages and
+		// Invite go by Home), and places the mode buttons.
+		mapMenu.btnHome.transform.localPosition = mapMenu.btnSettings.transform.localPosition = new Vector3(0f, 0.5f - OrthoSize, -0.5f);
 		// The mode and starter pack buttons report to the map menu under the names it switches on.
 		Wire.Tap(mapMenu.btnNinjaMode.button, "NinjaMode", mapMenu.gameObject);
 		Wire.Tap(mapMenu.btnCasualMode.button, "CasualMode", mapMenu.gameObject);
@@ -264,10 +267,11 @@ public static class Scenes
 		foreach (Component c in controllers) Wire.On(c.gameObject);
 	}
 
-	/// <summary>The end events of the clips the object's Animator plays (trigger, method; each clip half a second).</summary>
+	/// <summary>The end events of the clips the object's Animator plays (trigger, method or methods in order
+	/// split by spaces; each clip half a second).</summary>
 	static void Clips(GameObject g, params string[] events)
 	{
-		for (int i = 0; i < events.Length; i += 2) g.GetComponent<Animator>().events[events[i]] = (0.5f, events[i + 1]);
+		for (int i = 0; i < events.Length; i += 2) g.GetComponent<Animator>().events[events[i]] = (0.5f, events[i + 1].Split(' '));
 	}
 
 	static GameObject MainCamera()
@@ -373,10 +377,22 @@ public static class Scenes
 		GameObject smokeBoss = Wire.Prefab("Smoke Boss", typeof(BossSmoke), typeof(BossAnimator), typeof(Animator));
 		GameObject smokeAttack = DestroyerOff(smokeBoss.GetComponent<BossSmoke>().attackPrefab);
 		DestroyerOff(smokeAttack.GetComponent<BossSmokeAttack>().smokePrefab);
+		GameObject timeBoss = Wire.Prefab("Time Boss", typeof(BossTime), typeof(BossAnimator), typeof(Animator), typeof(GameSoundPlayer));
+		GameObject ironBoss = Wire.Prefab("Iron Boss", typeof(BossIron), typeof(BossAnimator), typeof(Animator));
+		// The bosses' clips: a hit changes the head's sprite, then ends; an attack shows the attack face, its end the head
+		// again. A single attack, and the smoke boss's (nothing ends it), play to their end by themselves. Reset Idle cuts
+		// the eyes' clip.
+		const string hit = "OnChangeHitSprite OnHitAnimationDidFinish", attack = "OnAttackFaceSprite OnBackHeadSprite OnAttackAnimDidFinish";
+		foreach (GameObject boss in new[] { smokeBoss, timeBoss, ironBoss }) {
+			Clips(boss, "Hit 1", hit, "Hit 2", hit, "Hit Big 1", hit, "Hit Big 2", hit, "Look", "OnIdleAnimationDidFinish", "Close", "OnIdleAnimationDidFinish",
+				"Attack Start", "OnAttackFaceSprite", "Attack Once", attack, "Attack End", "OnBackHeadSprite OnAttackAnimDidFinish");
+			boss.GetComponent<Animator>().cuts["Reset Idle"] = new[] { "OnIdleAnimationDidFinish" };
+		}
+		Clips(smokeBoss, "Attack Start", attack);
 		Wire.Set(am, "bosses", new List<AssetManager.BossAsset> {
 			new AssetManager.BossAsset { type = BossType.Smoke, obj = smokeBoss },
-			new AssetManager.BossAsset { type = BossType.Time, obj = Wire.Prefab("Time Boss", typeof(BossTime), typeof(BossAnimator), typeof(Animator), typeof(GameSoundPlayer)) },
-			new AssetManager.BossAsset { type = BossType.Iron, obj = Wire.Prefab("Iron Boss", typeof(BossIron), typeof(BossAnimator), typeof(Animator)) },
+			new AssetManager.BossAsset { type = BossType.Time, obj = timeBoss },
+			new AssetManager.BossAsset { type = BossType.Iron, obj = ironBoss },
 		});
 		return am;
 	}
