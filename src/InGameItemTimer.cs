@@ -41,21 +41,28 @@ public class InGameItemTimer : Timer
 
 	protected override void TimeIsUp(long now)
 	{
-		InGameItemSettings settings = _item.settings;
 		// Runs on before the listeners refill the item, so whoever hears of the refill sees the
 		// next period counting; it ends if the refill filled the item or stopped the timer.
-		if (settings.timeCost.autoFillEnabled && _item.count < settings.maxAmount)
+		if (isRefilling)
 		{
-			_endTime += settings.timeCost.amount;
+			_endTime += _item.settings.timeCost.amount;
 			_isTimeUp = false;
 		}
 
 		base.TimeIsUp(now);
 
-		if (_isRunning && settings.timeCost.autoFillEnabled && _item.count < settings.maxAmount)
+		if (_isRunning && isRefilling)
 			_endTime = GetNextFillTime();
 		else
 			_isTimeUp = true;
+	}
+
+	/// <summary>
+	/// The item fills by time and is still below its maximum.
+	/// </summary>
+	private bool isRefilling
+	{
+		get { return _item.settings.timeCost.autoFillEnabled && _item.count < _item.settings.maxAmount; }
 	}
 
 	/// <summary>
