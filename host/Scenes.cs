@@ -182,6 +182,8 @@ public static class Scenes
 		Wire.Tap(mapMenu.btnNinjaMode.button, "NinjaMode", mapMenu.gameObject);
 		Wire.Tap(mapMenu.btnCasualMode.button, "CasualMode", mapMenu.gameObject);
 		Wire.Tap(mapMenu.btnStarterPack.button, "StarterPack", mapMenu.gameObject);
+		// The code rests the starter pack holder just above the top left edge; its button hangs below the dashboard's row.
+		mapMenu.btnStarterPack.button.transform.localPosition = new Vector3(0f, -1.8f, -0.5f);
 		mapMenu.btnNinjaMode.transform.parent = mapMenu.btnCasualMode.transform.parent = mapMenu.modeButtonsContainer;
 		mapMenu.transform.localPosition = new Vector3(0f, 0f, -1f);   // the menu's buttons sit in front of the map
 		Wire.On(menu.gameObject);

@@ -267,6 +267,12 @@ public class MenuTests
 		EngineHost.Run(60);
 		Assert.NotNull(Shown<StarterPackContent>());
 		Assert.True(OfferManager.Instance.isStarterPackOfferActive);
+		Press("Close");
+		Press("Energy");   // the offer's button leaves the dashboard free
+		Assert.NotNull(Shown<EnergyBuyBigPopupContent>());
+		Press("Close");
+		Press("StarterPack");
+		Assert.NotNull(Shown<StarterPackContent>());
 		Press("Purchase");   // offline: no purchase can start
 		Assert.NotNull(Shown<ErrorPopupContent>());
 		Assert.False(Data.starterPackPurchased);
