@@ -773,6 +773,7 @@ public class BaseObstacle : MoveableObject
 		else 
 		{
 			Debug.LogWarning("Fire Material and Fire Animastion is not setted!");
+			_fireModeEnabled = false;
 		}
 	}
 	
