@@ -125,6 +125,7 @@ public class BoosterButton : GameBoardButton {
 			StopTimer();
 			
 			badge.Reset();
+			_count = -1;
 			
 			if(type == BoosterType.None) {
 				badge.Hide();
