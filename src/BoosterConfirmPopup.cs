@@ -147,6 +147,8 @@ public class BoosterConfirmPopup : MonoBehaviour
 		
 		// fire event
 		OnWillInvisible();
+		
+		HOTween.Kill(popup.transform);
 				
 		// When this tween ends, OnInvisible deactivates the popup and raises OnPopupInvisible.
 		HOTween.To(popup.transform, 0.3f, new TweenParms().Prop("position", invisiblePos).Ease(EaseType.EaseInBack).OnComplete(OnInvisible));
@@ -214,7 +216,10 @@ public class BoosterConfirmPopup : MonoBehaviour
 	
 	private void OnVisible()
 	{
-        _status = ConfirmPopupStatus.Visible;
+		if (_status == ConfirmPopupStatus.WillVisible)
+		{
+			_status = ConfirmPopupStatus.Visible;
+		}
     }
 	
 	private void OnWillInvisible()
