@@ -218,10 +218,10 @@ public class BossAnimator : MonoBehaviour
             else
             {
                 // Only the most recent queued hit is replayed. It already holds the latest health,
-                // and the remaining entries stay in the list.
+                // and the older entries are dropped.
                 int lastIndex = hitList.Count - 1;
                 Hit(hitList[lastIndex]);
-                hitList.RemoveAt(lastIndex);
+                hitList.Clear();
             }
         }
     }
