@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using iSlash;
 using UnityEngine;
@@ -66,11 +67,11 @@ public class BossIron : Boss
         {
             if (node.Name == "nearEdgeLen")
             {
-                minNearEdgeLength = float.Parse(node.InnerText);
+                minNearEdgeLength = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (node.Name == "bigEdgeSelectRation")
             {
-                bigEdgeSelectRatio = float.Parse(node.InnerText);
+                bigEdgeSelectRatio = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
         }
 
