@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -57,21 +58,21 @@ public class BossSmoke : Boss
         base.SetSettings(levelBossData, bossSettings);
         XmlNode otherXML = bossSettings.otherXML;
         // Unknown child elements are ignored; missing ones leave the setting at 0. float.Parse
-        // follows the current culture's decimal separator.
+        // uses the invariant culture's decimal separator.
         foreach (XmlNode element in otherXML.ChildNodes)
         {
             string elementName = element.Name;
             if (elementName == "smokeDur")
             {
-                smokeDuration = float.Parse(element.InnerText);
+                smokeDuration = float.Parse(element.InnerText, CultureInfo.InvariantCulture);
             }
             else if (elementName == "smokeScale")
             {
-                smokeScale = float.Parse(element.InnerText);
+                smokeScale = float.Parse(element.InnerText, CultureInfo.InvariantCulture);
             }
             else if (elementName == "dragonBreathBreak")
             {
-                dragonBreathBreakTime = float.Parse(element.InnerText);
+                dragonBreathBreakTime = float.Parse(element.InnerText, CultureInfo.InvariantCulture);
             }
         }
     }
