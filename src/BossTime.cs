@@ -66,7 +66,7 @@ public class BossTime : Boss
         {
             if (element.Name == "comboDelay")
             {
-                comboDelay = float.Parse(element.InnerText);
+                comboDelay = float.Parse(element.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
