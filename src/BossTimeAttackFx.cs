@@ -39,6 +39,7 @@ public class BossTimeAttackFx : MonoBehaviour
             ring.Play();
         }
 
+        Holoville.HOTween.HOTween.Kill(bg);
         bgColor.a = 0f;
         bg.color = bgColor;
         bgColor.a = 0.6f;
