@@ -360,10 +360,9 @@ public class BoundaryShape : DynamicShape
 			// The materials array must hold at least mesh.subMeshCount entries, or this indexing
 			// throws.
 			materials[i].SetPass(0);
-			// Each triangle index list is fed to GL.QUADS, so the vertices are consumed four at a
-			// time. A triangle list whose length is not a multiple of four will not match the
-			// quads that GL draws.
-			GL.Begin(GL.QUADS);
+			// Each triangle index list is fed to GL.TRIANGLES, so the vertices are consumed three
+			// at a time.
+			GL.Begin(GL.TRIANGLES);
 
 			int[] ts = mesh.GetTriangles(i);
 

@@ -4,7 +4,7 @@ namespace UnityEngine
 {
 	public static class GL
 	{
-		public const int QUADS = 7;
+		public const int TRIANGLES = 4;
 
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 		public static void PushMatrix() { }
