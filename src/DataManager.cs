@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using iSlash;
@@ -639,6 +640,9 @@ public class DataManager
 		// no change.
 		if(cost.cost > 0)
 		{
+			if(item.settings.maxAmount > 0 && item.count >= item.settings.maxAmount)
+				return false;
+			
 			if(cost.coinType == CoinType.Hard)
 			{
 				if(cost.cost <= _userData.hardCoin)
@@ -2055,28 +2059,28 @@ public class DataManager
 
 			if (name == "speed")
 			{
-				_cloudSettings.speed = float.Parse(o.InnerText);
+				_cloudSettings.speed = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "slowDownSpeed")
 			{
-				_cloudSettings.slowDownSpeed = float.Parse(o.InnerText);
+				_cloudSettings.slowDownSpeed = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "cloudsBaseScale")
 			{
-				_cloudSettings.cloudsBaseScale = float.Parse(o.InnerText);
+				_cloudSettings.cloudsBaseScale = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "maxCloudScale")
 			{
-				_cloudSettings.maxCloudScale = float.Parse(o.InnerText);
+				_cloudSettings.maxCloudScale = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "minCloudScale")
 			{
-				_cloudSettings.minCloudScale = float.Parse(o.InnerText);
+				_cloudSettings.minCloudScale = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "motherCloudAlpha")
 			{
-				_cloudSettings.motherCloudAlpha = float.Parse(o.InnerText);
+				_cloudSettings.motherCloudAlpha = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "minChildCloudAlpha")
 			{
-				_cloudSettings.minChildCloudAlpha = float.Parse(o.InnerText);
+				_cloudSettings.minChildCloudAlpha = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "maxChildCloudAlpha")
 			{
-				_cloudSettings.maxChildCloudAlpha = float.Parse(o.InnerText);
+				_cloudSettings.maxChildCloudAlpha = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "removeEndOfLevel")
 			{
 				removeAtEndNode = o;
@@ -2106,22 +2110,22 @@ public class DataManager
 			
 			if (name == "minAppearTime")
 			{
-				settings.minAppearTime = float.Parse(o.InnerText);
+				settings.minAppearTime = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "maxAppearTime")
 			{
-				settings.maxAppearTime = float.Parse(o.InnerText);
+				settings.maxAppearTime = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "minReappearTime")
 			{
-				settings.minReappearTime = float.Parse(o.InnerText);
+				settings.minReappearTime = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "maxReappearTime")
 			{
-				settings.maxReappearTime = float.Parse(o.InnerText);
+				settings.maxReappearTime = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "minAfterWindAppearTime")
 			{
-				settings.minAfterWindAppearTime = float.Parse(o.InnerText);
+				settings.minAfterWindAppearTime = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			} else if (name == "maxAfterWindAppearTime")
 			{
-				settings.maxAfterWindAppearTime = float.Parse(o.InnerText);
+				settings.maxAfterWindAppearTime = float.Parse(o.InnerText, CultureInfo.InvariantCulture);
 			}
 			
 		}

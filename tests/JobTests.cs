@@ -1,5 +1,6 @@
 // One test a job (start, data, saves, timers, server, downloads, rewards, notifications, achievements,
 // ads, quality), each through the game as the program starts it.
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -48,6 +49,17 @@ public class JobTests
 		Assert.Equal("whale", Data.userData.segments["spender"]);
 		Assert.Equal(1, reloads);
 		Assert.Equal(20, Data.basicSettings.levelCompleteReward);
+
+		// A device that writes decimals with a comma still reads the shipped settings' dots.
+		CultureInfo before = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try {
+			GameFixture.Start();
+			Assert.Equal(0.5f, Data.cloudSettings.speed);
+		}
+		finally { CultureInfo.CurrentCulture = before; }
 	}
 
 	[Fact]
