@@ -39,6 +39,8 @@ public class EnergyButton : GameBoardButton {
 	
 	private bool isPlaying;
 	
+	private bool skipNextFinish;
+	
 	private Color barColor = new Color(232.0f/255.0f, 158.0f/255.0f, 33.0f/255.0f);
 	private float barSpace = 6f;
 	
@@ -168,7 +170,15 @@ public class EnergyButton : GameBoardButton {
 	
 	private void ShowMajorWinAnim(int newMajor, int newMinor) {
 		
-		ShowMinorFillAnim(newMinor, minor, 0.3f);
+		int fromMinor = minor;
+		if (newMinor < minor) {
+			for (int i=newMinor; i<minor; i++) {
+				bars[i].SetActive(false);
+			}
+			fromMinor = 0;
+		}
+		
+		ShowMinorFillAnim(newMinor, fromMinor, 0.3f);
 		
 		animator.SetTrigger("Win");
 		
@@ -180,6 +190,9 @@ public class EnergyButton : GameBoardButton {
 	/// changes later from an animation event via majorValueForAnim.
 	/// </summary>
 	void ShowMajorLostAnim(int newMajor, int oldMajor, int newMinor, int oldMinor) {
+		
+		// Both the fade-out and the refill report finishing; only the later report counts.
+		skipNextFinish = oldMinor > 0;
 		
 		ShowMinorLostAnim(0, oldMinor);
 		ShowMinorFillAnim(newMinor, 0, 1f);
@@ -320,9 +333,15 @@ public class EnergyButton : GameBoardButton {
 	
 	void OnEnergyAnimDidFinish() {
 		
+		if (skipNextFinish) {
+			skipNextFinish = false;
+			return;
+		}
+		
 		if (nextEnergyValue != -1) {
-			SetEnegry(nextEnergyValue);
+			int value = nextEnergyValue;
 			nextEnergyValue = -1;
+			SetEnegry(value);
 		}
 		else {
 			isPlaying = false;

@@ -212,6 +212,12 @@ public class GameplayTests
 		Assert.Equal(GameStatus.GameOver, gc.status);
 		Assert.Equal(energy - 1, Data.energyItem.count);
 		Assert.True(Play.Until(() => gc.status == GameStatus.Playing));   // the level refreshes
+		// An energy spent and refilled at once: the button shows the loss, then the refill.
+		Data.ChangeInGameItemCount(Data.energyItem, energy - 2);
+		Data.ChangeInGameItemCount(Data.energyItem, energy - 1);
+		TMPro.TextMeshPro badge = gc.gameBoard.energyButton.badgeLabel;
+		Assert.True(Play.Until(() => badge.text == (energy - 2).ToString()));
+		Assert.True(Play.Until(() => badge.text == (energy - 1).ToString()));
 
 		// Four thin corners off the bottom use up the four slashes, far from the target.
 		for (int i = 0; i < 4; i++) {

@@ -2,7 +2,7 @@
 // fields or properties on the engine's frame loop (a hidden "HOTween" object kept across scenes),
 // on scaled (Update) or unscaled (TimeScaleIndependentUpdate) time. A tween whose target is
 // destroyed is killed. With the overwrite manager on, a tween that starts takes its properties away
-// from older tweens on the same target (a tween left with none is killed).
+// from the running tweens on the same target (a tween left with none is killed).
 using System;
 using System.Collections.Generic;
 using Holoville.HOTween.Core;

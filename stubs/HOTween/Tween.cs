@@ -143,13 +143,13 @@ namespace Holoville.HOTween
 			if (HOTween.overwriteManager) Overwrite();
 		}
 
-		/// <summary>Older tweens on the same target lose the properties this one tweens.</summary>
+		/// <summary>Running tweens on the same target lose the properties this one tweens; one still in its delay keeps them.</summary>
 		private void Overwrite()
 		{
 			foreach (Tween t in HOTween.tweens.ToArray())
 			{
 				Tweener other = t as Tweener;
-				if (other == null || other == this || other.killed || !ReferenceEquals(other.target, target)) continue;
+				if (other == null || other == this || other.killed || !other.initialized || !ReferenceEquals(other.target, target)) continue;
 				other.props.RemoveAll(o => props.Exists(p => p.name == o.name));
 				if (other.props.Count == 0) other.Kill();
 			}
