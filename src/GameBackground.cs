@@ -102,6 +102,7 @@ public class GameBackground : MonoBehaviour {
 	void Reset() {
 		
 		if (fading) {
+			HOTween.Kill(contentRenderer.material);
 			contentRenderer.material.color = Color.white;
 			fading = false;
 		}
