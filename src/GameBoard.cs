@@ -465,7 +465,7 @@ public class GameBoard : MonoBehaviour {
 			}
 			
 			// Subscribed only for the length of a booster action and removed in
-			// OnTutorialActionEnd; UnregisterEvents does not remove these two.
+			// OnTutorialActionEnd; UnregisterEvents also removes these two and OnEnable restores them.
 			EventManager.OnPopupLayerVisible += OnPopupLayerVisible;
 			EventManager.OnPopupLayerInvisible += OnPopupLayerInvisible;
 			
@@ -528,6 +528,11 @@ public class GameBoard : MonoBehaviour {
 		
 		BoosterConfirmPopup.OnPopupWillVisible += OnConfirmPopupWillVisible;
 		BoosterConfirmPopup.OnPopupInvisible += OnConfirmPopupInvisible;
+		
+		if (isTutorialModeEnabled && boosterTutorialType != BoosterType.None) {
+			EventManager.OnPopupLayerVisible += OnPopupLayerVisible;
+			EventManager.OnPopupLayerInvisible += OnPopupLayerInvisible;
+		}
 	}
 	
 	void OnDisable() {
@@ -550,6 +555,9 @@ public class GameBoard : MonoBehaviour {
 		
 		BoosterConfirmPopup.OnPopupWillVisible -= OnConfirmPopupWillVisible;
 		BoosterConfirmPopup.OnPopupInvisible -= OnConfirmPopupInvisible;
+		
+		EventManager.OnPopupLayerVisible -= OnPopupLayerVisible;
+		EventManager.OnPopupLayerInvisible -= OnPopupLayerInvisible;
 	}
 	
 	#endregion
