@@ -450,18 +450,21 @@ public static class AchievementManager {
 	public static void ReportAchievement(string achievementId) {
 		if (currentAchievementData != null) {
 			currentAchievementData.ReportAchievement(achievementId);
+			Save();
 		}
 	}
 	
 	public static void LevelCompleted(int level, GameController gameController) {
 		if (currentAchievementData != null) {
 			currentAchievementData.LevelCompleted(level, gameController);
+			Save();
 		}
 	}
 	
 	public static void LevelFailed(int level, GameController gameController) {
 		if (currentAchievementData != null) {
 			currentAchievementData.LevelFailed(level, gameController);
+			Save();
 		}
 	}
 	
