@@ -16,12 +16,12 @@ namespace Ixtefen.Tweens
 
 		public static float SineEaseIn(float t)
 		{
-			return -Mathf.Cos(t * PI_X2) + 1f;
+			return -Mathf.Cos(t * Mathf.PI * 0.5f) + 1f;
 		}
 
 		public static float SineEaseOut(float t)
 		{
-			return Mathf.Sin(t * PI_X2);
+			return Mathf.Sin(t * Mathf.PI * 0.5f);
 		}
 
 		public static float SineEaseInOut(float t)
