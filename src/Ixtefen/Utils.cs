@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security.Cryptography;
 using UnityEngine;
 using TMPro;
@@ -51,6 +52,7 @@ namespace Ixtefen {
 
             // Vertices are set before triangles because Unity rejects triangle indices beyond the
             // current vertex count.
+            to.Clear();
             to.vertices = from.vertices;
             to.triangles = from.triangles;
             to.uv = from.uv;
@@ -154,10 +156,10 @@ namespace Ixtefen {
             if (string.IsNullOrEmpty(color)) return new Color();
 
             var rgba = color.Split(',');
-            var r = float.Parse(rgba[0]);
-            var g = float.Parse(rgba[1]);
-            var b = float.Parse(rgba[2]);
-            var a = float.Parse(rgba[3]);
+            var r = float.Parse(rgba[0], CultureInfo.InvariantCulture);
+            var g = float.Parse(rgba[1], CultureInfo.InvariantCulture);
+            var b = float.Parse(rgba[2], CultureInfo.InvariantCulture);
+            var a = float.Parse(rgba[3], CultureInfo.InvariantCulture);
             if (max255)
             {
                 r /= 255f;
