@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Star record. GetXMLString writes it as a &lt;str&gt; element, and the XmlNodeList constructor
@@ -144,7 +145,7 @@ public class LevelObstacleData {
 			switch (node.Name) {
 			case "t":	type = (ObstacleType) int.Parse(node.InnerText); break;
 			// Only x and y are stored, and z is always read as 0.
-			case "p":	string[] posSplit = node.InnerText.Split(','); _position = new Vector3(float.Parse(posSplit[0]), float.Parse(posSplit[1]), 0);  break;
+			case "p":	string[] posSplit = node.InnerText.Split(','); _position = new Vector3(float.Parse(posSplit[0], CultureInfo.InvariantCulture), float.Parse(posSplit[1], CultureInfo.InvariantCulture), 0);  break;
 			case "a":	_angle = float.Parse(node.InnerText);	break;
 			case "rt":	rotateType = (MoveableRotateType) int.Parse(node.InnerText); break;
 			case "ps":	
@@ -155,7 +156,7 @@ public class LevelObstacleData {
 					// "ps" is a flat x,y list, for example "0,0,1,0,1,1" gives three points. The
 					// number count must be even, or j+1 runs past the array.
 					for (int j=0; j<pointStrArray.Length; j+=2) {
-						points.Add(new Vector3(float.Parse(pointStrArray[j]), float.Parse(pointStrArray[j+1]), 0));
+						points.Add(new Vector3(float.Parse(pointStrArray[j], CultureInfo.InvariantCulture), float.Parse(pointStrArray[j+1], CultureInfo.InvariantCulture), 0));
 					} 
 				}
 				else {
@@ -198,7 +199,7 @@ public class LevelObstacleData {
 	public string GetXMLString() {
 		string xmlString = "<ob>";
 		xmlString += "<t>" + (int)type + "</t>";
-		xmlString += "<p>" + position.x + "," + position.y + "</p>";
+		xmlString += "<p>" + position.x.ToString(CultureInfo.InvariantCulture) + "," + position.y.ToString(CultureInfo.InvariantCulture) + "</p>";
 		xmlString += "<a>" + angle + "</a>";
 		xmlString += "<rt>" + (int)rotateType + "</rt>";
 		// Points are written as one flat comma-separated list, the format the "ps" reader splits
@@ -210,7 +211,7 @@ public class LevelObstacleData {
 				xmlString += ",";	
 			}
 			Vector3 point = points[i];
-			xmlString += point.x + "," + point.y;
+			xmlString += point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture);
 		}
 		xmlString += "</ps>";
 		
@@ -323,8 +324,8 @@ public class LevelObstacleData {
 	
 		if (!pivotLocked) {
 			Vector3 diff = position - _position;
-			for (int i=0; i<_drawPoints.Length-1; i++) {
-				SetDrawPoint(i, _drawPoints[i]-diff);
+			for (int i=0; i<drawPoints.Length-1; i++) {
+				SetDrawPoint(i, drawPoints[i]-diff);
 			}
 		}
 
