@@ -84,6 +84,7 @@ public class LevelModeButton : MonoBehaviour {
 			button.SetActive(true);
 			button.gameObject.SetActive(true);
 			button.transform.localPosition = Vector3.zero;
+			button.transform.localScale = Vector3.one;
 			SetText(text);
 		}
 	}
@@ -123,5 +124,6 @@ public class LevelModeButton : MonoBehaviour {
 
 	private void OnLabelShowAnimDidFinish () {
 		label.gameObject.SetActive(false);
+		label.transform.localScale = Vector3.one;
 	}
 }
