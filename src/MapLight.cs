@@ -40,6 +40,7 @@ public class MapLight : MonoBehaviour
     public void Show(bool withAnimation, float delay = 0)
     {
         gameObject.SetActive(true);
+        HOTween.Kill(spriteRenderer);
         isFlicking = false;
         // Setting alpha to 1 here also means the flicker loop starts from a fully lit colour.
         this.color.a = 1;
