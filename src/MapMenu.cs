@@ -239,9 +239,9 @@ public class MapMenu : MonoBehaviour
         float appInviteButtonSize = btnInvite.size.x * 0.5f;
 
         Vector3 topLeftPosition3 = startPosition;
-        // The invite button sits one row below the home button, but this value offsets y upward;
-        // it is used only as the invite button's start point for the slide-in.
-        topLeftPosition3.y += 0.05f + homeButtonSize + appInviteButtonSize;
+        // The invite button sits one row below the home button; this value is also the invite
+        // button's start point for the slide-in.
+        topLeftPosition3.y -= 0.05f + homeButtonSize + appInviteButtonSize;
 
 
         Vector3 topLeftPosition2 = topLeftPosition3;
