@@ -71,6 +71,7 @@ public class MusicManager : MonoBehaviour {
             return;
         }
 
+        Holoville.HOTween.HOTween.Kill(source);
         source.clip = clip;
 
         float targetVolume = (volume == -1f) ? defaultVolume : volume;
