@@ -123,7 +123,10 @@ public class ObjectOnShape : MonoBehaviour
 
 		// The piece takes the board's layer, so it is rendered and hit-tested with the board it
 		// stands on.
-		gameObject.layer = shape.gameObject.layer;
+		if (shape != null)
+		{
+			gameObject.layer = shape.gameObject.layer;
+		}
         transform.parent = parent;
 
         // The shadow is only built on high quality with a sprite; GetShapeOnZ moves the piece by
