@@ -172,11 +172,15 @@ public class OfferManager {
 	private void OnUserChanged (string playerId, UserData userData)
 	{
 		if (HasCurrentStarterPack()) {
+			if (_starterPackTimer != null) {
+				mainTimer.Remove(_starterPackTimer);
+			}
 			_starterPackTimer = CreateStarterPackTimer(dataManager.starterPackStartTime + dataManager.starterPackSettings.lifetime, dataManager.starterPackCurrentOfferId);
 			mainTimer.Add(_starterPackTimer);
 			EventManager.StarterPackStatusChanged(true);
 		} else {
 			if (_starterPackTimer != null) {
+				mainTimer.Remove(_starterPackTimer);
 				_starterPackTimer = null;
 				EventManager.StarterPackStatusChanged(false);
 			}
