@@ -54,6 +54,7 @@ public class Popup : MonoBehaviour
     private bool destroyWhenClosed = true;
     
     private Vector3 defaultPopupDisappearPos;
+    private Vector3 defaultPopupScale;
 
     private int _openedPopupCount = 0;
 
@@ -157,6 +158,7 @@ public class Popup : MonoBehaviour
             Device.orthoScreenHeight / selfSize.y + 1f, 1f);
         // Starts fully transparent; Show fades it up to backgroundAlpha.
         backgroundRenderer.color = new Color(0, 0, 0, 0);
+        defaultPopupScale = popupContainer.localScale;
 
         if (type != PopupType.Transparent)
         {
@@ -587,6 +589,7 @@ public class Popup : MonoBehaviour
             background.SetActive(false);
             if (type == PopupType.Transparent)
             {
+                popupContainer.localScale = defaultPopupScale;
                 popupContainer.gameObject.SetActive(false);
             }
         }
