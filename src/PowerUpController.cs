@@ -159,7 +159,7 @@ public class PowerUpController : MonoBehaviour {
 		if (counter == null) {
 			// The counter starts at 0 and hidden; it is shown when the show animation finishes,
 			// which sets the count to the first shield.
-			counter = AddCounter (shieldCounterName, 0, 1, assetManager.GetSprite ("Shield Counter Icon"), false, true);
+			counter = AddCounter (shieldCounterName, 0, 0, assetManager.GetSprite ("Shield Counter Icon"), false, true);
 			counter.gameObject.SetActive (false);
 		} 
 
@@ -530,13 +530,11 @@ public class PowerUpController : MonoBehaviour {
 				if (counter != null) {
 					// show counter
 					GameObject counterObj = counter.gameObject;
-					// The first reveal shows the counter with its count of 0; later shields raise
-					// it by one.
+					// Each reveal raises the count by one; the first also shows the counter.
 					if (!counterObj.activeSelf) {
 						counterObj.SetActive (true);
-					} else {
-						ChangeCounterNumber (shieldCounterName, CountOnCounter (shieldCounterName) + 1);
 					}
+					ChangeCounterNumber (shieldCounterName, CountOnCounter (shieldCounterName) + 1);
 				}
 			}
 		} else if (boosterType == BoosterType.PowerSlash) {
