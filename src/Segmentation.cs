@@ -92,7 +92,8 @@ public static class Segmentation
 					olds.Add(node);
 					news.Add(targetNode);
 					// Descend into the chosen content so nested Segment elements are resolved too.
-					node = targetNode;
+					HandleNode(targetNode);
+					return;
 				}
 			}
 		}
