@@ -228,9 +228,9 @@ public class ServerData
 			foreach (string oneKey in allKeys)
 			{
 				// Convert.ToInt32 rounds to the nearest even integer, for example 2.5 -> 2 and 3.5
-				// -> 4. A value that is not a boxed double throws here, outside any try, so valid
-				// is never set.
-				double val = (double)vGoodsData.BaseData[oneKey];
+				// -> 4. A value that cannot be converted to a number throws here, outside any try,
+				// so valid is never set.
+				double val = Convert.ToDouble(vGoodsData.BaseData[oneKey]);
 				int iVal = Convert.ToInt32(val);
 
 				vGoods[oneKey] = iVal;
