@@ -300,7 +300,7 @@ public class SessionDataManager
 		if (adLocations.ContainsKey(adLocation))
 		{
 			AdLocation _location = adLocations[adLocation];
-			return (!_tracker.didCallInitialCache && _location.frequency > 0);
+			return (!_tracker.didCallInitialCache && _location != null && _location.frequency > 0);
 		}
 		else
 		{
