@@ -369,7 +369,13 @@ public class SpriteButton : MonoBehaviour {
 			buttonFingerIndex = -1;
 
 			if(changeSprite){
-				ChangeSprite(_normalSprite, normalSpriteColor);
+				if(_isActive || !(useSpriteForDeactive || transparentWhenDeactive)){
+					ChangeSprite(_normalSprite, normalSpriteColor);
+				}
+				else if(!useSpriteForDeactive){
+					// Keep the inactive tint while showing the normal sprite.
+					ChangeSprite(_normalSprite, spriteRenderer.color);
+				}
 			}
 		}
 	}
