@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 using Ixtefen;
 
@@ -94,11 +95,11 @@ public class TutorialData
                 string[] data = rawdata.Split(',');
                 // Slash data holds five values: two Vector2 pairs and a flag that is true only for
                 // "true".
-                actions[i] = new TutorialSlashAction(new Vector2(float.Parse(data[0]), float.Parse(data[1])), new Vector2(float.Parse(data[2]), float.Parse(data[3])), data[4] == "true" ? true : false, asset);
+                actions[i] = new TutorialSlashAction(new Vector2(float.Parse(data[0], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture)), new Vector2(float.Parse(data[2], CultureInfo.InvariantCulture), float.Parse(data[3], CultureInfo.InvariantCulture)), data[4] == "true" ? true : false, asset);
             }
             else if (type == "Wait")
             {
-                actions[i] = new TutorialWaitAction(float.Parse(rawdata), asset);
+                actions[i] = new TutorialWaitAction(float.Parse(rawdata, CultureInfo.InvariantCulture), asset);
             }
             else if (type == "Bonus")
             {
