@@ -601,6 +601,10 @@ public class TutorialManager : MonoBehaviour {
 	public float animTime;
 
 	private void OnBonusUsed (Bonus bonus) {
+		if (_watchingBonus == null || bonus != _watchingBonus) {
+			return;
+		}
+
 		gameController.SetGameSpeed(lastGameSpeed, 0.5f);
 
 		_watchingBonus = null;
