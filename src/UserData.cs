@@ -13,6 +13,7 @@ public class UserData {
 
 	public static string guestPlayerName = "guest";
 	public static string preBossterPrefix = "Pre_";
+	static UserData _activeInstance;
 	// The number of level modes; per-mode arrays are indexed by (int)LevelMode.
 	const int levelModeCount = (int)LevelMode.Ninja + 1;
 
@@ -130,6 +131,13 @@ public class UserData {
 
 		_collectedRewards = new List<string>();
 		_segments = new Dictionary<string, string>();
+
+		if (_activeInstance != null)
+		{
+			EventManager.OnInGameItemChanged -= _activeInstance.OnInGameItemChanged;
+			EventManager.OnGameSettingsChanged -= _activeInstance.OnGameSettingsChanged;
+		}
+		_activeInstance = this;
 
 		EventManager.OnInGameItemChanged += OnInGameItemChanged;
 		EventManager.OnGameSettingsChanged += OnGameSettingsChanged;
