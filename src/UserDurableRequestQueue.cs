@@ -107,6 +107,7 @@ public class UserDurableRequestQueue
         catch (System.Exception e)
         {
             Debug.Log("User Durable Request Queue XML Parse Error: " + e);
+            xmlDoc = null;
             return false;
         }
 
