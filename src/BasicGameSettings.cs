@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 using Ixtefen;
 
 /// <summary>
@@ -55,7 +56,7 @@ public class BasicGameSettings
 
 			if(nodeName == "saveMinPercentage")
 			{
-				_saveMeMinPercent = float.Parse(node.InnerText);
+				_saveMeMinPercent = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if(nodeName == "ninjaModeMinLevel")
 			{
@@ -63,15 +64,15 @@ public class BasicGameSettings
 			}
 			else if(nodeName == "comboMinSlicePercent")
 			{
-				_comboMinSlicePercent = float.Parse(node.InnerText);
+				_comboMinSlicePercent = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if(nodeName == "comboTimeOutInSeconds")
 			{
-				_comboTimeOutInSeconds = float.Parse(node.InnerText);
+				_comboTimeOutInSeconds = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if(nodeName == "powerComboTimeOutInSeconds")
 			{
-				_powerComboTimeOutInSeconds = float.Parse(node.InnerText);
+				_powerComboTimeOutInSeconds = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if(nodeName == "comboPowerSlashMinSlashCount")
 			{
@@ -109,7 +110,7 @@ public class BasicGameSettings
 			}
 			else if(nodeName == "userDataMinSyncTime")
 			{
-				_userDataMinSyncTime = float.Parse(node.InnerText);
+				_userDataMinSyncTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if(nodeName == "welcomeSocialPopupLaunchesUntilPrompt")
 			{
@@ -125,7 +126,7 @@ public class BasicGameSettings
 			}
 			else if(nodeName == "bonusPriorityPercentageToleration")
 			{
-				_bonusPriorityPercentageToleration = float.Parse(node.InnerText);
+				_bonusPriorityPercentageToleration = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if(nodeName == "bonusMissCountForTouchReminder")
 			{

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// One boss booster level from the bossBoosters section: &lt;booster key="K"&gt; with
@@ -21,7 +22,7 @@ public class BossBoosterData
 			{
 			case "cost":	_cost = int.Parse(node.InnerText); break;
 			case "type":	_coinType = (CoinType) int.Parse(node.InnerText); break;
-			case "power":	_power = float.Parse(node.InnerText); break;
+			case "power":	_power = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using Ixtefen;
 
 /// <summary>
@@ -27,7 +28,7 @@ public class BossData
 			{
 				switch (child.Name)
 				{
-				case "hitPoint":		hitPoint = float.Parse(child.InnerText); break;
+				case "hitPoint":		hitPoint = float.Parse(child.InnerText, CultureInfo.InvariantCulture); break;
 				case "actionTimeMax":	actionTimeMax = Utils.ConvertToFloatArray(child.InnerText); break;
 				case "actionTimeMin":	actionTimeMin = Utils.ConvertToFloatArray(child.InnerText); break;
 				case "actionOnceRatio":	actionOnceRatio = Utils.ConvertToFloatArray(child.InnerText); break;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine; 
 using System.Xml; 
+using System.Globalization;
 using Ixtefen;
 
 		
@@ -38,14 +39,14 @@ public class PathData {
 					// odd count of values makes j+1 run past the end and throws.
 					string[] posStrings = psString.Split(',');
 					for (int j=0; j<posStrings.Length; j+=2) {
-						// float.Parse uses the current culture, so the text must match it; z is
+						// Read in the invariant culture, with a dot for decimals; z is
 						// always 0.
-						points.Add(new Vector3(float.Parse(posStrings[j]), float.Parse(posStrings[j+1]), 0f));
+						points.Add(new Vector3(float.Parse(posStrings[j], CultureInfo.InvariantCulture), float.Parse(posStrings[j+1], CultureInfo.InvariantCulture), 0f));
 					}
 				}
 			}
 			else if (nodeName == "p") {
-				positionOnPath = float.Parse(xmlNode.InnerText);
+				positionOnPath = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if (nodeName == "s") {
 				// Only the exact text "1" counts as true; anything else, including "true", reads
@@ -62,8 +63,8 @@ public class PathData {
 	}
 	
 	/// <summary>
-	/// Floats are concatenated with the current culture, which the reader's float.Parse must share
-	/// for a round trip. Only x and y are written, so z is dropped.
+	/// Floats are written in the invariant culture, which the reader's float.Parse also uses, so
+	/// they round trip. Only x and y are written, so z is dropped.
 	/// </summary>
 	public string GetXMLString() {
 		
@@ -73,11 +74,11 @@ public class PathData {
 		for (int i=0; i<points.Count; i++) {
 			if (i > 0) result += ",";
 			Vector3 point = points[i];
-			result += point.x + "," + point.y;
+			result += point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture);
 		}
 		result += "</ps>";
 		
-		result += "<p>" + positionOnPath + "</p>";
+		result += "<p>" + positionOnPath.ToString(CultureInfo.InvariantCulture) + "</p>";
 		result += "<s>" + (spline ? "1" : "0") + "</s>";
 		result += "<r>" + (reverseDir ? "1" : "0") + "</r>";
 		result += "<c>" + (closed ? "1" : "0") + "</c>";

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// One level, read from the children of its &lt;level&gt; record: &lt;setId&gt; (the set whose
@@ -31,7 +32,7 @@ public class LevelData
 			case "ob":			obstacles.Add(new LevelObstacleData(node.ChildNodes)); break;
 			case "bn":
 				string[] bonus = node.InnerText.Split(',');
-				bonuses.Add(new LevelBonusData((BonusType) int.Parse(bonus[0]), float.Parse(bonus[1])));
+				bonuses.Add(new LevelBonusData((BonusType) int.Parse(bonus[0]), float.Parse(bonus[1], CultureInfo.InvariantCulture)));
 				break;
 			case "boss":		boss = new LevelBossData(node.ChildNodes); break;
 			}

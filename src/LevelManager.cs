@@ -37,8 +37,8 @@ public class LevelStarData {
 			case "t":	type = (StarType) int.Parse(node.InnerText); break;
 			case "p":	position = Ixtefen.Utils.ParseVector2(node.InnerText); break;
 			case "at":	angleType = (StarAngleType) int.Parse(node.InnerText); break;
-			case "a1":	angle = float.Parse(node.InnerText); break;
-			case "a2":	angleStart = float.Parse(node.InnerText); break;
+			case "a1":	angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "a2":	angleStart = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 				
 			// compatible stars having legacy path_data
 			case "path":	pathData = new PathData(node.ChildNodes); break;
@@ -53,10 +53,10 @@ public class LevelStarData {
 	public string GetXMLString() {
 		string xmlString = "<str>";
 		xmlString += "<t>" + (int)type + "</t>";
-		xmlString += "<p>" + position.x + "," + position.y + "</p>";
+		xmlString += "<p>" + position.x.ToString(CultureInfo.InvariantCulture) + "," + position.y.ToString(CultureInfo.InvariantCulture) + "</p>";
 		xmlString += "<at>" + (int)angleType + "</at>";
-		xmlString += "<a1>" + angle + "</a1>";
-		xmlString += "<a2>" + angleStart + "</a2>";
+		xmlString += "<a1>" + angle.ToString(CultureInfo.InvariantCulture) + "</a1>";
+		xmlString += "<a2>" + angleStart.ToString(CultureInfo.InvariantCulture) + "</a2>";
 		if (pathData != null && pathData.points.Count > 1) {
 			xmlString += pathData.GetXMLString(); 
 		}
@@ -146,7 +146,7 @@ public class LevelObstacleData {
 			case "t":	type = (ObstacleType) int.Parse(node.InnerText); break;
 			// Only x and y are stored, and z is always read as 0.
 			case "p":	string[] posSplit = node.InnerText.Split(','); _position = new Vector3(float.Parse(posSplit[0], CultureInfo.InvariantCulture), float.Parse(posSplit[1], CultureInfo.InvariantCulture), 0);  break;
-			case "a":	_angle = float.Parse(node.InnerText);	break;
+			case "a":	_angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);	break;
 			case "rt":	rotateType = (MoveableRotateType) int.Parse(node.InnerText); break;
 			case "ps":	
 				string pointsStr = node.InnerText;
@@ -200,7 +200,7 @@ public class LevelObstacleData {
 		string xmlString = "<ob>";
 		xmlString += "<t>" + (int)type + "</t>";
 		xmlString += "<p>" + position.x.ToString(CultureInfo.InvariantCulture) + "," + position.y.ToString(CultureInfo.InvariantCulture) + "</p>";
-		xmlString += "<a>" + angle + "</a>";
+		xmlString += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>";
 		xmlString += "<rt>" + (int)rotateType + "</rt>";
 		// Points are written as one flat comma-separated list, the format the "ps" reader splits
 		// in pairs.
@@ -359,8 +359,8 @@ public class LevelObstacleSettings {
 		foreach (XmlNode node in xmlNodes) {
 			switch (node.Name) {
 			case "fe":	fireModeEnabled = node.InnerText == "1"; break;
-			case "fi":	fireModeInterval = float.Parse(node.InnerText); break;
-			case "fd":	fireModeDelay = float.Parse(node.InnerText); break;
+			case "fi":	fireModeInterval = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "fd":	fireModeDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			case "fo":	fireModeOn = node.InnerText == "1"; break;
 			}
 		}
@@ -375,8 +375,8 @@ public class LevelObstacleSettings {
 		xmlString += "<fe>" + (fireModeEnabled ? "1" : "0") + "</fe>";
 		
 		if (fireModeEnabled) {
-			xmlString += "<fi>" + fireModeInterval + "</fi>";
-			xmlString += "<fd>" + fireModeDelay + "</fd>";
+			xmlString += "<fi>" + fireModeInterval.ToString(CultureInfo.InvariantCulture) + "</fi>";
+			xmlString += "<fd>" + fireModeDelay.ToString(CultureInfo.InvariantCulture) + "</fd>";
 			xmlString += "<fo>" + (fireModeOn ? "1" : "0") + "</fo>";
 		}
 
@@ -451,7 +451,7 @@ public class LevelBonusData {
 	/// Written as bare "type,percentage" with no element around it. enabled is not written.
 	/// </summary>
 	public string GetXMLString() {
-		return  ""+ (int)type + "," + percentage;
+		return  ""+ (int)type + "," + percentage.ToString(CultureInfo.InvariantCulture);
 	}
 	
 	public LevelBonusData Clone() {
@@ -481,7 +481,7 @@ public class LevelDecalData {
 			case "id":	id = int.Parse(node.InnerText); break;
 			case "p":	position = Ixtefen.Utils.ParseVector2(node.InnerText); break;
 			case "s":	scale = Ixtefen.Utils.ParseVector2(node.InnerText); break;
-			case "r":	rotation = float.Parse(node.InnerText); break;
+			case "r":	rotation = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
@@ -492,9 +492,9 @@ public class LevelDecalData {
 	public string GetXMLString() {
 		string xmlString = "<dcl>";
 		xmlString += "<id>" + id + "</id>";
-		xmlString += "<p>" + position.x + "," + position.y + "</p>";
-		xmlString += "<s>" + scale.x + "," + scale.y + "</s>";
-		xmlString += "<r>" + rotation + "</r>";
+		xmlString += "<p>" + position.x.ToString(CultureInfo.InvariantCulture) + "," + position.y.ToString(CultureInfo.InvariantCulture) + "</p>";
+		xmlString += "<s>" + scale.x.ToString(CultureInfo.InvariantCulture) + "," + scale.y.ToString(CultureInfo.InvariantCulture) + "</s>";
+		xmlString += "<r>" + rotation.ToString(CultureInfo.InvariantCulture) + "</r>";
 		xmlString += "</dcl>";
 		
 		return xmlString;
@@ -525,8 +525,8 @@ public class LevelBorderData {
 		foreach (XmlNode node in xmlNodes) {
 			switch (node.Name) {
 			case "id":	id = int.Parse(node.InnerText); break;
-			case "a":	alpha = float.Parse(node.InnerText); break;
-			case "s":	size = float.Parse(node.InnerText); break;
+			case "a":	alpha = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "s":	size = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
@@ -539,8 +539,8 @@ public class LevelBorderData {
 		
 		string xmlString = "<brd>";
 		xmlString += "<id>" + id + "</id>";
-		xmlString += "<a>" + alpha + "</a>";
-		xmlString += "<s>" + size + "</s>";
+		xmlString += "<a>" + alpha.ToString(CultureInfo.InvariantCulture) + "</a>";
+		xmlString += "<s>" + size.ToString(CultureInfo.InvariantCulture) + "</s>";
 		xmlString += "</brd>";
 		
 		return xmlString;

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// A level's rules, read from its &lt;settings&gt; record: game mode (gm: 0 Standard, 1 Boss), the
@@ -29,7 +30,7 @@ public class LevelSettings
 			switch (node.Name)
 			{
 			case "gm":	gameMode = (GameMode) int.Parse(node.InnerText); break;
-			case "tp":	targetPercent = float.Parse(node.InnerText); break;
+			case "tp":	targetPercent = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			case "ts":	targetSlash = int.Parse(node.InnerText); break;
 			case "tsn":	targetSlashInNinjaMode = int.Parse(node.InnerText); break;
 			case "cl":	cloudEnabled = node.InnerText == "1"; break;

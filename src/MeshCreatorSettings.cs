@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Profile of the board's extruded edge, from the front face back: the top face is inset by
@@ -30,7 +31,7 @@ public class MeshCreatorSettings
 
 		foreach (XmlNode xmlNode in xmlNodes)
 		{
-			float value = float.Parse(xmlNode.InnerText);
+			float value = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
 			switch (xmlNode.Name)
 			{
 				case "upperHeight": upperHeight = value; break;

@@ -188,8 +188,8 @@ namespace Ixtefen {
             if (string.IsNullOrEmpty(vector2)) return Vector2.zero;
 
             var pos = vector2.Split(',');
-            var x = float.Parse(pos[0]);
-            var y = float.Parse(pos[1]);
+            var x = float.Parse(pos[0], CultureInfo.InvariantCulture);
+            var y = float.Parse(pos[1], CultureInfo.InvariantCulture);
             return new Vector2(x, y); 
         }
 
@@ -243,7 +243,7 @@ namespace Ixtefen {
             var numbers = new float[values.Length];
             for (int i = 0; i < values.Length; ++i)
             {
-                numbers[i] = float.Parse(values[i]);
+                numbers[i] = float.Parse(values[i], CultureInfo.InvariantCulture);
             }
 
             return numbers;
