@@ -45,6 +45,7 @@ public class PreBoosterButton : Button {
 				icon.transform.localScale = new Vector3(1.11f, 1.11f, 1);
 			}
 			badge.Reset();
+			_count = -1;
 		}
 
 		// Outside the type check so the badge hides for Nothing even when the type did not change.
