@@ -46,7 +46,7 @@ public class BasicGameSettings
 
 	/// <summary>
 	/// Unknown elements are ignored and a repeated element overwrites the earlier value. Parse
-	/// throws on malformed numbers, and float parsing follows the current culture.
+	/// throws on malformed numbers, and floats are parsed in the invariant culture.
 	/// </summary>
 	public BasicGameSettings(XmlNodeList nodeList)
 	{
