@@ -322,10 +322,10 @@ public class GameController : MonoBehaviour
 		
 		if(tmpAX != ax)
 		{
-			// par stays within -1..1, because ax never exceeds the limit.
-			float par = ax / accelerationLimit;
-			boundaryShape.Rotate(par);
-			bg.Pan(par);
+			// tiltRatio stays within -1..1, because ax never exceeds the limit.
+			float tiltRatio = ax / accelerationLimit;
+			boundaryShape.Rotate(tiltRatio);
+			bg.Pan(tiltRatio);
 		}
 		
 		// Level Statistic
@@ -1855,7 +1855,7 @@ public class GameController : MonoBehaviour
 		intersections.Clear();
 		_boundaryShape.GetSegmentIntersectionPoints(lastPoint, curPoint, ref intersections1);
 		
-		IntersectionPoint intersection1;
+		IntersectionPoint intersection2;
 
 		int intersections1Count = intersections1.Count;
 
@@ -1879,14 +1879,14 @@ public class GameController : MonoBehaviour
 				
 				for(int n2 = 0; n2 < intersections2Count; n2++)
 				{
-					intersection1 = intersections2[n2];
+					intersection2 = intersections2[n2];
 					// This drops hits on the edge we entered through and on the edge the current
 					// segment already reports, so the same crossing is not listed twice. Points
 					// with a zero x or y are treated as empty and skipped as well.
-					if(intersection1.index != lastIntersection.index && lastIntersection1.index != intersection1.index 
-						&& intersection1.x != 0 && intersection1.y != 0)
+					if(intersection2.index != lastIntersection.index && lastIntersection1.index != intersection2.index 
+						&& intersection2.x != 0 && intersection2.y != 0)
 					{
-						intersections.Add(intersection1);
+						intersections.Add(intersection2);
 					}
 				}
 				
