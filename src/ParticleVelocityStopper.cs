@@ -10,9 +10,9 @@ public class ParticleVelocityStopper : MonoBehaviour
 
 		ParticleSystem particleSystem;
 
-		ParticleSystem.Particle [] p;
+		ParticleSystem.Particle [] particles;
 
-		int l;
+		int particleCount;
 
 		void Awake ()
 		{
@@ -21,25 +21,25 @@ public class ParticleVelocityStopper : MonoBehaviour
 
 		void LateUpdate ()
 		{
-				// One spare slot beyond the current count; SetParticles writes back only the l
-				// particles read.
-				p = new ParticleSystem.Particle[particleSystem.particleCount + 1];
+				// One spare slot beyond the current count; SetParticles writes back only the
+				// particleCount particles read.
+				particles = new ParticleSystem.Particle[particleSystem.particleCount + 1];
 
-				l = particleSystem.GetParticles(p);
+				particleCount = particleSystem.GetParticles(particles);
 
 				var i = 0;
 				var dT = Time.deltaTime;
-				for (; i < l; i++) {
+				for (; i < particleCount; i++) {
 						// The damping applies per frame, so its strength depends on frame rate.
-						var v = p[i].velocity * velocityBreak;
+						var v = particles[i].velocity * velocityBreak;
 						// Applies once upward speed drops below 0.001, so it also keeps
 						// accelerating particles that are already falling.
 						if (v.y < 0.001f) {
 								v.y -= 2 * dT;	
 						}
-						p[i].velocity = v;
+						particles[i].velocity = v;
 				}
 				
-				particleSystem.SetParticles(p, l);
+				particleSystem.SetParticles(particles, particleCount);
 		}	
 }

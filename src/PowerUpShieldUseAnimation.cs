@@ -49,7 +49,7 @@ public class PowerUpShieldUseAnimation : MonoBehaviour
 		{
 				hitParticles.SetActive(true);
 				shield.SetActive(false);
-				var a = new Color(1, 1, 1, 0);
+				var transparent = new Color(1, 1, 1, 0);
 				for (var i = 0; i < pieces.Length; i++) {
 						var piece = pieces [i];
 						piece.gameObject.SetActive(true);
@@ -75,7 +75,7 @@ public class PowerUpShieldUseAnimation : MonoBehaviour
 						// once all pieces have faded.
 						HOTween.To(piece.GetComponent <Renderer>().material, 0.5f, new TweenParms()
 						           .Delay(0.25f)
-						           .Prop("color", a)
+						           .Prop("color", transparent)
 						           .OnComplete(OnAnimationComplete));
 				}
 		}

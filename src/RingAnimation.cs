@@ -38,7 +38,7 @@ public class RingAnimation : MonoBehaviour
 
 		public List<RingAnimationItem> rings;
 
-		float srt;
+		float appearFraction;
 
 		bool willStop;
 
@@ -54,7 +54,7 @@ public class RingAnimation : MonoBehaviour
 						item.sprite.localScale = new Vector3(startScale, startScale, 1f);
 				}
 				// Fraction of each cycle spent fading in; e.g. 0.375 / 1 gives 0.375.
-				srt = appearTime / totalTime;
+				appearFraction = appearTime / totalTime;
 				if (autoPlay) {
 						Play();
 				}
@@ -75,11 +75,11 @@ public class RingAnimation : MonoBehaviour
 								}
 								// Fades alpha in from 0 to startAlpha, then towards endAlpha for
 								// the rest of the cycle, while scale lerps over the whole cycle.
-								if (t < srt) {
-										item.color.a = Mathf.Lerp(0f, startAlpha, t / srt);
+								if (t < appearFraction) {
+										item.color.a = Mathf.Lerp(0f, startAlpha, t / appearFraction);
 								}
 								else {
-										item.color.a = Mathf.Lerp(startAlpha, endAlpha, (t - srt) / (1 - srt));
+										item.color.a = Mathf.Lerp(startAlpha, endAlpha, (t - appearFraction) / (1 - appearFraction));
 								}
 								item.material.color = item.color;
 								var s = Mathf.Lerp(startScale, endScale, t);

@@ -33,8 +33,8 @@ public class ShapeRegeneraionFx : MonoBehaviour
 				var count1 = Mathf.Max(5, (int)(distance * 30));
 				// Skips about 2% of the points at each end, so the line stops short of both
 				// endpoints; below 50 points nothing is skipped.
-				var c = (int)(count1 * 0.02f);
-				for (var i = c; i < count1 - c; i++) {
+				var skip1 = (int)(count1 * 0.02f);
+				for (var i = skip1; i < count1 - skip1; i++) {
 						ps1.Emit(Vector3.Lerp(point1, point2, (float)i / count1), Vector3.zero,
 			                 Random.Range(0.05f, 0.1f), 
 			                 Random.Range(0.3f, 0.6f), 
@@ -44,8 +44,8 @@ public class ShapeRegeneraionFx : MonoBehaviour
 				// The second system uses 20 per unit against 30 for the first, with small random
 				// drift.
 				var count2 = Mathf.Max(5, (int)(distance * 20));
-				var c2 = (int)(count2 * 0.02f);
-				for (var i = c2; i < count2 - c2; i++) {
+				var skip2 = (int)(count2 * 0.02f);
+				for (var i = skip2; i < count2 - skip2; i++) {
 						ps2.Emit(Vector3.Lerp(point1, point2, (float)i / count2),
 			                 new Vector3(Random.Range(-0.25f, 0.25f), Random.Range(-0.25f, 0.25f), 0), 
 			                 Random.Range(0.1f, 0.3f), 
