@@ -781,11 +781,11 @@ public class BoundaryShape : DynamicShape
 
 		Vector2 slashPoint1 = removedShapeState.slashPoint1;
 		Vector2 slashPoint2 = removedShapeState.slashPoint2;
-		ShapePoint[] originalShapePoints = removedShapeState.shapePoints;
+		ShapePoint[] removedShapePoints = removedShapeState.shapePoints;
 
 		// CutShape runs on the current points before _shapePoints is replaced with the stored
 		// state further down. Reordering these two steps would change which outline gets cut.
-		CutShape(_shapePoints, originalShapePoints, slashPoint1, slashPoint2, 
+		CutShape(_shapePoints, removedShapePoints, slashPoint1, slashPoint2, 
 			removedShapeState.firstShapeRemaining, removedShapeState.firstShapeIsToTheRightOfCut);
 
 		float distance = Vector2.Distance(slashPoint1, slashPoint2);
@@ -815,7 +815,7 @@ public class BoundaryShape : DynamicShape
 
 		GameObject regenerationObj = new GameObject("Regenerated Shape");
 		regenerated = regenerationObj.AddComponent<RegeneratedShape>();
-		regenerated.Init(originalShapePoints, this, _meshSettings, _meshCreator);
+		regenerated.Init(removedShapePoints, this, _meshSettings, _meshCreator);
 		regenerated.StartAnimation(vector, "OnRegenaretionAnimDidFinish");
 		ShowRegenerationAnim(new Vector3(slashPoint1.x, slashPoint1.y, _frontZ - .2f), 
 			new Vector3(slashPoint2.x, slashPoint2.y, _frontZ - .2f));

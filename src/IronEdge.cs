@@ -87,7 +87,7 @@ public class IronEdge : BaseObstacle
         float e_angle = Mathf.Atan2(ay, ax) * Mathf.Rad2Deg;
         float e_width = Mathf.Sqrt(ax * ax + ay * ay);
         float e_height = shape.meshSettings.upperHeight + shape.meshSettings.bevelHeight + shape.meshSettings.baseHeight;
-        var tempData = new Vector3()
+        var firstCorner = new Vector3()
         {
             x = -e_width * 0.5f,
             y = w * 0.5f,
@@ -96,10 +96,10 @@ public class IronEdge : BaseObstacle
 
         var shapePoints = new Vector3[]
         {
-                tempData,   // 0: first point on edge1
-                new Vector3(tempData.x + e_width, tempData.y, tempData.z),  // 1: 2nd boint on edge1
-                new Vector3(tempData.x + e_width - 1.0f / Mathf.Tan(ar23) * w, tempData.y - w, tempData.z), // 2
-                new Vector3(tempData.x - 1.0f / Mathf.Tan(ar12) * w, tempData.y - w, tempData.z) // 3
+                firstCorner,   // 0: first point on edge1
+                new Vector3(firstCorner.x + e_width, firstCorner.y, firstCorner.z),  // 1: 2nd boint on edge1
+                new Vector3(firstCorner.x + e_width - 1.0f / Mathf.Tan(ar23) * w, firstCorner.y - w, firstCorner.z), // 2
+                new Vector3(firstCorner.x - 1.0f / Mathf.Tan(ar12) * w, firstCorner.y - w, firstCorner.z) // 3
         };
 
         var angle = ((e_angle + 90.0f) * Mathf.Deg2Rad);

@@ -31,9 +31,9 @@ namespace iSlash
 		{
 			// Rotates counter-clockwise by angle degrees (as Quaternion.Euler(0, 0, angle)), so rotating
 			// (1,0) by 90 gives about (0,1).
-			float radius = -angle * Mathf.Deg2Rad;
-			float cos = Mathf.Cos(radius);
-			float sin = Mathf.Sin(radius);
+			float radians = -angle * Mathf.Deg2Rad;
+			float cos = Mathf.Cos(radians);
+			float sin = Mathf.Sin(radians);
 			
 			return new ShapePoint(point.x * cos + point.y * sin, -point.x * sin + point.y * cos, point.type, point.index, point.cut);
 		}
