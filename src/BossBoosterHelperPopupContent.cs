@@ -118,8 +118,8 @@ public class BossBoosterHelperPopupContent : PopupContent {
     }
 
     private void PurchaseBoosterViaCoinPopup() {
-        Popup popup_2 = PopupManager.CreateSoftCoinBuyPopup("BossBoosterPopup");
-        this.popup.SetNextPopup(popup_2);
+        Popup buySoftCoinsPopup = PopupManager.CreateSoftCoinBuyPopup("BossBoosterPopup");
+        this.popup.SetNextPopup(buySoftCoinsPopup);
         this.popup.Close(false, true);
         this.LogEvents("CoinPopupOpen");
     }

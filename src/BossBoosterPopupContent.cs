@@ -70,8 +70,8 @@ public class BossBoosterPopupContent : PopupContent
             // The booster index is the button name's last character, so names must end in a single
             // digit (0-9) matching bossBoosters; a non-digit throws in int.Parse. Example:
             // "BoosterPurchase2" gives index 2.
-            int key = int.Parse(buttonName[buttonName.Length - 1].ToString());
-            BossBoosterData data = dataManager.bossBoosters[key];
+            int boosterLevel = int.Parse(buttonName[buttonName.Length - 1].ToString());
+            BossBoosterData data = dataManager.bossBoosters[boosterLevel];
             int cost = data.cost;
             CoinType coinType = data.coinType;
             string boosterName = data.key;
@@ -117,7 +117,7 @@ public class BossBoosterPopupContent : PopupContent
             }
 
             if (purchaseSuccesfully)
-                LoadLevel(key);
+                LoadLevel(boosterLevel);
         }
     }
 

@@ -244,15 +244,15 @@ public class EnergyBuyBasePopupContent : PopupContent
                 // plays the purchase animation.
                 energyPurchased = true;
                 willPlayPurchaseAnimation = true;
-                bool request = gsManager.BuyEnergyRefillWithHardCoins(energyCost.cost,
+                bool requestSent = gsManager.BuyEnergyRefillWithHardCoins(energyCost.cost,
                                                             new GSManager.HardTransactionCB(OnEnergyPurchaseSucceed),
                                                             new GSManager.HardTransactionCB(OnEnergyPurhcaseFailed));
                 // A false return means the request was never sent; the error path runs straight
                 // away and resets the flags.
-                if (!request)
+                if (!requestSent)
                     OnEnergyPurhcaseError();
 
-                return request ? PurchaseStatus.WaitingForServer : PurchaseStatus.Error;
+                return requestSent ? PurchaseStatus.WaitingForServer : PurchaseStatus.Error;
             }
             else
             {
