@@ -84,8 +84,8 @@ public class TutorialAsset : MonoBehaviour
     private void UpdateAlpha(float alpha, float time, bool withAnimation = true, bool silence = false)
     {
         color.a = alpha;
-        int j = transform.childCount;
-        for (int i = 0; i < j; i++)
+        int childCount = transform.childCount;
+        for (int i = 0; i < childCount; i++)
         {
             UnityEngine.Object toTween = null;
             Transform childTransform = transform.GetChild(i);
@@ -124,7 +124,7 @@ public class TutorialAsset : MonoBehaviour
 
                 // For example, with three children only the tween on child index 2 reports visible
                 // or invisible.
-                if (i == j - 1)
+                if (i == childCount - 1)
                 {
                     if (alpha == 0f)
                     {
@@ -139,7 +139,7 @@ public class TutorialAsset : MonoBehaviour
                 // HOTween.
                 HOTween.To(toTween, time, parms);
             }
-            else if (i == j - 1)
+            else if (i == childCount - 1)
             {
                 if (alpha == 0f)
                 {

@@ -23,11 +23,11 @@ public class TutorialData
         // The level and type attributes are required; a missing one throws.
         _level = int.Parse(attrs.GetNamedItem("level").Value);
         _type = Tutorial.GetType(attrs.GetNamedItem("type").Value);
-        var a = attrs.GetNamedItem("alwaysShow");
-        if (a != null)
+        var alwaysShowNode = attrs.GetNamedItem("alwaysShow");
+        if (alwaysShowNode != null)
         {
             // Only the exact text "true" enables this.
-            _alwaysShow = a.Value == "true";
+            _alwaysShow = alwaysShowNode.Value == "true";
         }
 
         var levelModeNode = attrs.GetNamedItem("levelMode");

@@ -35,11 +35,11 @@ public class TutorialLevelData
             _shape = new LevelShapeData(shapeElem[0].ChildNodes);
         }
 
-        var colorElem = xmlDoc.GetElementsByTagName("str");
-        if (colorElem != null)
+        var starElems = xmlDoc.GetElementsByTagName("str");
+        if (starElems != null)
         {
-            _levelStars = new List<LevelStarData>(colorElem.Count);
-            foreach (XmlNode n in colorElem)
+            _levelStars = new List<LevelStarData>(starElems.Count);
+            foreach (XmlNode n in starElems)
             {
                 // Each str element becomes one entry, built from its child nodes.
                 _levelStars.Add(new LevelStarData(n.ChildNodes));
