@@ -303,13 +303,13 @@ public class DataManager
 		{
 			ChangeCurrentPlayerId(playerId);
 			
-			string activePlayerIdsJson = PlayerPrefs.GetString(playerIdsUsedOnDeviceKey);
+			string activePlayerIdsCsv = PlayerPrefs.GetString(playerIdsUsedOnDeviceKey);
 			
-			if(!string.IsNullOrEmpty(activePlayerIdsJson))
+			if(!string.IsNullOrEmpty(activePlayerIdsCsv))
 			{
 				char[] splitChar = {','};
 				// RemoveEmptyEntries skips empty parts from stray commas.
-				string[] activePlayerIds = activePlayerIdsJson.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
+				string[] activePlayerIds = activePlayerIdsCsv.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
 				bool found = false;
 				for(int i = 0; i < activePlayerIds.Length; ++i)
 				{
@@ -322,8 +322,8 @@ public class DataManager
 				
 				if(!found)
 				{
-					activePlayerIdsJson = activePlayerIdsJson + "," + playerId;
-					PlayerPrefs.SetString(playerIdsUsedOnDeviceKey, activePlayerIdsJson);
+					activePlayerIdsCsv = activePlayerIdsCsv + "," + playerId;
+					PlayerPrefs.SetString(playerIdsUsedOnDeviceKey, activePlayerIdsCsv);
 				}
 				Debug.Log("User Already Exists:" + found);
 			}

@@ -168,18 +168,18 @@ public class ServerData
 		// Boosters unlocked
 		try
 		{
-			GSData roadBlocksData = data.GetObject("BoostersUnlocked");
-			if (roadBlocksData != null)
+			GSData boostersData = data.GetObject("BoostersUnlocked");
+			if (boostersData != null)
 			{
 				boostersUnlocked = new List<string>(1);
 				
-				var keys = roadBlocksData.BaseData.Keys;
-				foreach (string rbKey in keys)
+				var keys = boostersData.BaseData.Keys;
+				foreach (string boosterKey in keys)
 				{
-					var bVal = (bool)roadBlocksData.BaseData[rbKey];
+					var bVal = (bool)boostersData.BaseData[boosterKey];
 					if (bVal)
 					{
-						boostersUnlocked.Add(rbKey);
+						boostersUnlocked.Add(boosterKey);
 					}
 				}
 			}
@@ -193,18 +193,18 @@ public class ServerData
 		// Bonuses unlocked
 		try
 		{
-			GSData roadBlocksData = data.GetObject("BonusesUnlocked");
-			if (roadBlocksData != null)
+			GSData bonusesData = data.GetObject("BonusesUnlocked");
+			if (bonusesData != null)
 			{
 				bonusesUnlocked = new List<string>(1);
 				
-				var keys = roadBlocksData.BaseData.Keys;
-				foreach (string rbKey in keys)
+				var keys = bonusesData.BaseData.Keys;
+				foreach (string bonusKey in keys)
 				{
-					var bVal = (bool)roadBlocksData.BaseData[rbKey];
+					var bVal = (bool)bonusesData.BaseData[bonusKey];
 					if (bVal)
 					{
-						bonusesUnlocked.Add(rbKey);
+						bonusesUnlocked.Add(bonusKey);
 					}
 				}
 			}
