@@ -68,7 +68,7 @@ public class QualityManager {
 
         QualityPreset qualityPreset;
         if (PlayerPrefs.HasKey(qualityPresetKey)) {
-            qualityPreset = GetQualitySettings(PlayerPrefs.GetString(qualityPresetKey));
+            qualityPreset = ParseQualityPreset(PlayerPrefs.GetString(qualityPresetKey));
         } else {
 
             // Devices at SDK level 20 or lower get the Low preset. The default is not saved, so it
@@ -101,7 +101,7 @@ public class QualityManager {
 
     public static void SetQualityPreset(string presetName) {
         
-       SetQualityPreset(GetQualitySettings(presetName));
+       SetQualityPreset(ParseQualityPreset(presetName));
     }
 
     private static void SetQualityPreset(QualityPreset preset, bool save = true) {
@@ -146,12 +146,12 @@ public class QualityManager {
     /// An unknown or malformed name is logged and falls back to High, so bad saved data never
     /// throws.
     /// </summary>
-    private static QualityPreset GetQualitySettings(string type) {
+    private static QualityPreset ParseQualityPreset(string presetName) {
         QualityPreset qualityPreset = QualityPreset.High;
         try {
-            qualityPreset = (QualityPreset) Enum.Parse(typeof(QualityPreset), type);
+            qualityPreset = (QualityPreset) Enum.Parse(typeof(QualityPreset), presetName);
         } catch (Exception ex) {
-            Debug.LogWarning("Undefined Quality Presets: " + type + " - Message: " + ex.Message);
+            Debug.LogWarning("Undefined Quality Presets: " + presetName + " - Message: " + ex.Message);
         }
 
         return qualityPreset;
