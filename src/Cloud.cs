@@ -43,7 +43,7 @@ public class Cloud : MonoBehaviour
     private iSlash.Direction direction;
     private Camera cam;
     private Renderer renderer;
-    private Vector3 size2 = Vector3.zero;
+    private Vector3 halfSize = Vector3.zero;
     private bool isDissipating;
     private bool _isEnterScreen;
     private bool _isExitScreen;
@@ -61,7 +61,7 @@ public class Cloud : MonoBehaviour
         cam = GameController.cameraPerspective;
         // Half the renderer size, used to test the cloud's leading and trailing edges instead of
         // its centre.
-        size2 = renderer.bounds.size / 2f;
+        halfSize = renderer.bounds.size / 2f;
     }
     #endregion
 
@@ -102,13 +102,13 @@ public class Cloud : MonoBehaviour
         if (direction == iSlash.Direction.Normal)
         {
             // Enters when the trailing right edge has passed the left edge of the screen.
-            if (!_isEnterScreen && cam.WorldToScreenPoint(transform.position + size2).x > 0)
+            if (!_isEnterScreen && cam.WorldToScreenPoint(transform.position + halfSize).x > 0)
             {
                 OnEnterScreen();
             }
             else if (!_isExitScreen)
             {
-                float x = cam.WorldToScreenPoint(transform.position - size2).x;
+                float x = cam.WorldToScreenPoint(transform.position - halfSize).x;
                 // Exits when the left edge is more than 50 pixels past the right side of the
                 // screen.
                 if (x > Screen.width + 50f)
@@ -119,13 +119,13 @@ public class Cloud : MonoBehaviour
         }
         else
         {
-            if (!_isEnterScreen && cam.WorldToScreenPoint(transform.position - size2).x < Screen.width)
+            if (!_isEnterScreen && cam.WorldToScreenPoint(transform.position - halfSize).x < Screen.width)
             {
                 OnEnterScreen();
             }
             else if (!_isExitScreen)
             {
-                float x = cam.WorldToScreenPoint(transform.position + size2).x;
+                float x = cam.WorldToScreenPoint(transform.position + halfSize).x;
                 if (x < -50f)
                 {
                     OnExitScreen();

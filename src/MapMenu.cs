@@ -130,8 +130,8 @@ public class MapMenu : MonoBehaviour
 
         // With no Facebook friends loaded, the check returns before setting the session flag, so a
         // later map visit can try again.
-        List<SocialManager.FriendProfile> timelineProfiles = socialManager.friendProfiles;
-        if (timelineProfiles == null || timelineProfiles.Count == 0)
+        List<SocialManager.FriendProfile> friendProfiles = socialManager.friendProfiles;
+        if (friendProfiles == null || friendProfiles.Count == 0)
         {
             return false;
         }

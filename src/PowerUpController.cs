@@ -233,16 +233,16 @@ public class PowerUpController : MonoBehaviour {
         if (stCount > 0) {
 
             // sokare star ha ro peida kon
-            List<Star> changableToBambooStars = new List<Star> ( stCount );
+            List<Star> freezableStars = new List<Star> ( stCount );
             Star st = null;
             for (int i=0; i<stCount; i++) {
                 st = stars [i];
 				if (st.freezable && st.coreStatus == StarStatus.Normal) {
-                    changableToBambooStars.Add (st);
+                    freezableStars.Add (st);
                 }
             }
 
-            stCount = changableToBambooStars.Count;
+            stCount = freezableStars.Count;
             if (stCount > 0) {
                 // The random pick applies outside the ice tutorial; during it the first eligible
                 // star is frozen so the tutorial target is the same every time.
@@ -251,10 +251,10 @@ public class PowerUpController : MonoBehaviour {
 
 				    for (int i=1, l=0; l<i; l++) {
 					    int index = rs.Next(0, stCount);
-					    gameController.FreezeStarByPowerUp(changableToBambooStars[index]);
+					    gameController.FreezeStarByPowerUp(freezableStars[index]);
 				    }
                 } else {
-                    gameController.FreezeStarByPowerUp(changableToBambooStars[0]);
+                    gameController.FreezeStarByPowerUp(freezableStars[0]);
                 }
             }
         }

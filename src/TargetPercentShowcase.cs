@@ -44,9 +44,9 @@ public class TargetPercentShowcase : MonoBehaviour {
 	private Vector3 ribbonLocalPosition;
 	
 	private MeshFilter meshFilter;
-	private MeshFilter meshFilter3;
+	private MeshFilter glowMeshFilter;
 	private MeshBuilder meshBuilder;
-	private MeshBuilder meshBuilder2;
+	private MeshBuilder glowMeshBuilder;
 	private Vector3[] points;
 	private Vector2[] uv;
 
@@ -56,9 +56,9 @@ public class TargetPercentShowcase : MonoBehaviour {
 	private void Awake()
 	{
 		meshFilter = targetBar.GetComponent<MeshFilter>();
-		meshFilter3 = glowBar.GetComponent<MeshFilter>();
+		glowMeshFilter = glowBar.GetComponent<MeshFilter>();
 		meshBuilder = new MeshBuilder();
-		meshBuilder2 = new MeshBuilder(); 
+		glowMeshBuilder = new MeshBuilder(); 
 		
 		// Bar size in world units is the texture size in pixels times the pixel-to-point ratio.
 		size = new Vector2(textureSize.x * iSlash.Config.pixelToPointRatio, textureSize.y * iSlash.Config.pixelToPointRatio);
@@ -162,14 +162,14 @@ public class TargetPercentShowcase : MonoBehaviour {
 		meshFilter.mesh.uv = uv;
 		
 		// Mesh for glow slice
-		meshBuilder2.Clear();
+		glowMeshBuilder.Clear();
 		
-		MeshTools.BuildQuad(meshBuilder2,
+		MeshTools.BuildQuad(glowMeshBuilder,
 		                    points[3], points[2], pointRight, pointLeft,
 		                    uv[3], uv[2], uvRight, uvLeft);
 		
-		Mesh mesh = meshBuilder2.CreateMesh();
-		meshFilter3.mesh = mesh;
+		Mesh mesh = glowMeshBuilder.CreateMesh();
+		glowMeshFilter.mesh = mesh;
 	}
 	
 	private void SetPercentage(float currentPercentage) {	
@@ -190,14 +190,14 @@ public class TargetPercentShowcase : MonoBehaviour {
 		meshFilter.mesh.uv = uv;
 		
 		// Mesh for glow slice
-		meshBuilder2.Clear();
+		glowMeshBuilder.Clear();
 		
-		MeshTools.BuildQuad(meshBuilder2,
+		MeshTools.BuildQuad(glowMeshBuilder,
 		                    points[0], points[1], points[2], points[3],
 		                    uv[0], uv[1], uv[2], uv[3]);
 		
-		Mesh mesh = meshBuilder2.CreateMesh();
-		meshFilter3.mesh = mesh;
+		Mesh mesh = glowMeshBuilder.CreateMesh();
+		glowMeshFilter.mesh = mesh;
 	}
 	
 	private void UpdateShape(MeshBuilder meshBuilder) {
