@@ -126,7 +126,7 @@ public class AssetManager : MonoBehaviour {
 	/// happens at load time rather than during play.
 	/// </summary>
 	void CacheGameObject(GameObject gameObject) {
-		GameObject go = (GameObject) Instantiate(gameObject);
+		GameObject go = Instantiate(gameObject);
 		Destroy(go);
 	}
 	

@@ -214,7 +214,7 @@ public class BoosterButton : GameBoardButton {
 	}
 	
 	public void ShowUnlockAnim() {
-		GameObject anim = GameObject.Instantiate(unlockAnimPrefab) as GameObject;
+		GameObject anim = GameObject.Instantiate(unlockAnimPrefab);
 		anim.transform.parent = transform;
 		anim.transform.localPosition = new Vector3(0, 0, -0.05f);		
 		anim.transform.localScale = new Vector3(1.5f, 1.5f, 1.0f);

@@ -190,7 +190,7 @@ public class BossSmoke : Boss
         startPosition.z -= 0.5f;
         for (int k = 0; k < totalSmokeCount; k++)
         {
-            GameObject attack = Instantiate(attackPrefab) as GameObject;
+            GameObject attack = Instantiate(attackPrefab);
             BossSmokeAttack ba = attack.GetComponent<BossSmokeAttack>();
             // Staggered launch: bomb k waits 0.25 + 0.5k seconds, so 0.25, 0.75, 1.25 for three
             // bombs.

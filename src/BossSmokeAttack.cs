@@ -61,7 +61,7 @@ public class BossSmokeAttack : MonoBehaviour
     }
     private void OnAnimationDidFinish()
     {
-        GameObject s = Instantiate(smokePrefab) as GameObject;
+        GameObject s = Instantiate(smokePrefab);
         s.transform.position = transform.position;
         BossSmokeBomb sb = s.GetComponent<BossSmokeBomb>();
         sb.Init(gameController, smokeBombDuration, smokeBombScale, animCompleteReceiver, animCompleteMethod);

@@ -573,7 +573,7 @@ public class BoundaryShape : DynamicShape
 
 	private DecorativeObject AddDecorative(GameObject prefab, Vector2 position, Quaternion rotation)
 	{
-		GameObject obj = Instantiate(prefab) as GameObject; 
+		GameObject obj = Instantiate(prefab); 
 		DecorativeObject decorative = obj.GetComponent<DecorativeObject>();
 		AddDecorative(decorative, position, rotation);
 		return decorative;
@@ -641,7 +641,7 @@ public class BoundaryShape : DynamicShape
 
 	private Decal AddDecal(GameObject prefab, Vector2 position)
 	{
-		GameObject obj = Instantiate(prefab) as GameObject; 
+		GameObject obj = Instantiate(prefab); 
 		Decal decal = obj.GetComponent<Decal>();
 		AddDecal(decal, position);
 		return decal;

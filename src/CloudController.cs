@@ -53,7 +53,7 @@ public class CloudController : MonoBehaviour
 
 	private void CreateClouds()
 	{
-		GameObject obj = (GameObject)Instantiate(gameController.assetManager.GetGameObject("Clouds"));
+		GameObject obj = Instantiate(gameController.assetManager.GetGameObject("Clouds"));
 		obj.transform.parent = transform;
 
 		_clouds = obj.GetComponent<Clouds>();

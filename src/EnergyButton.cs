@@ -77,7 +77,7 @@ public class EnergyButton : GameBoardButton {
 		
 		for (int i=0; i<count; i++) {
 			
-			GameObject bar = (GameObject)GameObject.Instantiate(energyBarPrefab);
+			GameObject bar = GameObject.Instantiate(energyBarPrefab);
 			bar.name = "Bar " + (i+1);
 			bars[i] = bar;
 			
@@ -311,7 +311,7 @@ public class EnergyButton : GameBoardButton {
 		}
 		majorValueForAnim = -1;
 		
-		GameObject obj = (GameObject)GameObject.Instantiate(energyLoseCountPrefab);
+		GameObject obj = GameObject.Instantiate(energyLoseCountPrefab);
 		
 		Vector3 position = transform.position;
 		position.z -= 0.2f;

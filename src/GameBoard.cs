@@ -365,7 +365,7 @@ public class GameBoard : MonoBehaviour {
 		
 		if (confirmPopup == null) {
 			
-			confirmPopup = ((GameObject)GameObject.Instantiate(confirmPopupPrefab)).GetComponent<BoosterConfirmPopup>();
+			confirmPopup = GameObject.Instantiate(confirmPopupPrefab).GetComponent<BoosterConfirmPopup>();
 			confirmPopup.transform.parent = this.transform;
 			confirmPopup.transform.localPosition = new Vector3(0f, -5.42f, 0f);
 			

@@ -438,7 +438,7 @@ public class GameController : MonoBehaviour
 		
 		if(_gameMode == GameMode.Standard)
 		{
-			bambooBar = ((GameObject)Instantiate(bambooBarPrefab)).GetComponent<BambooBar>();
+			bambooBar = Instantiate(bambooBarPrefab).GetComponent<BambooBar>();
 			
 			bambooBar.transform.parent = hudContainer;
 			bambooBar.transform.position = new Vector3(0f, 5.2604f, 0f);
@@ -455,7 +455,7 @@ public class GameController : MonoBehaviour
 			
 			if(targetSlashCount > 0)
 			{
-				slashCounter = ((GameObject)Instantiate(bambooSlashCounterPrefab)).GetComponent<SlashCounter>();
+				slashCounter = Instantiate(bambooSlashCounterPrefab).GetComponent<SlashCounter>();
 				
 				slashCounter.transform.parent = hudContainer;
 				slashCounter.transform.position = new Vector3(-barRightX + 0.52f, 4.828f, 0.1f);
@@ -465,7 +465,7 @@ public class GameController : MonoBehaviour
 		{
 			LevelBossData bossData = _levelData.boss;
 			
-			bossBar = ((GameObject)Instantiate(bossBarPrefab)).GetComponent<SliceBar>();
+			bossBar = Instantiate(bossBarPrefab).GetComponent<SliceBar>();
 			
 			bossBar.transform.parent = hudContainer;
 			bossBar.transform.position = new Vector3(0f, 5.16f, 0f);
@@ -474,7 +474,7 @@ public class GameController : MonoBehaviour
 			
 			barRightX = bossBar.size.x * 0.5f;
 			
-			bossStage = ((GameObject)Instantiate(bossStagePrefab)).transform;
+			bossStage = Instantiate(bossStagePrefab).transform;
 			
 			bossStage.parent = hudContainer;
 			bossStage.position = new Vector3(-barRightX + 0.59f, 4.931f, 0f);
@@ -483,7 +483,7 @@ public class GameController : MonoBehaviour
 			
 			if(bossPrefab != null)
 			{
-				GameObject bossObj = (GameObject)Instantiate(bossPrefab);
+				GameObject bossObj = Instantiate(bossPrefab);
 				
 				bossObj.transform.parent = bossStage;
 				bossObj.transform.localPosition = new Vector3(0.014f, -0.325f, 0f-0.1f);
@@ -501,7 +501,7 @@ public class GameController : MonoBehaviour
 			
 			if(targetSlashCount > 0)
 			{
-				slashCounter = ((GameObject)Instantiate(bossSlashCounterPrefab)).GetComponent<SlashCounter>();
+				slashCounter = Instantiate(bossSlashCounterPrefab).GetComponent<SlashCounter>();
 				
 				slashCounter.transform.parent = hudContainer;
 				slashCounter.transform.position = new Vector3(-barRightX + 1.074f, 4.739f, 0.1f);
@@ -664,7 +664,7 @@ public class GameController : MonoBehaviour
 		GameObject bgContainer = new GameObject("Bg");
 		bgContainer.layer = bgLayer;
 		
-		GameObject bgContainerContent = (GameObject)Instantiate(bgPrefab);
+		GameObject bgContainerContent = Instantiate(bgPrefab);
 		bgContainerContent.name = "Content";
 		bgContainerContent.layer = bgLayer;
 		
@@ -686,7 +686,7 @@ public class GameController : MonoBehaviour
 				Debug.LogError("Ambiance particle not found!: Filename: " + set.ambianceParticleName);
 			}
 			
-			GameObject particle = (GameObject)Instantiate(pPrefab);
+			GameObject particle = Instantiate(pPrefab);
 			particle.transform.parent = fxContainer;
 		}
 		
@@ -950,7 +950,7 @@ public class GameController : MonoBehaviour
 		
 		// Play Level Complete Animation
 		
-		GameObject obj = (GameObject)Instantiate(_assetManager.GetGameObject("Level Complete Anim"), Vector3.zero, Quaternion.identity);
+		GameObject obj = Instantiate(_assetManager.GetGameObject("Level Complete Anim"), Vector3.zero, Quaternion.identity);
 		LevelCompleteAnimation levelCompleteAnimation = obj.GetComponent<LevelCompleteAnimation>();
 		levelCompleteAnimation.Play(1f, this);
 		
@@ -1229,7 +1229,7 @@ public class GameController : MonoBehaviour
 			return null;
 		}
 
-		GameObject obj = (GameObject)Instantiate(prefab);
+		GameObject obj = Instantiate(prefab);
 		
 		Star star = obj.GetComponent<Star>();
 		star.Init(this, _boundaryShape, _boundaryShape.starContainer, position, angle, pathData, changing, scale);
@@ -1385,7 +1385,7 @@ public class GameController : MonoBehaviour
 			return null;
 		}
 
-		GameObject obj = (GameObject)Instantiate(prefab);
+		GameObject obj = Instantiate(prefab);
 		
 		Obstacle obstacle = obj.GetComponent<Obstacle>();
 		obstacle.Init(this, _boundaryShape, _boundaryShape.obstacleContainer, points, position, angle, rotateType, pathData, speed, rotationSpeed);
@@ -1534,7 +1534,7 @@ public class GameController : MonoBehaviour
 	public IronEdge AddIronEdge(int shapePointIndex)
 	{
 		GameObject prefab = _assetManager.GetGameObject("Iron Edge");
-		GameObject obj = (GameObject)Instantiate(prefab);
+		GameObject obj = Instantiate(prefab);
 
 		IronEdge iron = obj.GetComponent<IronEdge>();
 		iron.Init(this, _boundaryShape, _boundaryShape.ironEdgeContainer, shapePointIndex);
@@ -1765,7 +1765,7 @@ public class GameController : MonoBehaviour
 		}
 		
 		GameObject prefab = assetManager.GetGameObject("Dragon Breath Wind");
-		DragonBreathWind dragonBreathWind = ((GameObject)Instantiate(prefab)).GetComponent<DragonBreathWind>();
+		DragonBreathWind dragonBreathWind = Instantiate(prefab).GetComponent<DragonBreathWind>();
 		dragonBreathWind.Init(direction, dieOutDelay);
 		
 		EventManager.DragonBreathPowerUpUsed(direction);
@@ -2582,7 +2582,7 @@ public class GameController : MonoBehaviour
 		// Set animation
 		
 		GameObject prefab = _assetManager.GetGameObject("Iron Hit Anim");
-		GameObject obj = (GameObject)Instantiate(prefab);
+		GameObject obj = Instantiate(prefab);
 		
 		Transform animTransform = obj.transform;
 		
@@ -2723,7 +2723,7 @@ public class GameController : MonoBehaviour
 		position.z -= 0.01f;
 		
 		GameObject prefab = _assetManager.GetGameObject("Star Hit Anim");
-		GameObject obj = (GameObject)Instantiate(prefab);
+		GameObject obj = Instantiate(prefab);
 		
 		Transform animTransform = obj.transform;
 		
@@ -2738,7 +2738,7 @@ public class GameController : MonoBehaviour
 
 	private void PlayRefreshLevelAnimation()
 	{
-		GameObject animGameObj = (GameObject)Instantiate(assetManager.GetGameObject("Level Refresh Anim"));
+		GameObject animGameObj = Instantiate(assetManager.GetGameObject("Level Refresh Anim"));
 		
 		// A fifth of the overlay size is used as the margin, so it starts and ends fully off
 		// screen.
@@ -2802,7 +2802,7 @@ public class GameController : MonoBehaviour
 
 	private void UseCollectedEnergy()
 	{
-		CollectedEnergyUse collectedEnergyUse = ((GameObject)Instantiate(assetManager.GetGameObject("Collected Energy Use"))).GetComponent<CollectedEnergyUse>();
+		CollectedEnergyUse collectedEnergyUse = Instantiate(assetManager.GetGameObject("Collected Energy Use")).GetComponent<CollectedEnergyUse>();
 		
 		Vector3 energyButtonPosition = _gameBoard.energyButton.transform.position;
 		Vector3 energyUsePosition = energyButtonPosition;

@@ -32,7 +32,7 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
 				continue;
 			}
 			
-			GameObject itemObj = (GameObject)Object.Instantiate(listItemPrefab);
+			GameObject itemObj = Object.Instantiate(listItemPrefab);
 			itemObj.transform.parent = transform;
 			
 			// Rows are stacked 1.29 apart downward from y 2.18, counting only the shown packs.

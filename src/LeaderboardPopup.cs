@@ -163,7 +163,7 @@ public class LeaderboardPopup : MonoBehaviour
         float offset = contentOffset;
         for (int i = 0; i < count; i++)
         {
-            var child = (Instantiate(leaderboardItemPrefab) as GameObject).transform;
+            var child = Instantiate(leaderboardItemPrefab).transform;
             child.parent = scroller.content;
 
             var item = child.GetComponent<LeaderboardItem>();

@@ -141,7 +141,7 @@ public class LevelStartPopupContent : PopupContent {
 			}
 		}
 		else if (levelSettings.gameMode == GameMode.Boss) {
-			GameObject obj = (GameObject) GameObject.Instantiate(reqTextPrefab);
+			GameObject obj = GameObject.Instantiate(reqTextPrefab);
 			obj.transform.parent = reqContainer;
 			obj.transform.localPosition = Vector3.zero;
 			TextMeshPro label = obj.GetComponent<TextMeshPro>();
@@ -153,7 +153,7 @@ public class LevelStartPopupContent : PopupContent {
 	/// Instantiates a goal item under reqContainer. Positioning is left to the caller.
 	/// </summary>
 	private LevelStartReqItem AddRequirementItem(Sprite sprite, string text) {
-		GameObject obj = (GameObject) GameObject.Instantiate(reqItemPrefab);
+		GameObject obj = GameObject.Instantiate(reqItemPrefab);
 		obj.transform.parent = reqContainer;
 		LevelStartReqItem item = obj.GetComponent<LevelStartReqItem>();
 		
@@ -265,7 +265,7 @@ public class LevelStartPopupContent : PopupContent {
 		for (int i = 0; i < btnCount; i++) {
 			// One background per button, placed at the button's x/y with its own z, so it sits at
 			// a different depth from the button.
-			GameObject bgObj = (GameObject) GameObject.Instantiate(boosterBtnBgPrefab);
+			GameObject bgObj = GameObject.Instantiate(boosterBtnBgPrefab);
 			bgObj.transform.parent = boosterContainer;
 			
 			Vector3 bgPosition = preBoosterButtons[i].transform.localPosition;
@@ -279,7 +279,7 @@ public class LevelStartPopupContent : PopupContent {
     /// buttons get no count, price or click handler.
     /// </summary>
     private PreBoosterButton AddPreBoosterButton(BoosterType type) {
-		GameObject obj = (GameObject) GameObject.Instantiate(boosterBtnPrefab);
+		GameObject obj = GameObject.Instantiate(boosterBtnPrefab);
 		obj.transform.parent = boosterContainer;
         obj.transform.localPosition = new Vector3(0, -0.8f, -0.1f);
         

@@ -34,7 +34,7 @@ public class LevelStartShowcase : MonoBehaviour {
 							continue;
 						}
 						
-						GameObject obj = (GameObject) GameObject.Instantiate(obstaclePrefab);
+						GameObject obj = GameObject.Instantiate(obstaclePrefab);
 						
 						Obstacle obsScript = obj.GetComponent<Obstacle>();
 						obsScript.Init(null, shape, shape.obstacleContainer, obstacle.points.ToArray(), obstacle.position, obstacle.angle, MoveableRotateType.DoNotRotate, null, -1, -1);
@@ -50,7 +50,7 @@ public class LevelStartShowcase : MonoBehaviour {
 				// An iron edge is added for each iron shape point, passing the point index.
 				if (shapePoints[i].type == ShapePointType.Iron) {
 					GameObject ironObj = assetManager.GetGameObject("Iron Edge");
-					GameObject newObj = (GameObject) GameObject.Instantiate(ironObj);
+					GameObject newObj = GameObject.Instantiate(ironObj);
 					IronEdge ie = newObj.GetComponent<IronEdge>();
 					ie.Init(null, shape, shape.ironEdgeContainer, i);
 				}

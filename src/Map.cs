@@ -716,7 +716,7 @@ public class Map : MonoBehaviour {
         // limit scrollMin.
         if (newIndex >= cloudIndex) {
             if (endCloud == null) {
-                endCloud = ((GameObject)Instantiate(_assetManager.GetGameObject("Map End Cloud"))).transform;
+                endCloud = Instantiate(_assetManager.GetGameObject("Map End Cloud")).transform;
                 endCloud.parent = mainContainer;
             }
             endCloudPosition.y = Device.orthoScreenHeight * 0.5f - (scrollMin - scrollPos) * endCloudSpeedFactor;
@@ -934,7 +934,7 @@ public class Map : MonoBehaviour {
             float screenHalfWidth = Device.orthoScreenWidth * 0.5f;
             for (int i = 0; i < profiles.Count; i++) {
                 SocialManager.FriendProfile friendProfile = profiles[i];
-                MapPlayerAvatar friendAvatar = ((GameObject)Instantiate(playerAvatarPrefab)).GetComponent<MapPlayerAvatar>();
+                MapPlayerAvatar friendAvatar = Instantiate(playerAvatarPrefab).GetComponent<MapPlayerAvatar>();
                 friendAvatar.Init(level, currentLevelMode, friendProfile.facebookId);
                 Transform avatarTransform = friendAvatar.transform;
                 avatarTransform.parent = friendsContainer;

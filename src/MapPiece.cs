@@ -157,7 +157,7 @@ public class MapPiece : MonoBehaviour
     {
 		// Instantiate is synchronous, and SetBg sets _isReady before SetDarkness runs, so the
 		// SetDarknessMode call from SetDarkness passes its _isReady guard.
-		container = Instantiate(prefab) as GameObject;
+		container = Instantiate(prefab);
 
         Transform container_transform = container.transform;
 		container_transform.parent = transform;

@@ -121,7 +121,7 @@ public class MapPoint : Button
 
     public void Unlock()
     {
-        GameObject animObject = Object.Instantiate(_map.assetManager.GetGameObject("Map Point Unlock")) as GameObject;
+        GameObject animObject = Object.Instantiate(_map.assetManager.GetGameObject("Map Point Unlock"));
 		Vector3 pos = transform.position;
 		// The unlock effect sits 0.2 above the point and 0.25 lower on z.
 		pos.y += 0.2f;
@@ -157,7 +157,7 @@ public class MapPoint : Button
 		pointData.isCurrent = current;
 		
 		if (current) {
-			currentPointAnim = Object.Instantiate(_map.assetManager.GetGameObject("Map Point Current")) as GameObject;
+			currentPointAnim = Object.Instantiate(_map.assetManager.GetGameObject("Map Point Current"));
 			currentPointAnim.transform.parent = transform;
 			currentPointAnim.transform.localPosition = new Vector3(0f, -0.17f, 0.1f);
 		}

@@ -78,7 +78,7 @@ public class MessagesContent : PopupContent {
 				ISMessages.Message message = messages[i];
 
                 if (!message.messageCompletedProcessing) {
-    				MessagesContentItem item = ((MessagesContentItem) Instantiate(messageItemPrefab)).transform.GetComponent<MessagesContentItem>();
+    				MessagesContentItem item = Instantiate(messageItemPrefab).transform.GetComponent<MessagesContentItem>();
     				item.transform.parent = scrollContent;
 					item.Init(message, this, scroller);
 

@@ -225,7 +225,7 @@ public class Popup : MonoBehaviour
         }
         else
         {
-            var child = Instantiate(contentPrefab) as GameObject;
+            var child = Instantiate(contentPrefab);
             var content = child.GetComponent<PopupContent>();
             if (content != null)
             {

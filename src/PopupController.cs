@@ -29,7 +29,7 @@ public class PopupController : MonoBehaviour {
 			Debug.LogError("PopupController : no popup named " + popupName);
 			return null;
 		}
-		Popup popup = ((GameObject)Instantiate(prefab)).GetComponent<Popup>();
+		Popup popup = Instantiate(prefab).GetComponent<Popup>();
 		popup.name = popupName;
 		popup.transform.parent = transform;
 		popup.controller = this;
@@ -47,7 +47,7 @@ public class PopupController : MonoBehaviour {
 	}
 
 	public LeaderboardPopup CreateLeaderboardPopup(int level) {
-		LeaderboardPopup leaderboardPopup = ((GameObject)Instantiate(leaderboardPopupPrefab)).GetComponent<LeaderboardPopup>();
+		LeaderboardPopup leaderboardPopup = Instantiate(leaderboardPopupPrefab).GetComponent<LeaderboardPopup>();
 		leaderboardPopup.transform.parent = transform;
 		leaderboardPopup.Init(level);
 		return leaderboardPopup;

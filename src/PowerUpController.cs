@@ -509,7 +509,7 @@ public class PowerUpController : MonoBehaviour {
 		// One shared show controller per batch of animations; it is cleared in
 		// OnPowerUpShowAllAnimDidFinish, so OnPowerUpShowStart fires once per batch.
 		if (_powerUpShowCtrl == null) {
-			GameObject powerUpShowObj = Instantiate (powerupShowPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject powerUpShowObj = Instantiate (powerupShowPrefab, Vector3.zero, Quaternion.identity);
 			_powerUpShowCtrl = powerUpShowObj.GetComponent<PowerUpShowController> ();
 			_powerUpShowCtrl.controller = this;
 

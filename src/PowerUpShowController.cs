@@ -46,7 +46,7 @@ public class PowerUpShowController : MonoBehaviour
 
 		void PlayAnimation (PowerUpShowItem animationItem, float delay = 0, bool removeFromList = true)
 		{
-				var animation = (Instantiate(animationItem.prefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent <PowerUpShowAnimation>();
+				var animation = Instantiate(animationItem.prefab, Vector3.zero, Quaternion.identity).GetComponent <PowerUpShowAnimation>();
 				animation.boosterType = animationItem.type;
 				playingAnims.Add(animation);
 

@@ -49,7 +49,7 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent {
 			SoftCoinPurchaseSettings currentCoinSettings = coinSettigns[i];
 			if (currentCoinSettings.amount>neededCoin)
 			{
-				GameObject listItem = Instantiate(listItemPrefab) as GameObject;
+				GameObject listItem = Instantiate(listItemPrefab);
 				listItem.transform.parent = transform;
 				listItem.transform.localPosition = new Vector3(0f, 2.18f - (items.Count) * 1.29f, -0.1f);
 				

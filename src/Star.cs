@@ -190,7 +190,7 @@ public class Star : MoveableObject
 
 		if (prefab != null)
 		{
-			GameObject explosion = (GameObject)Instantiate(prefab, transform.position, Quaternion.identity);
+			GameObject explosion = Instantiate(prefab, transform.position, Quaternion.identity);
 			explosion.transform.parent = _boundaryShape.fxContainer;
 			helper = explosion.GetComponent<StarExplosionHelper>();
 		}
@@ -222,7 +222,7 @@ public class Star : MoveableObject
 		GameObject prefab = _gameController.assetManager.GetGameObject("Ice Block");
 		if (prefab != null)
 		{
-			iceBlock = (GameObject)Instantiate(prefab);
+			iceBlock = Instantiate(prefab);
 			iceBlock.transform.parent = transform;
 			iceBlock.transform.localPosition = Vector3.zero;
 			iceBlock.transform.localRotation = Quaternion.identity;
@@ -254,7 +254,7 @@ public class Star : MoveableObject
 			GameObject prefab = _gameController.assetManager.GetGameObject("Bamboo Bonus Anim");
 			if (prefab != null)
 			{
-				GameObject anim = (GameObject)Instantiate(prefab, transform.position, Quaternion.identity);
+				GameObject anim = Instantiate(prefab, transform.position, Quaternion.identity);
 				anim.transform.parent = _boundaryShape.fxContainer;
 			}
 		}

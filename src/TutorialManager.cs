@@ -501,7 +501,7 @@ public class TutorialManager : MonoBehaviour {
 			return null;
 		}
 
-		GameObject asset = (GameObject)Instantiate(prefab);
+		GameObject asset = Instantiate(prefab);
 		asset.transform.position = Vector3.zero;
 
 		return asset.GetComponent<TutorialAsset>();
@@ -528,7 +528,7 @@ public class TutorialManager : MonoBehaviour {
 
 		// Never true while prefab is null above.
 		if (prefab) {
-			GameObject go = (GameObject)Instantiate(prefab);
+			GameObject go = Instantiate(prefab);
 			TutorialAsset asset = go.GetComponent<TutorialAsset>();
 			asset.SetCallback(gameObject, "OnPackShotAnimDidFinish");
 			asset.Show();
@@ -560,7 +560,7 @@ public class TutorialManager : MonoBehaviour {
 
 	private void InitMask (Vector2 point, float circleSize, float alpha = 0.65f) {
 		if (mask == null) {
-			mask = ((GameObject)Instantiate(maskPrefab)).GetComponent<TutorialMask>();
+			mask = Instantiate(maskPrefab).GetComponent<TutorialMask>();
 		}
 
 		mask.Init(GameController.cameraOrthographic, alpha, point, circleSize);
@@ -568,7 +568,7 @@ public class TutorialManager : MonoBehaviour {
 
 	private void InitHand () {
 		if (hand == null) {
-			hand = ((GameObject)Instantiate(handPrefab)).GetComponent<TutorialHand>();
+			hand = Instantiate(handPrefab).GetComponent<TutorialHand>();
 		}
 	}
 
