@@ -243,6 +243,6 @@ public class BoosterButton : GameBoardButton {
 	
 	void OnUnlockAnimColorAnimDidFinish(TweenEvent e) {
 		// parms[0] is the anim object given to OnComplete.
-		Destroy((GameObject) ((object[]) e.parms)[0]);
+		Destroy((GameObject) e.parms[0]);
 	}
 }

@@ -224,10 +224,10 @@ public class EnergyButton : GameBoardButton {
 	
 	void OnMinorLostAnimDidFinish(TweenEvent e) {
 		
-		GameObject bar = (GameObject)((object[])e.parms)[0];
+		GameObject bar = (GameObject)e.parms[0];
 		bar.SetActive(false);
 		
-		if ((bool)((object[])e.parms)[1]) {
+		if ((bool)e.parms[1]) {
 			OnEnergyAnimDidFinish();
 		}
 	}
@@ -263,10 +263,10 @@ public class EnergyButton : GameBoardButton {
 	/// </summary>
 	void OnMinorFillAnimStart(TweenEvent e) {
 		
-		GameObject bar = (GameObject)((object[])e.parms)[0];
+		GameObject bar = (GameObject)e.parms[0];
 		bar.SetActive(true);
 		
-		Material material = (Material)((object[])e.parms)[1];
+		Material material = (Material)e.parms[1];
 		Color color = barColor;
 		color.a = 0f;
 		material.color = color;

@@ -353,13 +353,13 @@ public class LevelCompletePopupContent : PopupContent
 
 	private void OnScoreStarRotationAnimUpdate(TweenEvent data)
 	{
-		var tr = (Transform) ((object[]) data.parms)[0];
+		var tr = (Transform) data.parms[0];
 		tr.localRotation = Quaternion.Euler(0f, 0f, starAnimRotation);
 	}
 
 	private void OnScoreStarAnimDidFinish(TweenEvent data)
 	{
-		int index = (int) ((object[]) data.parms)[0];
+		int index = (int) data.parms[0];
 		starParticles[index].gameObject.SetActive(true);
 		// The star is reparented under its background so the idle pulse on the background also
 		// scales it.

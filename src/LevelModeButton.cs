@@ -96,7 +96,7 @@ public class LevelModeButton : MonoBehaviour {
 	}
 
 	private void OnLabelShowAnimDidStart (TweenEvent data) {
-		SetText((string)((object[])data.parms)[0]);
+		SetText((string)data.parms[0]);
 	}
 
 	public void Hide (bool withAnimation = true) {

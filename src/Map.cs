@@ -513,9 +513,9 @@ public class Map : MonoBehaviour {
         }
         // The order of the parameters must match the order of the OnComplete arguments in
         // LocateTheLevelPoint: unlock flag, point, popup flag.
-        bool isNewLevelUnlocked = (bool)((object[])data.parms)[0];
-        MapPoint point = (MapPoint)((object[])data.parms)[1];
-        bool openLevelPopup = (bool)((object[])data.parms)[2];
+        bool isNewLevelUnlocked = (bool)data.parms[0];
+        MapPoint point = (MapPoint)data.parms[1];
+        bool openLevelPopup = (bool)data.parms[2];
         if (isNewLevelUnlocked) {
             StartCoroutine(ShowUnlockAnim(point, openLevelPopup, 0.3f));
         } else {
@@ -648,8 +648,8 @@ public class Map : MonoBehaviour {
         }
         // The order must match the OnComplete arguments in LocateTheRoadblock: popup flag, then
         // roadblock id.
-        bool openPopup = (bool)((object[])data.parms)[0];
-        string roadblockId = (string)((object[])data.parms)[1];
+        bool openPopup = (bool)data.parms[0];
+        string roadblockId = (string)data.parms[1];
         if (openPopup) {
             StartCoroutine(ShowRoadblockPopup(roadblockId, 0.25f));
         }
