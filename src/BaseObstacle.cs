@@ -225,7 +225,7 @@ public class BaseObstacle : MoveableObject
 		shapeMaterial = _shape.meshRenderer.material;
 		UpdateSizes();
 		
-        _shape.AddCollider((ShapeColliderType)shapeColliderType);
+        _shape.AddCollider(shapeColliderType);
 
 		if(controller != null)
 		{
@@ -480,7 +480,7 @@ public class BaseObstacle : MoveableObject
 		_status = ObstacleStatus.Kicked;
 		
 		Detach();
-        shape.AddCollider((ShapeColliderType)removedShapeColliderType);
+        shape.AddCollider(removedShapeColliderType);
 		// The component is disabled so that UpdateLogic stops driving a piece that physics now
 		// controls.
 		enabled = false;

@@ -114,25 +114,25 @@ public class BoundaryShape : DynamicShape
 
 		var starContainerObj = new GameObject("Stars");
 		starContainerObj.layer = gameObject.layer;
-		_starContainer = (Transform)starContainerObj.transform;
+		_starContainer = starContainerObj.transform;
 		_starContainer.parent = transform;
 		_starContainer.localPosition = Vector3.zero;
 
 		var obstacleContainerObj = new GameObject("Obstacles");
 		obstacleContainerObj.layer = gameObject.layer;
-		_obstacleContainer = (Transform)obstacleContainerObj.transform;
+		_obstacleContainer = obstacleContainerObj.transform;
 		_obstacleContainer.parent = transform;
 		_obstacleContainer.localPosition = Vector3.zero;
 
 		var ironEdgeContainerObj = new GameObject("Iron Edges");
 		ironEdgeContainerObj.layer = gameObject.layer;
-		_ironEdgeContainer = (Transform)ironEdgeContainerObj.transform;
+		_ironEdgeContainer = ironEdgeContainerObj.transform;
 		_ironEdgeContainer.parent = transform;
 		_ironEdgeContainer.localPosition = Vector3.zero;
 
 		var fxContainerObj = new GameObject("Fx");
 		fxContainerObj.layer = gameObject.layer;
-		_fxContainer = (Transform)fxContainerObj.transform;
+		_fxContainer = fxContainerObj.transform;
 		_fxContainer.parent = transform;
 		_fxContainer.localPosition = Vector3.zero;
 

@@ -623,7 +623,7 @@ public class DataManager
 			// period carries over. Example: time 600, itemCount 1, start 1000, now 2500: diff 1500
 			// gives 2 periods and 2 items, and the new start is 2200, keeping 300 seconds of
 			// progress toward the next item.
-			newStartTime = startTime + time * ((int)(filledCount / itemCount));
+			newStartTime = startTime + time * (filledCount / itemCount);
 		}
 		
 		_userData.SetInGameItem(item, amount, newStartTime, false, save);
@@ -1246,8 +1246,8 @@ public class DataManager
 		{
 			foreach(KeyValuePair<string, int> pair in itemsReward)
 			{
-				string itemName = pair.Key as string;
-				int itemAmount = (int)pair.Value;
+				string itemName = pair.Key;
+				int itemAmount = pair.Value;
 				
 				if(itemAmount > 0)
 				{

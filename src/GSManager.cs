@@ -840,7 +840,7 @@ public class GSManager : MonoBehaviour {
 
 	public void ReceiptValidationFailed (GSTypedResponse response) {
 		if (response != null && response.HasErrors && response.Errors != null) {
-			string errorMessageString = (string)response.Errors.GetString ("DLL_IAP_ERROR");
+			string errorMessageString = response.Errors.GetString ("DLL_IAP_ERROR");
 			bool shouldRemoveReceipt = false;
 
 			if (!String.IsNullOrEmpty (errorMessageString)) {

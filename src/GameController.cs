@@ -2702,7 +2702,7 @@ public class GameController : MonoBehaviour
 		for(int i = 0; i < emitCount; ++i)
 		{
 			// Circ ease-out spacing packs the particles toward the end of the cut.
-			float t = Tweens.CircEaseOut((float)(i + 1f) / (float)emitCount);
+			float t = Tweens.CircEaseOut((i + 1f) / (float)emitCount);
 			
 			Vector3 position = Vector3.Lerp(slicePoint1, slicePoint2, t);
 			

@@ -78,7 +78,7 @@ public class LevelCompletePopupContent : PopupContent
 		var levelMode = dataManager.currentLevelMode;
 		var assetManager = (AssetManager) FindObjectOfType(typeof(AssetManager));
 
-		var levelSettings = (LevelSettings) dataManager.GetLevelData(level).settings;
+		var levelSettings = dataManager.GetLevelData(level).settings;
 		var levelProgressData = dataManager.GetUserLevelProgress(level);
 
 		var levelStats = gameController.levelStats;

@@ -482,7 +482,7 @@ public class Popup : MonoBehaviour
             return;
         _zIndex = z;
 
-        var newPos = (Vector3)transform.position;
+        var newPos = transform.position;
         newPos.z = popupStartZ - z * popupBetweenSpace;
         transform.position = newPos;
 

@@ -117,8 +117,8 @@ public class StandardButton : Button {
 
 	protected override void Awake() {
 		base.Awake();
-		labelRenderer = label.GetComponent<Renderer>() as Renderer;
-		iconRenderer = icon.GetComponent<SpriteRenderer>() as SpriteRenderer;
+		labelRenderer = label.GetComponent<Renderer>();
+		iconRenderer = icon.GetComponent<SpriteRenderer>();
 	}
 
 	#endregion

@@ -76,7 +76,7 @@ public class TutorialMask : MonoBehaviour
         float time = 0.4f;
 
         HOTween.To(circle, time, new TweenParms().IntId(iSlash.Config.tweenIdGame).Prop("localScale", new Vector3(circleToSize/spriteSize, circleToSize/spriteSize, 1)).Ease(EaseType.EaseOutSine));
-        HOTween.To(circle, time, new TweenParms().IntId(iSlash.Config.tweenIdGame).Prop("localPosition", (Vector3)circleToPosition).Ease(EaseType.EaseOutSine));
+        HOTween.To(circle, time, new TweenParms().IntId(iSlash.Config.tweenIdGame).Prop("localPosition", circleToPosition).Ease(EaseType.EaseOutSine));
     }
 
     private void OnMaskShowAnimDidFinish()

@@ -478,7 +478,7 @@ public class UserData {
 				SetIsNinjaLevelsTutorialShowed(true, false);
 			}
 
-			SetLastFinishedLevel(LevelMode.Casual, (int)(hightestCompletedLevels[(int)LevelMode.Casual]), false);
+			SetLastFinishedLevel(LevelMode.Casual, hightestCompletedLevels[(int)LevelMode.Casual], false);
 			hasChanged = true;
 
 			doesHaveNewLevelDatas[(int)LevelMode.Casual] = true; //CAUTION: If last level comes, set data changed true.
@@ -614,7 +614,7 @@ public class UserData {
 			// The first character of the key is dropped and the rest is parsed as the 1-based
 			// level number. For example, a key "L7" would give level 7. A key whose rest is not
 			// numeric throws.
-			SetLevelsProgress((int)index, int.Parse(item.Key.Substring(1)), (int)(score), (int)(stars), false);
+			SetLevelsProgress(index, int.Parse(item.Key.Substring(1)), (int)(score), (int)(stars), false);
 		}
 		
 		if (save)

@@ -106,23 +106,23 @@ namespace Ixtefen.Tweens
 		/// </summary>
 		public static float CircEaseIn(float t)
 		{
-			return -((float)Mathf.Sqrt(1f - t*t) - 1f);
+			return -(Mathf.Sqrt(1f - t*t) - 1f);
 		}
 
 		public static float CircEaseOut(float t)
 		{
 			t = t-1;
-			return (float)Mathf.Sqrt(1- t*t);
+			return Mathf.Sqrt(1- t*t);
 		}
 
 		public static float CircEaseInOut(float t)
 		{
 			t *= 2f;
 			if (t < 1f) {
-				return -0.5f*((float)Mathf.Sqrt(1f - t*t) - 1);
+				return -0.5f*(Mathf.Sqrt(1f - t*t) - 1);
 			} else {
 				t -= 2;
-				return 0.5f*((float)Mathf.Sqrt(1f - t*t) + 1);
+				return 0.5f*(Mathf.Sqrt(1f - t*t) + 1);
 			}
 		}
 
@@ -161,10 +161,10 @@ namespace Ixtefen.Tweens
 				cycles = 1f;
 				s = period / 4f;
 			} else {
-				s = period / (PI_X2) * (float)Mathf.Asin(1f / cycles);
+				s = period / (PI_X2) * Mathf.Asin(1f / cycles);
 			}
 			t--;
-			return -(cycles*(float)Mathf.Pow(2,10*t)*(float)Mathf.Sin((t-s)*(PI_X2)/period));
+			return -(cycles*Mathf.Pow(2,10*t)*Mathf.Sin((t-s)*(PI_X2)/period));
 		}
 
 		public static float ElasticEaseOut(float t, float custom1, float custom2)
@@ -178,9 +178,9 @@ namespace Ixtefen.Tweens
 				cycles = 1f;
 				s = period / 4f;
 			} else {
-				s = period / (PI_X2) * (float)Mathf.Asin(1f / cycles);
+				s = period / (PI_X2) * Mathf.Asin(1f / cycles);
 			}
-			return cycles*(float)Mathf.Pow(2,-10*t)*(float)Mathf.Sin((t-s)*(PI_X2)/period) + 1f;
+			return cycles*Mathf.Pow(2,-10*t)*Mathf.Sin((t-s)*(PI_X2)/period) + 1f;
 		}
 
 		public static float ElasticEaseInOut(float t, float custom1, float custom2)
@@ -196,14 +196,14 @@ namespace Ixtefen.Tweens
 				cycles = 1f;
 				s = period / 4f;
 			} else {
-				s = period / (PI_X2) * (float)Mathf.Asin(1f / cycles);
+				s = period / (PI_X2) * Mathf.Asin(1f / cycles);
 			}
 			if (t < 1) {
 				t--;
-				return -0.5f*(cycles*(float)Mathf.Pow(2,10*t)*(float)Mathf.Sin((t-s)*(PI_X2)/period));
+				return -0.5f*(cycles*Mathf.Pow(2,10*t)*Mathf.Sin((t-s)*(PI_X2)/period));
 			}
 			t--;
-			return cycles*(float)Mathf.Pow(2,-10*t)*(float)Mathf.Sin((t-s)*(PI_X2)/period)*0.5f + 1f;	
+			return cycles*Mathf.Pow(2,-10*t)*Mathf.Sin((t-s)*(PI_X2)/period)*0.5f + 1f;	
 		}
 
 
@@ -211,14 +211,14 @@ namespace Ixtefen.Tweens
 		{
 			// At t = 0 the formula alone gives a small negative value, so 0 is returned directly.
 			if (t == 0f) return t;
-			return (float)Mathf.Pow(2f, 10f * (t - 1)) - 0.001f;
+			return Mathf.Pow(2f, 10f * (t - 1)) - 0.001f;
 		}
 
 		public static float ExpoEaseOut(float t)
 		{
 			// Without this, t = 1 would give 1 - 2^-10, about 0.999.
 			if (t == 1f) return t;
-			return -(float)Mathf.Pow(2f, -10 * t) + 1f;
+			return -Mathf.Pow(2f, -10 * t) + 1f;
 		}
 
 		public static float ExpoEaseInOut(float t)
@@ -226,9 +226,9 @@ namespace Ixtefen.Tweens
 			if (t == 0 || t == 1f) return t;
 			t *= 2f;
 			if (t < 1f) {
-				return 0.5f*(float)Mathf.Pow(2f, 10*(t - 1));
+				return 0.5f*Mathf.Pow(2f, 10*(t - 1));
 			}
-			return 0.5f*(-(float)Mathf.Pow(2, -10*(t-1)) + 2f);
+			return 0.5f*(-Mathf.Pow(2, -10*(t-1)) + 2f);
 		}
 
 		public static float QuadEaseIn(float t)
