@@ -25,14 +25,12 @@ public class AdManager
 	{
 		interstitials = new Dictionary<AdLocation, InterstitialAd>(3);
 
-		var interstitialTempIds = new Dictionary<AdLocation, string>()
+		interstitialIds = new Dictionary<AdLocation, string>()
 		{
 			{AdLocation.Map, "YOUR_ADMOB_INTERSTITIAL_ID_MAP"},
 			{AdLocation.LevelFail, "YOUR_ADMOB_INTERSTITIAL_ID_LEVEL_FAIL"},
 			{AdLocation.LevelComplete, "YOUR_ADMOB_INTERSTITIAL_ID_LEVEL_COMPLETE"}
 		};
-
-		interstitialIds = interstitialTempIds;
 	}
 
 	public static void Init()

@@ -751,8 +751,7 @@ public class BaseObstacle : MoveableObject
 			// material and animation are set.
 			fireMaterialInstance.SetFloat("_Blend", UnityEngine.Random.Range(0f, 1f));
 			
-            var firego = UnityEngine.Object.Instantiate(fireAnimPrefab);
-            Transform currentFireAnim = firego.transform;
+            Transform currentFireAnim = UnityEngine.Object.Instantiate(fireAnimPrefab).transform;
 			currentFireAnim.parent = this.transform;
 			currentFireAnim.localPosition = Vector3.zero;
 			currentFireAnim.localRotation = Quaternion.identity;

@@ -80,8 +80,7 @@ public class BossAnimator : MonoBehaviour
             // The idle timer only runs while no hit, death or idle animation is playing.
             if (baseAnimType == BaseAnimationType.Idle && idleAnimType == IdleAnimationType.None)
             {
-                float deltaTime = Time.deltaTime;
-                nextIdleAnimTime -= deltaTime;
+                nextIdleAnimTime -= Time.deltaTime;
                 if (nextIdleAnimTime < 0f)
                     PlayRandomIdleAnim();
             }

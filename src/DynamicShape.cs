@@ -160,7 +160,6 @@ public class DynamicShape : MonoBehaviour
 			return false;
 		}
 
-		int count = _shapePoints.Length;
 		int cutId = 1;
 		foreach (ShapePoint point in _shapePoints)
 		{

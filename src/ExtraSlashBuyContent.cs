@@ -12,9 +12,7 @@ public class ExtraSlashBuyContent : GameHelperContent {
 		string buyButtonText = string.Format(LocalizationManager.GetTermTranslation("GAME_HELPER/EXTRA_SLASH/PLUS_X_SLASHES", false, 0), BoosterController.extraSlashCount);
 		string dismissButtonText = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP", false, 0);
 
-		LevelStats levelStats = gameCtrl.levelStats;
-
-        Init(gameCtrl, levelStats.shapePercentage, targetPercent, showBamboo, desc, buyButtonText, dismissButtonText, InGameItemKeys.GetBoosterKey(BoosterType.ExtraSlash));
+        Init(gameCtrl, gameCtrl.levelStats.shapePercentage, targetPercent, showBamboo, desc, buyButtonText, dismissButtonText, InGameItemKeys.GetBoosterKey(BoosterType.ExtraSlash));
 	}
 	
 	protected override void OnItemSuccesfulyPurchased() {

@@ -29,10 +29,8 @@ public class LevelModeReqContent : PopupContent
 	void On_ButtonUp(StandardButton button)
 	{
 		// A null button would throw here, unlike the level-complete popup, which checks for it.
-		string name = button.buttonName;
-
 		// buttons
-		if (name == "Ok") popup.Close();
+		if (button.buttonName == "Ok") popup.Close();
 	}
 
 	#endregion

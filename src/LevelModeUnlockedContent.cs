@@ -39,10 +39,8 @@ public class LevelModeUnlockedContent : PopupContent
 
 	void On_ButtonUp(StandardButton button)
 	{
-		string name = button.buttonName;
-
 		// buttons
-		if (name == "Ok") popup.Close();
+		if (button.buttonName == "Ok") popup.Close();
 	}
 
 	#endregion

@@ -134,8 +134,6 @@ public class MainController : MonoBehaviour
 	/// </summary>
 	private void CheckEnergyStatus(bool userComeBack)
 	{
-		const bool boolTrue = true;
-		
 		if (_userQuitWhenHasNoEnergy == null)
 		{
 			_userQuitWhenHasNoEnergy = PlayerPrefs.GetString("UserQuitWhenHasNoEnergy") == "1" ? true : false;
@@ -145,7 +143,7 @@ public class MainController : MonoBehaviour
 		{
 			// Leaving with no energy sets the flag; coming back with energy clears it, so each
 			// event fires once per cycle.
-			if (_userQuitWhenHasNoEnergy == boolTrue && _userQuitWhenHasNoEnergy != null && 
+			if (_userQuitWhenHasNoEnergy == true && _userQuitWhenHasNoEnergy != null && 
 				dataManager.energyItem.count > 0)
 			{			
 				gsManager.UserNowHasEnergy();
@@ -156,7 +154,7 @@ public class MainController : MonoBehaviour
 		}
 		else
 		{
-			if (_userQuitWhenHasNoEnergy != null && !_userQuitWhenHasNoEnergy == boolTrue && 
+			if (_userQuitWhenHasNoEnergy != null && !_userQuitWhenHasNoEnergy == true && 
 				_userQuitWhenHasNoEnergy != null && dataManager.energyItem.count == 0)
 			{
 				gsManager.UserHasNoEnergy();	

@@ -307,8 +307,7 @@ public class Map : MonoBehaviour {
                     .OnComplete(OnDarknessAnimDidFinish)
             );
             // Update map pieces
-            float time = isDarknessEnabled ? 1f : 0f;
-            SetMapPieceDarknessMode(isDarknessEnabled, true, 1.5f, time);
+            SetMapPieceDarknessMode(isDarknessEnabled, true, 1.5f, isDarknessEnabled ? 1f : 0f);
             // Update state
             isDarknessAnimPlaying = true;
         } else {

@@ -738,7 +738,7 @@ public class PowerUpController : MonoBehaviour {
             // for a cascading slide.
             if (position.x != newX) {
                 position.x = newX;
-                Tween tween = HOTween.To(hudIcon.transform, 0.4f, new TweenParms().IntId(Config.tweenIdGame).Prop ("position", position).Delay(animIndex * 0.05f).Ease(EaseType.EaseInOutSine));
+                HOTween.To(hudIcon.transform, 0.4f, new TweenParms().IntId(Config.tweenIdGame).Prop ("position", position).Delay(animIndex * 0.05f).Ease(EaseType.EaseInOutSine));
                 animIndex ++;
             }
         }

@@ -305,9 +305,8 @@ public class PurchaseButton : Button {
 				Vector3 textLabelPosition = new Vector3(buttonLeft + textLabelAreaWidth * 0.5f - textPriceSpace * 0.5f, defaultTextLabelY, -0.1f);	
 				textLabel.transform.localPosition = textLabelPosition;
 
-				float w = buttonWidth - _contentLeftMargin - _contentRightMargin - totalPriceLabelWidth - textPriceSpace;
 				if (textLabel.textContainer != null) {
-					textLabel.textContainer.width = w;
+					textLabel.textContainer.width = textLabelAreaWidth;
 				}
 			}
 		} else {

@@ -125,9 +125,7 @@ public class RewardManager {
     private RewardData GetRawRewardData(string rewardId)
     {
         // Get reward data
-        RewardData rawData = FindRawRewardData (rewardId);
-
-        return rawData;
+        return FindRawRewardData (rewardId);
     }
 
     private LevelRewardData GetRawLevelRewardData(int level, LevelMode levelMode)

@@ -231,9 +231,7 @@ public class ServerData
 				// -> 4. A value that cannot be converted to a number throws here, outside any try,
 				// so valid is never set.
 				double val = Convert.ToDouble(vGoodsData.BaseData[oneKey]);
-				int iVal = Convert.ToInt32(val);
-
-				vGoods[oneKey] = iVal;
+				vGoods[oneKey] = Convert.ToInt32(val);
 			}
 		}
 

@@ -168,8 +168,7 @@ public class TargetPercentShowcase : MonoBehaviour {
 		                    points[3], points[2], pointRight, pointLeft,
 		                    uv[3], uv[2], uvRight, uvLeft);
 		
-		Mesh mesh = glowMeshBuilder.CreateMesh();
-		glowMeshFilter.mesh = mesh;
+		glowMeshFilter.mesh = glowMeshBuilder.CreateMesh();
 	}
 	
 	private void SetPercentage(float currentPercentage) {	
@@ -196,8 +195,7 @@ public class TargetPercentShowcase : MonoBehaviour {
 		                    points[0], points[1], points[2], points[3],
 		                    uv[0], uv[1], uv[2], uv[3]);
 		
-		Mesh mesh = glowMeshBuilder.CreateMesh();
-		glowMeshFilter.mesh = mesh;
+		glowMeshFilter.mesh = glowMeshBuilder.CreateMesh();
 	}
 	
 	private void UpdateShape(MeshBuilder meshBuilder) {
