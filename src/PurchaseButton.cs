@@ -279,7 +279,7 @@ public class PurchaseButton : Button {
 			// Price block width is the coin width minus its shadow plus the label plus the gap.
 			// For example, a label 0.6 wide with the default gap gives 0.5 - 0.08 + 0.6 + 0.01 =
 			// 1.03.
-			float totalPriceLabelWidth = 0.5f - coinIconShadowWidth + priceLabelWidth + priceCoinSpace;
+			float totalPriceLabelWidth = coinIconWidth - coinIconShadowWidth + priceLabelWidth + priceCoinSpace;
 			// Dividing by the object's own scale turns the world-space bounds back into local
 			// units, so the layout holds when the button is scaled.
 			float buttonWidth = bg.bounds.size.x / transform.localScale.x;
