@@ -216,10 +216,7 @@ public class BoosterConfirmPopup : MonoBehaviour
 	
 	private void OnVisible()
 	{
-		if (_status == ConfirmPopupStatus.WillVisible)
-		{
-			_status = ConfirmPopupStatus.Visible;
-		}
+        _status = ConfirmPopupStatus.Visible;
     }
 	
 	private void OnWillInvisible()
