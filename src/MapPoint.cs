@@ -80,10 +80,8 @@ public class MapPoint : Button
         {
             if (data.isActive)
             {
-                // The font material is swapped only when the mode also changed, and only as the
-                // point turns active.
-                if (mode != pointData.mode)
-                    label.fontMaterial = mode == GameMode.Standard ? standartFontMat : bossFontMat;
+                // The font material follows the mode as the point turns active.
+                label.fontMaterial = mode == GameMode.Standard ? standartFontMat : bossFontMat;
 				
                 label.gameObject.SetActive(true);
                 label.text = _level.ToString();

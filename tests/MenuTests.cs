@@ -89,6 +89,13 @@ public class MenuTests
 		Assert.False(Data.IsCurrentLevelJustUnlocked);
 		Assert.All(map.points[0].stars, s => Assert.True(s.activeSelf));
 		Assert.Equal(2, GameFixture.Get<int>(Shown<LevelStartPopupContent>(), "level"));
+
+		for (int i = 2; i <= 4; i++) Data.LevelComplete(i, 900, 3, 10);   // the next point, level 5, is a boss's
+		SceneManager.LoadMap(4, true);
+		EngineHost.Run(160);
+		MapPoint boss = Act.Live<Map>().points[4];
+		Assert.False(boss.isDisabled);
+		Assert.Same(boss.bossFontMat, boss.label.fontMaterial);
 	}
 
 	[Fact]
